@@ -1,0 +1,86 @@
+using System;
+
+namespace com.telbeno.common.log
+{
+    /// <summary>
+    /// Each call takes a category enum and any number of data objects to log.
+    /// </summary>
+    public interface ILog
+    {
+        void initialize(Type clazzType);
+
+        void INFO(Enum category, params object[] data);
+
+        void WARNING(Enum category, params object[] data);
+
+        void ERROR(Enum category, params object[] data);
+
+        void DEBUG(Enum category, params object[] data);
+
+        /// <summary>
+        /// Takes the exception apart from the data arguments.
+        /// </summary>
+        void EXCEPTION(Enum category, Exception e, params object[] data);
+
+        void PLAYER_INFO(Enum category, params object[] data);
+
+        void PLAYER_WARNING(Enum category, params object[] data);
+
+        void PLAYER_ERROR(Enum category, params object[] data);
+
+        void PLAYER_DEBUG(Enum category, params object[] data);
+
+        void PLAYER_EXCEPTION(Enum category, Exception e, params object[] data);
+
+        void BOTH_DEBUG(Enum category, params object[] data);
+    }
+
+    /// <summary>
+    /// Passed as the category argument, for example WORKER in WorkerManager. Inserting a member
+    /// shifts the integer values of all later ones.
+    /// </summary>
+    public enum LogCategory
+    {
+        AUDITLOG,
+        BILL_ACCEPTOR,
+        CALLBACKS,
+        CHECKSUM,
+        CLOCK,
+        DROP,
+        ENROLLMENT,
+        EVENTS,
+        GAMEPLAY,
+        GAMERECALL,
+        GAME_TERMINAL,
+        BUNDLES,
+        GAME_FSM,
+        IN_GAME,
+        HARDWARE,
+        HARDWARE_CONTROL,
+        IO_EVENT,
+        JACKPOT,
+        LIGHTS,
+        LOCKED,
+        NETWORK,
+        METERS,
+        NOTIFICATION,
+        POLL,
+        PRINTER,
+        RAW,
+        REGISTRY,
+        SECURESTORAGE,
+        SESSION,
+        SIMULATOR,
+        STATE_EVENT,
+        STATUS,
+        TICKET,
+        UPLOAD,
+        UTILS,
+        WORKER,
+        ZIP,
+        TESTER,
+        SYSTEM_INFO,
+        UNITY,
+        POS
+    }
+}

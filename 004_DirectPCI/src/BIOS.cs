@@ -1,0 +1,9 @@
+namespace DirectPCI
+{
+	/// <summary>
+	/// Declares no members; nothing in the library is reached through it.
+	/// </summary>
+	public class BIOS
+	{
+	}
+}

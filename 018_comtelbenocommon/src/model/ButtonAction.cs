@@ -1,0 +1,13 @@
+namespace com.telbeno.common.model
+{
+    public enum ButtonAction
+    {
+        /// <summary>
+        /// NONE is value 0 and so the default ButtonAction.
+        /// </summary>
+        NONE,
+        CASHOUT,
+        OPTION,
+        SELECT
+    }
+}

@@ -1,0 +1,11 @@
+namespace com.telbeno.common.model
+{
+    /// <summary>
+    /// Backed by uint; CASHOUT is 0, the default, and JACKPOT is 1.
+    /// </summary>
+    public enum TicketType : uint
+    {
+        CASHOUT,
+        JACKPOT
+    }
+}

@@ -1,0 +1,9 @@
+namespace com.telbeno.common.model
+{
+
+    public class BatteryStatusChangeEvent
+    {
+        public int batteryNumber;
+        public BatteryStatus status;
+    }
+}
