@@ -8,6 +8,7 @@ namespace com.telbeno.common.network
         public WebExceptionStatus networkStatus;
         public HttpStatusCode httpStatus;
         public string data;
+        public HttpWebResponse webResponse;
         public int retries;
         public DateTime startTime;
         public TimeSpan connectionDuration;

@@ -22,6 +22,7 @@ namespace com.telbeno.common.network
         public readonly string url;
         public readonly int readwritetimeout;
         public readonly int maxRetries;
+        public readonly int timeout;
         public HttpMethod method;
         
         public string jsonPostData;
@@ -40,8 +41,9 @@ namespace com.telbeno.common.network
 
 
         public NetworkRequestState(HttpMethod method, string url, string jsonPostData = null, NameValueCollection values = null,
-                                   NameValueCollection files = null, int readwritetimeout = 3000, int maxRetries = 3)
+                                   NameValueCollection files = null, int readwritetimeout = 3000, int maxRetries = 3, int timeout = 100000)
         {
+            this.timeout = timeout;
             this.url = url;
             this.readwritetimeout = readwritetimeout;
             this.maxRetries = maxRetries;
@@ -93,14 +95,14 @@ namespace com.telbeno.common.network
                 {
                     if (method == HttpMethod.Get)
                     {
-                        result = StableNetwork.httpGet(url, headers, readwritetimeout);
+                        result = StableNetwork.httpGet(url, headers, readwritetimeout, timeout);
                     }
                     else if (method == HttpMethod.Post)
                     {
                         if (jsonPostData != null)
-                            result = StableNetwork.httpPostString(url,headers, "application/json", jsonPostData, readwritetimeout);
+                            result = StableNetwork.httpPostString(url,headers, "application/json", jsonPostData, readwritetimeout, timeout);
                         else if(values != null)
-                            result= StableNetwork.httpPostMultipart(url, headers, values, files, readwritetimeout);
+                            result= StableNetwork.httpPostMultipart(url, headers, values, files, readwritetimeout, timeout);
                     }
                     else
                     {

@@ -7,7 +7,6 @@ using System.Threading;
 using com.telbeno.common;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
-using com.telbeno.common.stablenetwork;
 using com.telbeno.common.utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

@@ -2,6 +2,12 @@ using System;
 
 namespace com.telbeno.common.network
 {
+    public enum RequestMethod
+    {
+        GET,
+        POST
+    }
+
     /// <summary>
     /// SET changes this route and returns it, so chained calls all fill one route.
     /// </summary>

@@ -3,6 +3,7 @@ using com.telbeno.common.utils;
 using com.telbeno.common.io;
 using com.telbeno.common.model;
 using com.telbeno.common.battery;
+using BatteryStatus = com.telbeno.common.battery.BatteryStatus;
 
 namespace com.telbeno.cabinet.network
 {

@@ -31,6 +31,8 @@ namespace com.telbeno.common.io
         TEMPERATURE_WARNING,
         POWERFAIL_DETECTED,
         HARDWARE_RESET,
-        SECURE_STORAGE_CORRUPTED
+        SECURE_STORAGE_CORRUPTED,
+        BUTTON_PRESSED = BUTTON_DOWN,
+        BUTTON_RELEASED = BUTTON_UP
     }
 }

@@ -112,7 +112,7 @@ namespace com.telbeno.utils
 
             process.WaitForExit();
             string output = process.StandardOutput.ReadToEnd();
-            string result = output.Split("\n")[1].Trim();
+            string result = output.Split('\n')[1].Trim();
             return result;
         }
 

@@ -345,6 +345,25 @@ namespace com.telbeno.common.log {
             DEBUG(category, data);
         }
 
+        public void debug(string log, params object[] args) {
+            DEBUG(LogCategory.RAW, withMessage(log, args));
+        }
+
+        public void info(string log, params object[] args) {
+            INFO(LogCategory.RAW, withMessage(log, args));
+        }
+
+        public void error(string log, params object[] args) {
+            ERROR(LogCategory.RAW, withMessage(log, args));
+        }
+
+        private static object[] withMessage(string log, object[] args) {
+            object[] data = new object[args.Length + 1];
+            data[0] = log;
+            args.CopyTo(data, 1);
+            return data;
+        }
+
         /// <summary>
         /// Entries are dropped without notice before configure. When the pool is full, the caller
         /// sleeps in 100 ms steps until the flusher frees a slot, so logging can block the calling

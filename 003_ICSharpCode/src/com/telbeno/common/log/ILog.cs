@@ -33,6 +33,15 @@ namespace com.telbeno.common.log
         void PLAYER_EXCEPTION(Enum category, Exception e, params object[] data);
 
         void BOTH_DEBUG(Enum category, params object[] data);
+
+        /// <summary>
+        /// The older calls: the message, then any data, logged under LogCategory.RAW.
+        /// </summary>
+        void debug(string log, params object[] args);
+
+        void info(string log, params object[] args);
+
+        void error(string log, params object[] args);
     }
 
     /// <summary>
@@ -81,6 +90,13 @@ namespace com.telbeno.common.log
         TESTER,
         SYSTEM_INFO,
         UNITY,
-        POS
+        POS,
+        BANK,
+        FSM,
+        GAME,
+        LONG_POLL,
+        NETWORKING,
+        PERSISTENCE,
+        UI
     }
 }

@@ -104,7 +104,7 @@ namespace com.telbeno.common.network {
             return result;
         }
 
-        public static NetResult httpPostString(string url, Dictionary<string, string> headers, string contentType, string data, int readwritetimeout = 5000) {
+        public static NetResult httpPostString(string url, Dictionary<string, string> headers, string contentType, string data, int readwritetimeout = 5000, int timeout = 100000) {
             NetResult result = new NetResult();
             result.startTime = DateTime.Now;
             Stopwatch sw = new Stopwatch();
@@ -114,7 +114,7 @@ namespace com.telbeno.common.network {
             result.networkStatus = WebExceptionStatus.UnknownError;
             result.connectionDuration = sw.Elapsed;
             try {
-                HttpWebRequest request = createRequest(url, headers, readwritetimeout);
+                HttpWebRequest request = createRequest(url, headers, readwritetimeout, timeout);
                 request.Method = "POST";
                 request.ContentType = contentType;
                 // Disposing the writer closes the request stream, which has to happen before
@@ -148,7 +148,7 @@ namespace com.telbeno.common.network {
             return result;
         }
 
-        public static NetResult httpPostMultipart(string url, Dictionary<string, string> headers, NameValueCollection values, NameValueCollection files = null, int readwritetimeout = 5000) {
+        public static NetResult httpPostMultipart(string url, Dictionary<string, string> headers, NameValueCollection values, NameValueCollection files = null, int readwritetimeout = 5000, int timeout = 100000) {
             NetResult result = new NetResult();
             result.startTime = DateTime.Now;
             Stopwatch sw = new Stopwatch();
@@ -164,7 +164,7 @@ namespace com.telbeno.common.network {
             result.networkStatus = WebExceptionStatus.UnknownError;
             result.connectionDuration = sw.Elapsed;
             try {
-                HttpWebRequest request = createRequest(url, headers, readwritetimeout);
+                HttpWebRequest request = createRequest(url, headers, readwritetimeout, timeout);
                 request.Method = "POST";
                 request.ContentType = "multipart/form-data; boundary=" + boundary;
 

@@ -16,19 +16,19 @@ namespace com.telbeno.common.network {
         }
 
         /// <summary>
-        /// Only GET takes a timeout from the caller; the POST helpers pass a fixed 100000 ms.
-        /// Arguments for a body that does not apply are passed as null.
+        /// Timeouts in ms, 100000 when not given. Arguments for a body that does not apply are
+        /// passed as null.
         /// </summary>
         public NetworkRequestState httpGet(string url, int readwritetimeout = 5000, int maxRetries = 2, int timeout=100000) {
             return new NetworkRequestState(HttpMethod.Get , url, null, null, null, readwritetimeout, maxRetries, timeout);
         }
 
-        public NetworkRequestState httpPostJson(string url, string jsonPostData, int readwritetimeout = 5000, int maxRetries = 2) {
-            return new NetworkRequestState(HttpMethod.Post, url, jsonPostData, null, null, readwritetimeout, maxRetries, 100000);
+        public NetworkRequestState httpPostJson(string url, string jsonPostData, int readwritetimeout = 5000, int maxRetries = 2, int timeout = 100000) {
+            return new NetworkRequestState(HttpMethod.Post, url, jsonPostData, null, null, readwritetimeout, maxRetries, timeout);
         }
 
-        public NetworkRequestState httpPostMultipart(string url, NameValueCollection values, NameValueCollection files = null, int readwritetimeout = 5000, int maxRetries = 2) {
-            return new NetworkRequestState(HttpMethod.Post, url, null, values, files, readwritetimeout, maxRetries, 100000);
+        public NetworkRequestState httpPostMultipart(string url, NameValueCollection values, NameValueCollection files = null, int readwritetimeout = 5000, int maxRetries = 2, int timeout = 100000) {
+            return new NetworkRequestState(HttpMethod.Post, url, null, values, files, readwritetimeout, maxRetries, timeout);
         }
 
     }

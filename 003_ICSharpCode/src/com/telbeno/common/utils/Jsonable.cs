@@ -20,5 +20,18 @@ namespace com.telbeno.common.utils
 			return result;
 		}
 
+		/// <summary>
+		/// This object as its runtime type, public fields included.
+		/// </summary>
+		public string toJson()
+		{
+			return JsonSerializer.Serialize(this, GetType(), serializerOptions);
+		}
+
+		public string AsJson()
+		{
+			return toJson();
+		}
+
 	}
 }

@@ -12,7 +12,7 @@ namespace com.telbeno.common.meters
 
         /// <summary>
         /// This is an in-memory record of the game and id pairs written through this instance. It
-        /// is not loaded from storage, so it starts empty on every run.
+        /// is loaded from storage only by populateGamesInfo, so it starts empty on every run.
         /// </summary>
         private Dictionary<string, List<string>> currentGames = new Dictionary<string, List<string>>();
 
@@ -66,6 +66,11 @@ namespace com.telbeno.common.meters
         {
             storage.increment(GAMES_METERS + '/' + game + '/' + gameId, meter, value);
             addGameToCacheIfdoesNotExist(game, gameId);
+        }
+
+        public void populateGamesInfo()
+        {
+            currentGames = getGames();
         }
 
         private void addGameToCacheIfdoesNotExist(string game, string gameId)
