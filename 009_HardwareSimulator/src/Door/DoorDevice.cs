@@ -42,7 +42,7 @@ namespace HardwareSimulator.Door
 
         public override void OnReceivedCommand(string[] commands)
         {
-            Log.info("TicketPrinter received command " + commands[0]);
+            Log.info("Door received command " + commands[0]);
             switch (commands[0])
             {
                 case "set_config":

@@ -17,7 +17,7 @@ namespace HardwareSimulator.inputevent
             panel.Height = page.Height;
             panel.Text = "Events";
             // The box reads "OK", so low is the inverse of Checked. Unchecking Battery 1 OK sends
-            // "battery_status", "1", "True".
+            // "battery_status", "1", "False".
             page.battery1ok.CheckedChanged += (object sender, EventArgs e) =>
             {
                 CheckBox ch = (sender as CheckBox);
@@ -59,8 +59,8 @@ namespace HardwareSimulator.inputevent
 
         public void sendBatteryStatusChangeCommand(int batteryNumber, bool low)
         {
-            // The bool is interpolated as "True" or "False".
-            sendCommand(new string[] { "battery_status", $"{batteryNumber}", $"{low}" });
+            // Sends "True" while the battery is OK, as the host reads it.
+            sendCommand(new string[] { "battery_status", $"{batteryNumber}", $"{!low}" });
         }
 
         public override void OnReceivedCommand(string[] commands)

@@ -64,6 +64,10 @@ namespace HardwareSimulator.lights
                         MainTabController.staticlights.Refresh();
                     }
                     break;    
+                case "play_one_shot":
+                    // The host runs the one-shot's completion when its name comes back.
+                    sendCommand("play_background_loop_callback", commands[1]);
+                    break;
                 default:
                     break;
             }
