@@ -1,7 +1,7 @@
 // Stands in for the Unity engine: the base of everything in a scene.
 namespace UnityEngine
 {
-    public class Object
+    public partial class Object
     {
         public string name { get; set; }
 

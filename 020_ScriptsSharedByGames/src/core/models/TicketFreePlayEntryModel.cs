@@ -1,0 +1,10 @@
+using System;
+
+namespace core.models
+{
+    [Serializable]
+    public class TicketFreePlayEntryModel
+    {
+        public TicketPlayModel play;
+    }
+}
