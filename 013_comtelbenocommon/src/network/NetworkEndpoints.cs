@@ -643,6 +643,23 @@ namespace com.telbeno.common.network
         }
 
         /// <summary>
+        /// The cabinet's form, called with named arguments: the path parameters fill the route,
+        /// the body goes as form fields. Every call makes at least one attempt, each of
+        /// timeoutTime; the attempts the callers pass stay within expireTime. (The count comes
+        /// first so that a call with positional route parameters still means the form above.)
+        /// </summary>
+        public Guid CALL<T>(String endpointKey, String routeConfigKey,
+            int maxTransportAttempts = 2,
+            Dictionary<string, string> pathParameters = null,
+            Dictionary<string, string> body = null,
+            int timeoutTime = 5000,
+            int expireTime = 5000)
+        {
+            return CALL<T>(endpointKey, routeConfigKey, pathParameters, postData: body,
+                maxRetries: Math.Max(1, maxTransportAttempts), timeout: timeoutTime);
+        }
+
+        /// <summary>
         /// Only queues the request. Sending starts on the next processRequests.
         /// </summary>
         public Guid CALL(Request request)

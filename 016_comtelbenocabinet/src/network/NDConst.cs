@@ -36,7 +36,9 @@ namespace com.telbeno.cabinet.network
 
             SYSTEM,
 
-            STACKER_REMOVED
+            STACKER_REMOVED,
+
+            MANUALLY_REQUESTED_BY_OPERATOR
         }
 
         public enum MeterType

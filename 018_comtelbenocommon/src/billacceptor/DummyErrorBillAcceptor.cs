@@ -48,6 +48,14 @@ namespace com.telbeno.common.billacceptor
 
         }
 
+        public void holdBill()
+        {
+        }
+
+        public void setDebugStatusCallback(Action<string> callback)
+        {
+        }
+
         public void reset()
         { }
 

@@ -30,6 +30,8 @@ namespace com.telbeno.common.clock
 
         private static io.IOEventManager _eventManager;
 
+        private static int skewCheckInterval;
+
         public static IClock clockImpl
         {
             get
@@ -38,11 +40,12 @@ namespace com.telbeno.common.clock
             }
         }
 
-        public static void configure(io.IOEventManager eventManager, IClock clockImpl)
+        public static void configure(io.IOEventManager eventManager, IClock clockImpl, int skewCheckMs)
         {
             // Must run before now() or any sync, because clock is null until set.
             clock = clockImpl;
             _eventManager = eventManager;
+            skewCheckInterval = skewCheckMs;
 
             // Syncs first, so the skew thread starts with the clock aligned.
             syncronizeRealtimeClockWithSystemTime(TimeChangeReason.INIT);
@@ -81,8 +84,8 @@ namespace com.telbeno.common.clock
                     _eventManager.dispatch(io.IOEventType.TIME_SKEW, systemTime);
                 }
 
-                // check every minute
-                System.Threading.Thread.Sleep(60000);
+                // check every skewCheckMs milliseconds
+                System.Threading.Thread.Sleep(skewCheckInterval);
             }
         }
 
@@ -93,7 +96,7 @@ namespace com.telbeno.common.clock
         /// Use this rather than actually accessing the system time so we can mock up
         /// tests that require test-controlled time.
         /// <returns></returns>
-        public static DateTime now()
+        public static DateTime Now()
         {
 
             return clockImpl.getCurrentDatetime();
@@ -103,23 +106,23 @@ namespace com.telbeno.common.clock
         /// Returns the current time as milliseconds since the start of the (Unix) epoch.
         /// </summary>
         /// This is a convenience method that gives you the same time as returned by
-        /// now(), but represented as a numeric timestamp.
+        /// Now(), but represented as a numeric timestamp.
         /// <returns></returns>
-        public static long nowAsTimestamp()
+        public static long NowAsTimestamp()
         {
             // DateTimeOffset treats a Local or Unspecified DateTime as local time before
             // converting to Unix milliseconds.
-            return new DateTimeOffset(now()).ToUnixTimeMilliseconds();
+            return new DateTimeOffset(Now()).ToUnixTimeMilliseconds();
         }
         /// <summary>
         /// Returns the current time as an ISO 8601 string.
         /// </summary>
         /// This is a convenience method that gives you the same time as returned by
-        /// now(), but formatted in ISO 8601 round-trip syntax.
+        /// Now(), but formatted in ISO 8601 round-trip syntax.
         /// <returns></returns>
-        public static string nowISO8601()
+        public static string NowISO8601()
         {
-            return now().ToString("o");
+            return Now().ToString("o");
         }
     } 
 }

@@ -17,6 +17,7 @@ namespace com.telbeno.common.io
         private string devicename = "billacceptor";
 
         private BillAcceptorStatus currentStatus = BillAcceptorStatus.DISABLED;
+        private Action<string> debugStatusCallback;
 
         /// <summary>
         /// Changes only on a "status" command. enable() does not alter it.
@@ -36,6 +37,7 @@ namespace com.telbeno.common.io
         /// </summary>
         public void onReceiveCommand(string[] command)
         {
+            debugStatusCallback?.Invoke(String.Join("|", command));
             switch (command[0])
             {
                 case "escrow":
@@ -75,6 +77,16 @@ namespace com.telbeno.common.io
         public void returnBill()
         {
             handleIO(()=>HardwareSimulatorBridge.instance.sendCommand(devicename, new []{"return"}), IOEventType.BILL_RETURN_FAILED);
+        }
+
+        public void holdBill()
+        {
+            handleIO(()=>HardwareSimulatorBridge.instance.sendCommand(devicename, new []{"hold"}), IOEventType.BILL_ACCEPT_ESCROW_FAILED);
+        }
+
+        public void setDebugStatusCallback(Action<string> callback)
+        {
+            debugStatusCallback = callback;
         }
 
         public void reset()

@@ -19,7 +19,8 @@ namespace com.telbeno.common.io
         private string deviceName = "ticketprinter";
         private IOEventManager _eventManager;
         private System.Timers.Timer printTimer;
-        private TicketPrinterStatus currentStatus;
+        private TicketPrinterStatus currentStatus = new TicketPrinterStatus();
+        private Action<string> debugStatusCallback;
         public TicketPrinterSimulator()
         {
 
@@ -40,13 +41,14 @@ namespace com.telbeno.common.io
         {
             // Every handled message except ticket_failed leaves the status READY unless it sets
             // one explicitly.
-            TicketPrinterStatus newStatus = TicketPrinterStatus.READY;
+            TicketPrinterStatus newStatus = new TicketPrinterStatus();
 
+            debugStatusCallback?.Invoke(String.Join("|", command));
             switch (command[0])
             {
                 case "ticket_printed":
                     stopTimer();
-                    newStatus = TicketPrinterStatus.READY;
+                    newStatus = new TicketPrinterStatus();
                     _eventManager.dispatch(IOEventType.TICKET_PRINTED, null);                    
                     break;
                 case "ticket_failed":
@@ -56,17 +58,17 @@ namespace com.telbeno.common.io
                     // status at the time of failure.
                     return;
                 case "receipt_printed":                    
-                    newStatus = TicketPrinterStatus.READY;
+                    newStatus = new TicketPrinterStatus();
                     _eventManager.dispatch(IOEventType.RECEIPT_PRINTED, null);
                     break;
                 case "receipt_failed":
-                    newStatus = TicketPrinterStatus.READY;
+                    newStatus = new TicketPrinterStatus();
                     _eventManager.dispatch(IOEventType.RECEIPT_PRINT_FAILED, null);
                     break;
                 case "status":
                     string status = command[1];
-                    // command[1] must be an exact TicketPrinterStatus name, or Enum.Parse throws.
-                    newStatus = (TicketPrinterStatus)Enum.Parse(typeof(TicketPrinterStatus), status);
+                    // command[1] must be an exact TicketPrinterStatusType name, or Enum.Parse throws.
+                    newStatus = new TicketPrinterStatus((TicketPrinterStatusType)Enum.Parse(typeof(TicketPrinterStatusType), status));
                     
                     break;
             }
@@ -90,7 +92,7 @@ namespace com.telbeno.common.io
         {
             logger.info("CANCELING PRINT TIMEOUT");
             stopTimer();
-            _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, TicketPrinterStatus.ERROR_GENERIC);
+            _eventManager.dispatch(IOEventType.TICKET_PRINT_FAILED, new TicketPrinterStatus(TicketPrinterStatusType.ERROR_GENERIC));
         }
 
         private void stopTimer()
@@ -103,7 +105,7 @@ namespace com.telbeno.common.io
         {
             HardwareSimulatorBridge.instance.close(deviceName);            
         }
-        public void print(TicketInfo info, TicketPrinterOptions options)
+        public void print(TicketPrinterOptions options, TicketInfo info)
         {
             // Interval is in milliseconds and must be above zero, or the timer throws. It starts
             // before sending, so the send counts toward the timeout.
@@ -152,6 +154,11 @@ namespace com.telbeno.common.io
         public TicketPrinterStatus status()
         {
             return currentStatus;
+        }
+
+        public void setDebugStatusCallback(Action<string> callback)
+        {
+            debugStatusCallback = callback;
         }
 
         public void printReceipt(params string[] lines)

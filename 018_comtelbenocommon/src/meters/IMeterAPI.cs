@@ -10,7 +10,7 @@ namespace com.telbeno.common.meters
         /// <summary>
         /// Meter values are long, so counts and money amounts share one 64-bit range.
         /// </summary>
-        void incrementMeterValue(SecureStorageKey meter, long value);
+        void incrementMeterValue(SecureStorageKey meter, long value = 1);
 
         void initialize(IStorage storage);
         /// <summary>
@@ -21,7 +21,7 @@ namespace com.telbeno.common.meters
         long getGameMeter(string game, string gameId, SecureStorageKey meter);
         void populateGamesInfo();
         Dictionary<string, List<string>> getGames();
-        void increaseGameMeter(string game, string gameId, SecureStorageKey meter, long value);
+        void increaseGameMeter(string game, string gameId, SecureStorageKey meter, long value = 1);
         bool hasGameMeter(string game, string gameId);
         void dropRequested();
         void clear();

@@ -5,6 +5,6 @@ namespace com.telbeno.common.model
         /// <summary>
         /// BELLY is 0 and MAIN is 3; the door keys in SecureStorageKey list MAIN first instead.
         /// </summary>
-        BELLY, CASHBOX, LOGIC, MAIN
+        BELLY, CASHBOX, LOGIC, MAIN, BILL_VALIDATOR, CASH
     }
 }

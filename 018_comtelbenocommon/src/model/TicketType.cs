@@ -6,6 +6,8 @@ namespace com.telbeno.common.model
     public enum TicketType : uint
     {
         CASHOUT,
-        JACKPOT
+        JACKPOT,
+        PRIZE = JACKPOT,
+        VOUCHER = CASHOUT
     }
 }

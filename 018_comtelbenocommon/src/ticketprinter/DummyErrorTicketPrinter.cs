@@ -19,7 +19,7 @@ namespace com.telbeno.common.ticketprinter
         {
         }
 
-        public void print(TicketInfo info, TicketPrinterOptions options)
+        public void print(TicketPrinterOptions options, TicketInfo info)
         {
         }
 
@@ -29,7 +29,7 @@ namespace com.telbeno.common.ticketprinter
 
         public TicketPrinterStatus status()
         {
-            return TicketPrinterStatus.ERROR_GENERIC;
+            return new TicketPrinterStatus(TicketPrinterStatusType.ERROR_GENERIC);
         }
         
         public void dispose() { }
@@ -37,6 +37,8 @@ namespace com.telbeno.common.ticketprinter
         public void printReceipt(params string[] lines) { }
 
         public void printPassFail(params string[] lines) { }
+
+        public void setDebugStatusCallback(Action<string> callback) { }
         
     }
 

@@ -17,13 +17,20 @@ namespace com.telbeno.common.model
             STACK_CONFIRMATION_SENT,
             CASHIN_TIMEOUT,
             RETURNED,
-
+            ACCEPTED,
+            INSERTED,
+            STACKED_IN_SERVER,
+            WAITING,
+            // A bill or voucher just validated in escrow: waiting for its insert confirmation.
+            valid = WAITING
         }
 
         public enum BillStateType
         {
             BILL,
-            VOUCHER
+            VOUCHER,
+            money = BILL,
+            voucher = VOUCHER
         }
 
         public Guid guid = Guid.NewGuid();
