@@ -1,5 +1,4 @@
 using HttpUtils;
-using libdpci;
 using Newtonsoft.Json;
 using ramclear_lib;
 using System;

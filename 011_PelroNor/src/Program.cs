@@ -14,14 +14,11 @@ using log4net;
 using log4net.Layout;
 using log4net.Appender;
 using Pilot.Utilities;
-using PilotGames.Cabinet.Utils;
 using static Pilot.Utilities.Hardware;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
-using PilotGames.Cabinet.HAL;
-using PilotGames.Cabinet.Hardware;
 
 namespace PelroNor
 {
@@ -298,6 +295,7 @@ namespace PelroNor
         static public string sd_refresh_rate = "720"; //Defaults to 12 hours = 720 minutes
 
         static public int? id_site = null;
+        static public string baseRegistryKey = @"SOFTWARE\Pilot Games";
 
         /// <summary>
         /// Names under which settings are stored; renaming one stops it matching values saved under

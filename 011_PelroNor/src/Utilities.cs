@@ -675,7 +675,7 @@ namespace PelroNor
 
             string msg = string.Format("Downloading file {0} to {1}", myServer, myDestPath);
             LogUtility.LogEntry(Process.GetCurrentProcess().MainModule.ModuleName, msg, "Information");
-            var result = wu.getFile(myServer, myDestPath);
+            dynamic result = wu.getFile(myServer, myDestPath);
             if (result.status == "ok")
             {
                 msg = string.Format("Downloaded file {0} to {1}", myServer, myDestPath);

@@ -1,0 +1,10 @@
+namespace PelroNor
+{
+    public enum HttpVerb
+    {
+        GET,
+        POST,
+        PUT,
+        DELETE
+    }
+}
