@@ -55,7 +55,6 @@ namespace Terminal.Tests
                 finally
                 {
                     door.dispose();
-                    HardwareSimulatorBridge.dispose();
                 }
             }
         }
