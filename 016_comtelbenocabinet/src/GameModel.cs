@@ -1,21 +1,17 @@
 namespace com.telbeno.cabinet {
 using System;
 using System.Linq;
-using com.telbeno.cabinet.audio;
 using com.telbeno.cabinet.compliance;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
 using com.telbeno.cabinet.io;
 using com.telbeno.cabinet.network;
 using com.telbeno.common;
-using com.telbeno.common.hardware;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
 using com.telbeno.common.meters;
-using Type = com.telbeno.common.model.Type;
 using com.telbeno.common.storage;
 using com.telbeno.common.utils;
-using com.telbeno.cabinet.http;
 using com.telbeno.cabinet.io.Persistence;
 
 /// <summary>

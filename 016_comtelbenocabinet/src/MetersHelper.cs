@@ -1,7 +1,6 @@
 namespace com.telbeno.cabinet {
 using com.telbeno.cabinet.io;
 using com.telbeno.common.meters;
-using Type = com.telbeno.common.model.Type;
 using com.telbeno.cabinet.compliance;
 using com.telbeno.common.model;
 

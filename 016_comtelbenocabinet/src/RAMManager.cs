@@ -6,15 +6,12 @@ using System.Collections.Generic;
 using com.telbeno.cabinet.compliance;
 using com.telbeno.cabinet.log;
 using com.telbeno.cabinet.network;
-using com.telbeno.cabinet.roles;
 using com.telbeno.cabinet.storage;
 using com.telbeno.common.log;
 using com.telbeno.common.meters;
-using Type = com.telbeno.common.model.Type;
 using com.telbeno.common.model;
 using Newtonsoft.Json;
 using com.telbeno.common.storage;
-using com.telbeno.common.meters.impl;
 
 /// <summary>
 /// Owns the storage, the meter API and the play audit log. Meter calls pass straight to the meter

@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.costs;
-using com.telbeno.cabinet.display.operator_;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.log;
 using com.telbeno.cabinet.model;
@@ -20,9 +18,7 @@ using UnityEngine;
 using ILog = com.telbeno.common.log.ILog;
 using com.telbeno.cabinet.compliance;
 using com.telbeno.common.network;
-using Request = com.telbeno.cabinet.network.Request;
 using com.telbeno.cabinet.thread;
-using com.telbeno.cabinet.utils;
 
 namespace com.telbeno.cabinet.fsm
 {

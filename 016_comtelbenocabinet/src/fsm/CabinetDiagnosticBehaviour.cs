@@ -78,6 +78,10 @@ namespace com.telbeno.cabinet.fsm
                     LogHelper.saveHistoricalLog("CHECKSUM FAILED - Application Directory Inconsistent");
 
                     break;
+                // The game asks for activation once it has seen the hardware come up.
+                case GameEventType.CABINET_START_ACTIVATION:
+                    Cabinet.FSM.Go(CabinetState.ACTIVATION);
+                    break;
             }
 
         }

@@ -1,5 +1,20 @@
+using System;
+using com.telbeno.common.fsm;
+
 namespace com.telbeno.cabinet.fsm
 {
+    /// <summary>
+    /// The cabinet's state machine: the state behaviours registered for the current state get the
+    /// events dispatched to it.
+    /// </summary>
+    public class CabinetFSM : FSM<CabinetState, CabinetStateEvent>
+    {
+        public void DispatchEventInStates(CabinetStateEventType eventType, object data, Guid id)
+        {
+            DispatchInAllStates(new CabinetStateEvent(eventType, data, id));
+        }
+    }
+
     /// <summary>
     /// NONE is value 0, so a CabinetState field that was never set reads as NONE.
     /// </summary>

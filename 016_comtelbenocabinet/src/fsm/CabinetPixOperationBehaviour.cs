@@ -7,12 +7,10 @@ using System;
 
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.network;
-using com.telbeno.cabinet.hal.bill_acceptor;
 using com.telbeno.common.fsm;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
 
-using GpuInfo = com.telbeno.cabinet.status.GpuInfo;
 using com.telbeno.common.network;
 
 namespace com.telbeno.cabinet.fsm

@@ -11,8 +11,8 @@ using com.telbeno.cabinet.network;
 using com.telbeno.common.fsm;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
+using com.telbeno.common.network;
 
-using GpuInfo = com.telbeno.cabinet.status.GpuInfo;
 
 namespace com.telbeno.cabinet.fsm
 {

@@ -1,6 +1,5 @@
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
-using com.telbeno.cabinet.Helpers;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
 using Newtonsoft.Json;

@@ -2,7 +2,6 @@ using com.telbeno.cabinet.log;
 using com.telbeno.common.log;
 using com.telbeno.common.network;
 using com.telbeno.common.utils;
-using com.telbeno.utils.json;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

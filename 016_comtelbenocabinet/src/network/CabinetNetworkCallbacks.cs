@@ -382,7 +382,7 @@ namespace com.telbeno.cabinet.network
             Cabinet.model.lastSiteDirectorResponse.config.getValue("expand.bundle.url");
           if (!string.IsNullOrEmpty(primaryUrl))
           {
-            if (primaryUrl[^1] == '/')
+            if (primaryUrl[primaryUrl.Length - 1] == '/')
             {
               primaryUrl = primaryUrl.Remove(primaryUrl.Length - 1);
             }

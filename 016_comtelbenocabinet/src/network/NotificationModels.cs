@@ -65,7 +65,7 @@ namespace com.telbeno.cabinet.network
 
                 // Enum.TryParse is case-sensitive here and also accepts numeric strings, so "99"
                 // parses to a TerminalCommand even if no member has that value.
-                if(Enum.TryParse(typeof(TerminalCommand), command, out Object result))
+                if(Enum.TryParse(command, out TerminalCommand result))
                 {
                     return (TerminalCommand?) result;
                 } else

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 
-using com.telbeno.cabinet.status;
 using com.telbeno.common.log;
 
 using static com.telbeno.common.log.LogCategory;

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using com.telbeno.cabinet.fsm;
+using com.telbeno.common.button;
+using com.telbeno.common.io;
+using com.telbeno.common.log;
+using com.telbeno.common.model;
+
+namespace com.telbeno.cabinet.context
+{
+    /// <summary>
+    /// Who gets the cabinet's buttons and keys. Contexts are held in the order they were entered,
+    /// and the last one entered and not yet left owns them: only its callback gets the events.
+    /// Entering a held context again moves it to the top with the new callback.
+    /// </summary>
+    public class HardwareControl
+    {
+        private static readonly ILog logger = LoggerFactory.getLogger(typeof(HardwareControl));
+
+        private class HeldContext
+        {
+            public ControlContext context;
+            public Action<ControlEvent> callback;
+        }
+
+        private readonly List<HeldContext> contexts = new List<HeldContext>();
+        private readonly ControlState state = new ControlState();
+        private bool hardwareInitialized;
+
+        public ControlContext ContextOwner => contexts.Count > 0 ? contexts[contexts.Count - 1].context : ControlContext.DEFAULT;
+
+        public void contextEnter(ControlContext context, Action<ControlEvent> callback = null)
+        {
+            contexts.RemoveAll(held => held.context == context);
+            contexts.Add(new HeldContext { context = context, callback = callback });
+            logger.DEBUG(LogCategory.CABINET, "CONTEXT ENTER ", context, " OWNER ", ContextOwner);
+            EvaluateContexts();
+        }
+
+        public void contextExit(ControlContext context)
+        {
+            if (contexts.RemoveAll(held => held.context == context) > 0)
+            {
+                logger.DEBUG(LogCategory.CABINET, "CONTEXT EXIT ", context, " OWNER ", ContextOwner);
+                EvaluateContexts();
+            }
+        }
+
+        public bool containsAny(params ControlContext[] anyOf)
+        {
+            return contexts.Any(held => anyOf.Contains(held.context));
+        }
+
+        /// <summary>
+        /// Joins the HAL's buttons: from here on their presses and releases go to the owner.
+        /// </summary>
+        public void initHardware()
+        {
+            Cabinet.ioEvents.registerCallback(OnIOEvent);
+            hardwareInitialized = true;
+            EvaluateContexts();
+        }
+
+        private void OnIOEvent(IOEvent ioEvent)
+        {
+            if (ioEvent.EventType != IOEventType.BUTTON_PRESSED && ioEvent.EventType != IOEventType.BUTTON_RELEASED)
+            {
+                return;
+            }
+
+            ButtonInfo button = (ButtonInfo)ioEvent.Data;
+            bool pressed = ioEvent.EventType == IOEventType.BUTTON_PRESSED;
+            // The player's buttons are named BUTTON<n>; the others (key1, key2) are the operator's keys.
+            ControlEventType type = button.name.StartsWith("BUTTON")
+                ? (pressed ? ControlEventType.BUTTON_DOWN : ControlEventType.BUTTON_UP)
+                : (pressed ? ControlEventType.KEY_ON : ControlEventType.KEY_OFF);
+            sendToOwner(new ControlEvent(type, button.action, state));
+        }
+
+        /// <summary>
+        /// Works the state out again, lights the buttons that may be used, runs a reactivation left
+        /// for when the lobby is idle, and tells the owner.
+        /// </summary>
+        public void EvaluateContexts()
+        {
+            bool enabled = containsAny(ControlContext.CABINET_ENABLED);
+            bool hasCredits = Cabinet.model != null && Cabinet.model.credit_meter > 0;
+            state.buttonBarBlocked = !enabled;
+            state.selectActive = enabled;
+            state.playActive = enabled && hasCredits;
+            state.cashoutActive = enabled && hasCredits;
+
+            if (hardwareInitialized && Cabinet.HAL.buttons != null)
+            {
+                Cabinet.HAL.buttons.buttonLight(ButtonAction.CASHOUT, state.cashoutActive);
+                Cabinet.HAL.buttons.buttonLight(ButtonAction.SELECT, state.selectActive);
+                Cabinet.HAL.buttons.buttonLight(ButtonAction.OPTION, state.selectActive);
+            }
+
+            if (ContextOwner == ControlContext.LOBBY_IDLE && Cabinet.model != null && Cabinet.model.reactivateDeviceRequested)
+            {
+                Cabinet.model.reactivateDeviceRequested = false;
+                Cabinet.FSM.Go(CabinetState.ACTIVATION);
+            }
+
+            sendToOwner(new ControlEvent(ControlEventType.STATE_UPDATE, ButtonAction.NONE, state));
+        }
+
+        private void sendToOwner(ControlEvent controlEvent)
+        {
+            if (contexts.Count > 0)
+            {
+                contexts[contexts.Count - 1].callback?.Invoke(controlEvent);
+            }
+        }
+    }
+}

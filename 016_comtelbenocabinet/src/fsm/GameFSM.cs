@@ -1,0 +1,25 @@
+using com.telbeno.cabinet.events;
+using com.telbeno.common.fsm;
+using UnityEngine;
+
+namespace com.telbeno.cabinet.fsm
+{
+    /// <summary>
+    /// The game's state machine: one game state at a time, which gets the events dispatched to it
+    /// at once.
+    /// </summary>
+    public class GameFSM : SimpleFSM<GameState, GameStateEvent>
+    {
+        public static GameFSM AddToScene(Transform parent = null)
+        {
+            GameObject gameObject = new GameObject("GameFSM");
+            gameObject.transform.SetParent(parent);
+            return gameObject.AddComponent<GameFSM>();
+        }
+
+        public void DispatchEventInStates(GameEventType eventType, object data = null)
+        {
+            currentState?.processInternalEvents(new GameStateEvent(eventType, data));
+        }
+    }
+}
