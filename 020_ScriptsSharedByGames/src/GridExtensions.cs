@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public static class GridExtensions
 {
-    public static Vector2Int OneToBiDimensionalIterator(Vector2Int bounds, int index)
+    public static Vector2Int OneToBiDimensionalIterator(this Vector2Int bounds, int index)
     {
         return new Vector2Int(index % bounds.x, index / bounds.x);
     }

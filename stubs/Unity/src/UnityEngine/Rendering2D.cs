@@ -5,14 +5,14 @@ namespace UnityEngine
     {
     }
 
-    public class Renderer : Component
+    public partial class Renderer : Component
     {
         public bool enabled { get; set; } = true;
 
         public int sortingOrder { get; set; }
     }
 
-    public class SpriteRenderer : Renderer
+    public partial class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
 

@@ -18,9 +18,9 @@ namespace _Core._Scripts.Utility
 
         public override bool keepWaiting => Time.time < endTime;
 
-        public static WaitForSecondsCustom Get(float seconds, bool unscaledTime = false, bool scaledDeltaTime = false)
+        public static WaitForSecondsCustom Get(float time, bool useUnscaledTime = false, bool scaledDeltaTime = false, bool unscaledTime = false)
         {
-            return new WaitForSecondsCustom(seconds);
+            return new WaitForSecondsCustom(time);
         }
     }
 }

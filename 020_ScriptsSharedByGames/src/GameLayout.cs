@@ -1,0 +1,6 @@
+/// <summary>
+/// The game layout the games' layouts build on.
+/// </summary>
+public class GameLayout : AbstractGameLayout
+{
+}
