@@ -1,4 +1,3 @@
-using Core;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
 using System;

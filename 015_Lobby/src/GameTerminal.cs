@@ -9,8 +9,6 @@ using com.telbeno.cabinet.fsm;
 using com.telbeno.cabinet.gamefsm;
 using com.telbeno.cabinet.gamerecall;
 using com.telbeno.cabinet.network;
-using com.telbeno.cabinet.updateModule;
-using com.telbeno.cabinet.utils;
 using com.telbeno.common.fsm;
 using com.telbeno.common.log;
 using com.telbeno.common.model;
@@ -23,13 +21,10 @@ using Lobby;
 using NaughtyAttributes;
 using Newtonsoft.Json.Linq;
 using offlinePlayHandlerNS;
-using offlinePlayHandlerNS.Helpers;
-using Packages.telbeno_common.Runtime.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
-using Utility;
 
 /// <summary>
 /// Scene-persistent singleton that routes cabinet game events to screens, credits, wagers, tickets
@@ -506,6 +501,8 @@ public class GameTerminal
                 ExecuteHardwareSimulator();
             }
 
+            // The game state machine starts in its startup state, which follows the cabinet's start.
+            Cabinet.gameFSM.transition(GameState.GAME_STARTUP);
             Cabinet.gameEvents.dispatch(GameEventType.INITIAL_CONFIG_START);
         } else {
             // FAKE_SERVER_CONNECTED counts as the lobby in inLobby.
@@ -567,6 +564,8 @@ public class GameTerminal
                 case GameEventType.CONFIG_RECEIVED:
                     hardwareControl.EvaluateContexts();
                     UpdateCurrentCredits();
+                    // The cabinet is activated: the game is ready for it to be enabled.
+                    Cabinet.gameEvents.dispatch(GameEventType.DECLARE_INTENT_TO_ENABLE);
                     break;
                 case GameEventType.HOT_COLD_STATUS:
                     _ = (int)evt.Data;
@@ -1401,7 +1400,7 @@ public class GameTerminal
         this.serverGameList = serverGameList;
         
         // overriden if custom selection game check is not activated, in this case it mean that all games avaialbe in the lobby will be selecteds as allowed
-        if (Cabinet.model.customGameSelectionCheck == false) {
+        if (Cabinet.model.customGameSelectionCheck.Value == false) {
             // Without a custom selection check every server game becomes allowed.
             Cabinet.model.currentGamesAllowed.Value = this.serverGameList.ToList();
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using com.telbeno.cabinet;
-using Games.Pulltabs.Scripts.Economy.net.domain;
 using UnityEngine;
 using UnityEngine.UI;
 using static PixCash;

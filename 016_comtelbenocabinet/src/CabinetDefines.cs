@@ -28,7 +28,19 @@ namespace com.telbeno.cabinet
         PIX_CONNECTION_ERROR     = 0x01000000,
         PIX_SYNC_ERROR           = 0x01000001,
 
-        NONE                     = 0x00ffffff
+        NONE                     = 0x00ffffff,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        NOT_CONFIGURED = 0xe,
+        PDM_WEBGAME_DISABLED = 0xf,
+        SERVER_INACTIVE = 0x10,
+        SLAVE_MODE = 0x11,
+        TILT_CONFIRM = 0x12,
+        SERVER_UNREACHABLE = OFFLINE_ERROR,
+        OUT_OF_GEO_ZONE = LOCATION_NOT_OPEN_ERROR,
+        TRIMESTER_CLOSED = QUARTER_NOT_OPEN_ERROR,
+        SERVER_COMMUNICATION_FAILURE = GENERIC_HTTP_ERROR,
+        PIX_NOT_SYNC = PIX_SYNC_ERROR,
     }
 
     public enum DropPhase

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace com.telbeno.cabinet
 {
     /// <summary>
@@ -9,5 +11,12 @@ namespace com.telbeno.cabinet
         /// Where the manufacturer's server is when the site director gives no usable address.
         /// </summary>
         public string manufacturerURL;
+
+        /// <summary>
+        /// The games built in, in simple form; the lobby shows those the server also allows.
+        /// </summary>
+        public List<string> allowedGamesInBuild = new List<string> { "xr", "zr", "ct" };
+
+        public bool hacksEnabled;
     }
 }

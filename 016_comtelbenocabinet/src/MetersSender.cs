@@ -74,6 +74,7 @@ namespace com.telbeno.cabinet
                         });
 
                         string serverUrl = Cabinet.network.networkManager.getUrlFor(CabinetNetwork.SERVER_ENDPOINT, route);
+                        StableNetworkManager.instance.httpPostMultipart(serverUrl, outgoingQueryString, null, 5000, 2, 5000).callAndWaitForEnd();
                     }
                     catch (Exception ex)
                     {

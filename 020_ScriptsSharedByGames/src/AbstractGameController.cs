@@ -33,6 +33,10 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     [SerializeField] protected bool useScatterExpectation = true;
     [SerializeField] public bool bypassGameRecallInStates;
     [SerializeField] protected ServerData serverData = new ServerData();
+    [SerializeField] protected MainButtonBar buttonBar;
+    [SerializeField] public GameInfoController GameInfoController;
+
+    protected GameTerminal gameTerminal;
 
     private static Dictionary<string, Dictionary<string, object>> settings = new Dictionary<string, Dictionary<string, object>>();
 
@@ -77,6 +81,8 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
     public ServerData ServerData => serverData;
 
+    public MainButtonBar ButtonBar => buttonBar;
+
     public PaytableValues CurrentPaytable => serverData.GetCurrentPaytable();
 
     protected bool TopSymbolsExpectation => topSymbolsExpectation;
@@ -97,6 +103,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     protected override void Awake()
     {
         base.Awake();
+        gameTerminal = FindObjectOfType<GameTerminal>();
         if (gameSettings != null)
             LoadSettings(gameSettings.text);
         WagerIndex = Mathf.Clamp(defaultWagerIndex, 0, wagerAmounts.Length - 1);
@@ -116,6 +123,13 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
         PulltabsPlayer.Instance.OnActiveGameDataUpdatedEvent += OnActiveGameDataUpdated;
         if (layout != null)
             layout.OnWinOutputRollupEndedEvent += OnPrizeShown;
+        if (buttonBar != null)
+        {
+            // The button bar's requests: a play, and the wager one step along the list.
+            buttonBar.OnPlayActionEvent += () => PlayLocalGame();
+            buttonBar.OnIncreaseWagerActionEvent += () => ChangeWager(WagerIndex + 1);
+            buttonBar.OnDecreaseWagerActionEvent += () => ChangeWager(WagerIndex - 1);
+        }
         OnSceneLoadedEvent?.Invoke();
     }
 
@@ -179,7 +193,11 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     {
         gameState = GameController.GameState.PLAYING;
         if (inputMode != InputMode.Local)
+        {
+            if (gameTerminal.RequestTicket(CurrentWager, true, ticketId))
+                gameTerminal.ConsumeTicket(true);
             return;
+        }
 
         CashAmount -= CurrentWager;
         InvokeOnCashChangeEvent(CashAmount);
@@ -262,11 +280,15 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     }
 
     /// <summary>
-    /// The play is over: the game goes back to idle.
+    /// The play is over: the terminal ends it, which brings the game back to idle (a game run
+    /// without the terminal goes back to idle itself).
     /// </summary>
     protected virtual void EndGameplay()
     {
-        InvokeOnGameIdleEvent();
+        if (gameTerminal != null)
+            gameTerminal.EndGameplay();
+        else
+            InvokeOnGameIdleEvent();
     }
 
     public void InvokeOnGameIdleEvent()
@@ -350,7 +372,10 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     public void TakeGameRecall(string nameContext, float delay = 0f)
     {
         if (bypassGameRecallInStates) return;
-        OnGameRecallRequestedEvent?.Invoke(new GameRecallEvent(nameContext, delay));
+        var recall = new GameRecallEvent(nameContext, delay);
+        OnGameRecallRequestedEvent?.Invoke(recall);
+        if (gameTerminal != null)
+            gameTerminal.TakeGameRecall(recall);
     }
 
     public virtual void OnGameRecallSuccessfullyCaptured(GameRecallEvent recall)

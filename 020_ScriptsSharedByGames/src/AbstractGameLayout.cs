@@ -11,6 +11,7 @@ using UnityEngine;
 /// </summary>
 public abstract class AbstractGameLayout : Singleton<AbstractGameLayout>
 {
+    [SerializeField] public CabinetLightController cabinetLightController;
     [SerializeField] protected TMP_Text winOutputText;
     [SerializeField] protected CustomAudioClip soundtrack;
     [SerializeField] protected GrowingWinBase bigWinUI;

@@ -12,7 +12,7 @@ public class ActiveGameData
 
     public PaytableValues Paytable { get; }
 
-    public string GameCode => Definition.game_id;
+    public int GameCode => Definition.id_game_instance;
 
     public string GameTag => Definition.title;
 

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using Lobby;
 
 /// <summary>
 /// Loads the games' scenes behind the load screen; OnLoadScreenFadeStartEvent tells that the load
@@ -7,4 +9,15 @@ using System;
 public static class SceneLoader
 {
     public static event Action OnLoadScreenFadeStartEvent;
+
+    /// <summary>
+    /// The game whose scene was asked for last (issue 13 loads it).
+    /// </summary>
+    public static LobbyGameData RequestedGame { get; private set; }
+
+    public static IEnumerator LoadGame_Routine(LobbyGameData game, bool showLoadScreen)
+    {
+        RequestedGame = game;
+        yield break;
+    }
 }

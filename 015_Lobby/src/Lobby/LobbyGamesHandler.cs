@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using com.telbeno.cabinet.network;
 using System.Linq;
 using com.telbeno.common.log;
-using MidaRia.Definitions.Network;
-using MidaRia.Definitions.Terminal;
-using MidaRia.Lobby;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -15,8 +15,6 @@ using UnityEngine.ResourceManagement.AsyncOperations;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using DG.Tweening;
-using _Core._Scripts.External;
-using _Core._Scripts.Managers;
 using com.telbeno.cabinet.events;
 using Spine.Unity;
 using QuavoVia.Easing;

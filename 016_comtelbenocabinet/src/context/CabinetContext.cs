@@ -41,7 +41,66 @@ namespace com.telbeno.cabinet.context
         REQUESTED_LOBBY,
         PIX_IN,
         PIX_QRCODE,
-        PIX_CONFIRM_BET
+        PIX_CONFIRM_BET,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        BONUS_SPECIAL,
+        CASHLESS_MODE,
+        CUSTOM_GAME_MENU,
+        DEMO,
+        DISABLED,
+        GAME,
+        GAME_OVER,
+        GAME_SPECIAL,
+        PIXOUT,
+        PIX_ERROR,
+        PIX_IDLE_PIX_IN,
+        PIX_OUT,
+        PIX_SCAN_QR_CODE,
+        PRINTER,
+        PRINTER_FAILED,
+        RESPIN,
+        START_BET,
+        VIRTUAL_COIN,
+        VIRTUAL_NOTE,
+        WARNING,
+        CTX_GAME_IDLE = GAME_IDLE,
+        CTX_GAME_PLAYING = PLAYING,
+        CTX_TERMINAL = GAME_INFO,
+        DISABLED_CASHOUT = TILT_CONFIRMATION,
+        DISABLED_SCREEN = TILT,
+        GAME_OPERATOR_MENU = OPERATOR,
+        GAME_PLAYING = PLAYING,
+        LOADING = GAME_LOADING,
+        LOBBY = LOBBY_IDLE,
+        Lobby = LOBBY_IDLE,
+        PIX_QR_CODE_IN_AND_OUT = PIX_QRCODE,
+        POPUP_CONFIRM_BET = PIX_CONFIRM_BET,
+        SPIN = PLAYING,
+
+        // The names the CT game (007) uses
+        Game = GAME,
+        Autoplay = WARNING + 1,
+        SKIP_BONUS,
+        TAP_TO_CONTINUE,
+
+        // The names the ZR game (002) uses
+        PLAY = GAME_IDLE,
+        SETUP = TAP_TO_CONTINUE + 1,
+        BUTTON,
+        BONUS_MINOR,
+        BONUS_MAJOR = BONUS_MINOR,
+        Bonus,
+        MANUAL_BONUS,
+
+        // The names the XR game (001) uses
+        game = GAME,
+        select = MANUAL_BONUS + 1,
+        BonusGame,
+        BonusGame_Introduction,
+        HNR,
+        XR_INS_CASH,
+        JPRECLASS1_HUMAN,
     }
 
     public enum ControlEventType
@@ -51,6 +110,32 @@ namespace com.telbeno.cabinet.context
         KEY_ON,
         KEY_OFF,
         STATE_UPDATE,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        BUTTON = BUTTON_UP,
+        BUTTON_PRESSED = BUTTON_DOWN,
+        MENU = BUTTON_DOWN,
+        KEY_DOWN = BUTTON_DOWN,
+        KEY_UP = BUTTON_UP,
+        OPERATOR = KEY_ON,
+        DATA_CHANGED = STATE_UPDATE,
+        CABINET_IMG = STATE_UPDATE,
+
+        // The names the CT game (007) uses
+        StateChanged = STATE_UPDATE,
+        ButtonDown = BUTTON_DOWN,
+        ButtonHeld = STATE_UPDATE + 1,
+
+        // The names the ZR game (002) uses
+        CASH_PRIMARY_BUTTON = ButtonHeld + 1,
+        LONG_PRESS_EVENT,
+
+        // The names the XR game (001) uses
+        STATE_CHANGED = STATE_UPDATE,
+        BUTTON_CLICK = BUTTON_DOWN,
+        BUTTON_RELEASE = BUTTON_UP,
+        Button = BUTTON,
+        HUMAN_LIFE_BUTTON_CLICK = LONG_PRESS_EVENT + 1,
     }
 
     /// <summary>

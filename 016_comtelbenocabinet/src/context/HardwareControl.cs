@@ -12,6 +12,7 @@ namespace com.telbeno.cabinet.context
     /// <summary>
     /// Who gets the cabinet's buttons and keys. Contexts are held in the order they were entered,
     /// and the last one entered and not yet left owns them: only its callback gets the events.
+    /// CABINET_ENABLED is a state flag, never the owner.
     /// Entering a held context again moves it to the top with the new callback.
     /// </summary>
     public class HardwareControl
@@ -27,8 +28,19 @@ namespace com.telbeno.cabinet.context
         private readonly List<HeldContext> contexts = new List<HeldContext>();
         private readonly ControlState state = new ControlState();
         private bool hardwareInitialized;
+        private Func<int> credits;
+        private Func<int> wager;
+        private int lastCredits;
+        private int lastWager;
 
-        public ControlContext ContextOwner => contexts.Count > 0 ? contexts[contexts.Count - 1].context : ControlContext.DEFAULT;
+        /// <summary>
+        /// Raised after the contexts or the state are worked out again.
+        /// </summary>
+        public event Action OnContextsOrStateChanged;
+
+        private HeldContext owner => contexts.LastOrDefault(held => held.context != ControlContext.CABINET_ENABLED);
+
+        public ControlContext ContextOwner => owner != null ? owner.context : ControlContext.DEFAULT;
 
         public void contextEnter(ControlContext context, Action<ControlEvent> callback = null)
         {
@@ -62,6 +74,29 @@ namespace com.telbeno.cabinet.context
             EvaluateContexts();
         }
 
+        /// <summary>
+        /// The game's credits and wager: play is possible only with credits covering the wager.
+        /// </summary>
+        public void initGameDetailsFunction(Func<int> credits, Func<int> wager)
+        {
+            this.credits = credits;
+            this.wager = wager;
+        }
+
+        /// <summary>
+        /// Called every frame: a change of the game's credits or wager is evaluated at once.
+        /// </summary>
+        public void Update()
+        {
+            if (credits == null) return;
+            int currentCredits = credits();
+            int currentWager = Singleton<AbstractGameController>.Instance != null ? wager() : 0;
+            if (currentCredits == lastCredits && currentWager == lastWager) return;
+            lastCredits = currentCredits;
+            lastWager = currentWager;
+            EvaluateContexts();
+        }
+
         private void OnIOEvent(IOEvent ioEvent)
         {
             if (ioEvent.EventType != IOEventType.BUTTON_PRESSED && ioEvent.EventType != IOEventType.BUTTON_RELEASED)
@@ -88,7 +123,7 @@ namespace com.telbeno.cabinet.context
             bool hasCredits = Cabinet.model != null && Cabinet.model.credit_meter > 0;
             state.buttonBarBlocked = !enabled;
             state.selectActive = enabled;
-            state.playActive = enabled && hasCredits;
+            state.playActive = enabled && hasCredits && (credits == null || credits() >= lastWager);
             state.cashoutActive = enabled && hasCredits;
 
             if (hardwareInitialized && Cabinet.HAL.buttons != null)
@@ -105,14 +140,12 @@ namespace com.telbeno.cabinet.context
             }
 
             sendToOwner(new ControlEvent(ControlEventType.STATE_UPDATE, ButtonAction.NONE, state));
+            OnContextsOrStateChanged?.Invoke();
         }
 
         private void sendToOwner(ControlEvent controlEvent)
         {
-            if (contexts.Count > 0)
-            {
-                contexts[contexts.Count - 1].callback?.Invoke(controlEvent);
-            }
+            owner?.callback?.Invoke(controlEvent);
         }
     }
 }

@@ -164,6 +164,11 @@ namespace com.telbeno.cabinet.events
             this.dispatch<Object>(new GameEvent(type));
         }
 
+        public void dispatch(GameEventType type, object data)
+        {
+            this.dispatch<object>(new GameEvent(type, data));
+        }
+
         public void dispatch<T>(GameEventType type, T data, Guid id)
         {
             this.dispatch<T>(new GameEvent(type, data, id));

@@ -35,7 +35,17 @@ namespace com.telbeno.cabinet.fsm
         PENDING_TICKET_CONFIRMATION,
         CABINET_INVALID_STATE,
         JACKPOT_LOCKED,
-        PIX_OPERATION
+        PIX_OPERATION,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        Discovering = CABINET_ENABLED,
+        PIXOUTRECEIVE = CASHOUT,
+        PIX_OUT_STARTED = PIX_OPERATION,
+        PixQRCode = PIX_OPERATION,
+        TOCASH_STANDBY = CASHOUT,
+        OUTSERIAL = PENDING_TICKET_CONFIRMATION,
+        RECEIVING_CREDIT = PIX_OPERATION,
+        SINGLETIP_STANDBY = CABINET_DISABLED,
     }
 
     /// <summary>
@@ -161,6 +171,21 @@ namespace com.telbeno.cabinet.fsm
         PREPARE_BUNDLES,
         BASE_GAME_IDLE,
         BASE_GAME_PLAYING,
-        BONUS_PLAYING
+        BONUS_PLAYING,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        LOGOUT,
+        GAME_LOBBY = LOBBY,
+        IDLE = LOBBY,
+        FAKE_SERVER_CONNECTED = LOBBY,
+        MENU = LOBBY,
+        DEMO = LOBBY,
+        GAME_STARTUP = INIT,
+        GAME_PREPARE_BUNDLES = PREPARE_BUNDLES,
+        GAME_ENROLLMENT = ENROLLMENT,
+        GAME_INVALID = INVALID_STATE,
+        GAME_BACKOFFICE = OPERATOR,
+        OPERATOR_DRAWER = OPERATOR,
+        SYSTEM_VERIFICATION = OPERATOR,
     }
 }

@@ -17,6 +17,14 @@ namespace com.telbeno.cabinet.fsm
             return gameObject.AddComponent<GameFSM>();
         }
 
+        /// <summary>
+        /// The current state's per-frame work (timers, polling).
+        /// </summary>
+        void Update()
+        {
+            currentState?.onStateUpdate(Time.deltaTime);
+        }
+
         public void DispatchEventInStates(GameEventType eventType, object data = null)
         {
             currentState?.processInternalEvents(new GameStateEvent(eventType, data));

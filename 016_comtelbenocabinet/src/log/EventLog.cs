@@ -54,7 +54,12 @@ namespace com.telbeno.cabinet.log
             /// </summary>
             INVALID = 65535,
             UNKNOWN = 65535,
-            HISTORICAL = 65536
+            HISTORICAL = 65536,
+
+            // The names the lobby (015) uses: new ones, and older spellings of the same value
+            BAH = TICKET_PRINTER,
+            DROPDOOR = CASH,
+            GBA = BILL_VALIDATOR,
         }
 
         /// <summary>

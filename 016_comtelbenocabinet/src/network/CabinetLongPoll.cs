@@ -62,7 +62,7 @@ namespace com.telbeno.cabinet.network
                             switch (notification.type)
                             {
                                 case "DEVICE_ENABLED":
-                                    Cabinet.FSM.DispatchEventInStates(CabinetStateEventType.TERMINAL_DISABLE_NOTIFICATION, notification, Guid.NewGuid());
+                                    Cabinet.FSM.DispatchEventInStates(CabinetStateEventType.TERMINAL_DISABLE_NOTIFICATION, JsonConvert.DeserializeObject<TerminalDisableNotification>(notification.body), Guid.NewGuid());
                                     Cabinet.gameEvents.dispatch<object>(GameEventType.CABINET_REQUEST_EXIT_OPERATOR, null);
                                     break;
                                 case "SESSION_ENDED":

@@ -452,7 +452,7 @@ namespace com.telbeno.cabinet.network
                 { "barcode", System.Convert.ToString(barcode) },
                 { "ip", ip_address }
             };
-            return this.networkManager.CALL<VoucherRecordAnswer>(SERVER_ENDPOINT, VOUCHER_INSERTED_ROUTE, pathParameters: parameters,
+            return this.networkManager.CALL<ResponseWithAnswer<VoucherRecordAnswer>>(SERVER_ENDPOINT, VOUCHER_INSERTED_ROUTE, pathParameters: parameters,
                 maxTransportAttempts: 0, timeoutTime: 9800, expireTime: 9800);
         }
 

@@ -15,14 +15,21 @@ namespace com.telbeno.cabinet.network {
             UPDATED,
             UPDATED_MW,
             UPDATED_MBW,
-            UPDATED_CF
+            UPDATED_CF,
+
+            // The names the lobby (015) uses: new ones, and older spellings of the same value
+            HOT = POPULAR,
         }
         
         public enum Mode
         {
             LOW,
             HIGH,
-            BOTH
+            BOTH,
+
+            // The names the lobby (015) uses: new ones, and older spellings of the same value
+            PIX,
+            PULLTABS,
         }
         
         public string title;

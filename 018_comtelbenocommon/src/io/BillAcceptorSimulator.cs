@@ -54,6 +54,12 @@ namespace com.telbeno.common.io
                     // previous value.
                     _eventManager.dispatch(new IOEvent(IOEventType.BILL_STATUS_CHANGED, BillAcceptorStatus.REJECTING));
                     break;
+                case "voucher_escrow":
+                    _eventManager.dispatch(new IOEvent(IOEventType.BILLACCEPTOR_BARCODE_READ_REQUEST, Convert.ToInt64(command[1])));
+                    break;
+                case "voucher_stacked":
+                    _eventManager.dispatch(new IOEvent(IOEventType.BILLACCEPTOR_STACKED, Convert.ToInt64(command[1])));
+                    break;
                 case "returned":
                     _eventManager.dispatch(new IOEvent(IOEventType.BILL_RETURNED_EVENT, Convert.ToInt32(command[1])));
                     break;

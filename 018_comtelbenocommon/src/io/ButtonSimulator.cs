@@ -37,7 +37,7 @@ namespace com.telbeno.common.io
             HardwareSimulatorBridge.instance.connect(deviceName, onReceiveCommand);
 
             // Sends the whole button config as JSON, so the simulator knows which buttons exist.
-            HardwareSimulatorBridge.instance.sendCommand(deviceName, "enabled_buttons", JsonUtils.toJson(this.config));
+            HardwareSimulatorBridge.instance.sendCommand(deviceName, "enabled_buttons", Newtonsoft.Json.JsonConvert.SerializeObject(this.config));
 
         }
 

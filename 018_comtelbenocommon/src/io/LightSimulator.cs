@@ -119,6 +119,11 @@ namespace com.telbeno.common.io
         /// <summary>
         /// Not gated by lightEnabled, so it still works after disabling.
         /// </summary>
+        public int getSchema()
+        {
+            return 0;
+        }
+
         public void stopBackgroundLoop()
         {
             HardwareSimulatorBridge.instance.sendCommand(deviceName, "stop_background_loop");

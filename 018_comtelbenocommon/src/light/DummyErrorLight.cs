@@ -49,6 +49,11 @@ namespace com.telbeno.common.light
         {
         }
 
+        public int getSchema()
+        {
+            return 0;
+        }
+
         public void stopBackgroundLoop()
         {
         }

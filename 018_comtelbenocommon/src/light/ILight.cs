@@ -20,5 +20,8 @@ namespace com.telbeno.common.light{
 
         // Enable or disable Light HAL
         void setEnabled(bool enabled);
+
+        // The light board's schema: which stripes and lights the bezel has.
+        int getSchema();
     }
 }

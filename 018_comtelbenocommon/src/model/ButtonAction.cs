@@ -8,6 +8,40 @@ namespace com.telbeno.common.model
         NONE,
         CASHOUT,
         OPTION,
-        SELECT
+        SELECT,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        BET_DEPOSIT,
+        BET_REMOVE,
+        OPERATOR_MENU,
+        LEFT = OPTION,
+        DOWN = OPTION,
+        RIGHT = SELECT,
+        BET = SELECT,
+        BUY = CASHOUT,
+        UP = CASHOUT,
+
+        // The names the CT game (007) uses
+        CashOut = CASHOUT,
+        Operator = OPERATOR_MENU,
+        Play = SELECT,
+        Spin = SELECT,
+        PRESS = OPERATOR_MENU + 1,
+        RELEASE,
+
+        // The names the ZR game (002) uses
+        CASH_OUT_SINGLE_PRESS = RELEASE + 1,
+        CASH_OUT_LONG_PRESS,
+        CASH_INSERT_BETWEEN_GAMES,
+        CASH_INSERT_START_GAME,
+
+        // The names the XR game (001) uses
+        TAKE_PRIZE = CASHOUT,
+        PLAY = SELECT,
+        AUTOPLAY = CASH_INSERT_START_GAME + 1,
+        TOUCH,
+        CLICK,
+        LEFT_CLICK,
+        START,
     }
 }

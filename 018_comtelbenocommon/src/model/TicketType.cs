@@ -8,6 +8,9 @@ namespace com.telbeno.common.model
         CASHOUT,
         JACKPOT,
         PRIZE = JACKPOT,
-        VOUCHER = CASHOUT
+        VOUCHER = CASHOUT,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        NAN = 2,
     }
 }

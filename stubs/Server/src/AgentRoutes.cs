@@ -159,7 +159,7 @@ namespace StandInServer
         /// Drops the acknowledged notifications, then answers the pending ones, waiting up to
         /// PollWaitMilliseconds for one to be queued. An unknown token gets error 2013.
         /// </summary>
-        private Reply Poll(Call call)
+        internal Reply Poll(Call call)
         {
             JObject body = JObject.Parse(call.Body);
             int[] acks = body["notificationsIdsToDelete"]?.ToObject<int[]>() ?? new int[0];

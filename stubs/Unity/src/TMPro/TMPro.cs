@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace TMPro
 {
-    public class TMP_Text : Graphic
+    public partial class TMP_Text : Graphic
     {
         public string text { get; set; }
 
@@ -13,11 +13,11 @@ namespace TMPro
         }
     }
 
-    public class TextMeshProUGUI : TMP_Text
+    public partial class TextMeshProUGUI : TMP_Text
     {
     }
 
-    public class TextMeshPro : TMP_Text
+    public partial class TextMeshPro : TMP_Text
     {
     }
 }

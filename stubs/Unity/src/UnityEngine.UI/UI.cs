@@ -1,14 +1,14 @@
 // Stands in for the Unity engine: UI graphics; nothing is drawn, the values are kept.
 namespace UnityEngine.UI
 {
-    public class Graphic : MonoBehaviour
+    public partial class Graphic : MonoBehaviour
     {
         public Color color { get; set; } = Color.white;
 
         public bool raycastTarget { get; set; } = true;
     }
 
-    public class Image : Graphic
+    public partial class Image : Graphic
     {
         public Sprite sprite { get; set; }
     }

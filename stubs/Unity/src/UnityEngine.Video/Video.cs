@@ -9,7 +9,7 @@ namespace UnityEngine.Video
         public double length { get; set; }
     }
 
-    public class VideoPlayer : Behaviour
+    public partial class VideoPlayer : Behaviour
     {
         private float startedAt;
         private bool playing;

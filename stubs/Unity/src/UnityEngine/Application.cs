@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public static class Application
+    public static partial class Application
     {
         /// <summary>
         /// The folder of the run that holds the application's files: UNITY_DATA_PATH when set,

@@ -14,7 +14,7 @@ namespace UnityEngine
         }
     }
 
-    public class AudioSource : Behaviour
+    public partial class AudioSource : Behaviour
     {
         private float startedAt;
         private bool playing;

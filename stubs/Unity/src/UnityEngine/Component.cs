@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Component : Object
+    public partial class Component : Object
     {
         public GameObject gameObject { get; internal set; }
 
@@ -25,12 +25,18 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
 
-        public Transform parent { get; private set; }
+        private Transform parentTransform;
+
+        public Transform parent
+        {
+            get => parentTransform;
+            set => SetParent(value);
+        }
 
         public void SetParent(Transform parent)
         {
-            this.parent?.children.Remove(this);
-            this.parent = parent;
+            parentTransform?.children.Remove(this);
+            parentTransform = parent;
             parent?.children.Add(this);
         }
     }
@@ -54,6 +60,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => isEnabled && !destroyed && !gameObject.destroyed;
+        public bool isActiveAndEnabled => isEnabled && !destroyed && !gameObject.destroyed && gameObject.activeInHierarchy;
     }
 }

@@ -11,7 +11,7 @@ namespace UnityEngine
     /// frame, then every Update, then the coroutines that are due, then the destroys asked for
     /// during the frame.
     /// </summary>
-    public static class Engine
+    public static partial class Engine
     {
         private static readonly object frameLock = new object();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -101,7 +101,7 @@ namespace UnityEngine
             lock (frameLock)
                 behaviours.Add(behaviour);
             behaviour.SendMessageToSelf("Awake");
-            if (behaviour.enabled)
+            if (behaviour.enabled && behaviour.gameObject.activeInHierarchy)
                 behaviour.SendMessageToSelf("OnEnable");
         }
 
@@ -132,7 +132,7 @@ namespace UnityEngine
             Component destroyedComponent = (Component)obj;
             if (destroyedComponent is MonoBehaviour behaviour)
             {
-                if (behaviour.enabled)
+                if (behaviour.enabled && behaviour.gameObject.activeInHierarchy)
                     behaviour.SendMessageToSelf("OnDisable");
                 behaviour.SendMessageToSelf("OnDestroy");
                 behaviour.StopAllCoroutines();

@@ -11,7 +11,7 @@ namespace UnityEngine
         }
     }
 
-    public static class Random
+    public static partial class Random
     {
         private static readonly System.Random random = new System.Random();
 
@@ -40,7 +40,7 @@ namespace UnityEngine
     /// <summary>
     /// No screen is drawn: the one display reports the size it would have.
     /// </summary>
-    public class Display
+    public partial class Display
     {
         public static Display[] displays { get; } = { new Display() };
 

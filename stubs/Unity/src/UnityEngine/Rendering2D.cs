@@ -1,7 +1,7 @@
 // Stands in for the Unity engine: sprites, renderers and canvas groups; nothing is drawn, the values are kept.
 namespace UnityEngine
 {
-    public class Sprite : Object
+    public partial class Sprite : Object
     {
     }
 
@@ -36,7 +36,7 @@ namespace UnityEngine
         }
     }
 
-    public class Animator : Behaviour
+    public partial class Animator : Behaviour
     {
         /// <summary>
         /// The id of a name: the CRC-32 of its UTF-8 bytes, the same for the same name in every run.

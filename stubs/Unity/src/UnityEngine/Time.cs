@@ -1,7 +1,7 @@
 // Stands in for the Unity engine: the frame clock, moved on by Engine.Tick.
 namespace UnityEngine
 {
-    public static class Time
+    public static partial class Time
     {
         /// <summary>
         /// Seconds the last frame took.

@@ -4,7 +4,7 @@ using System;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Vector3
+    public partial struct Vector3
     {
         public float x;
         public float y;
@@ -68,7 +68,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Color
+    public partial struct Color
     {
         public float r;
         public float g;

@@ -119,6 +119,26 @@ namespace com.telbeno.common.log
         PLAYER_ACTIVITY,
         SALOON,
         STORAGE,
-        SYSTEM
+        SYSTEM,
+
+        // The names the lobby (015) uses: new ones, and older spellings of the same value
+        DEFAULT,
+        DISABLED_SCREEN,
+        INPUT,
+        LOBBY,
+        NULL,
+        OPERATOR,
+        PERSIST,
+        PIX,
+        QUICKPAY,
+        STATE,
+        T,
+
+        // The names the CT game (007) uses
+        BASEGAME,
+
+        // The names the XR game (001) uses
+        Game = GAME,
+        Reels = BASEGAME + 1,
     }
 }

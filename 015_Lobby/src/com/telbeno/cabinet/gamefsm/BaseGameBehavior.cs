@@ -8,22 +8,15 @@ using UnityEngine;
 using UnityEngine;
 using Lobby;
 using UnityEngine.Networking;
-using com.telbeno.peixe_zeus_2.scenes.game;
 using DG.Tweening;
-using com.telbeno.cabinet.menucanvas.model.submodel;
-using com.telbeno.cabinet.menucanvas.model;
 
 using com.telbeno.common.network;
 using com.telbeno.cabinet.network;
 
-using Elriren;
 
 using UnityEngine.EventSystems;
 
 using server;
-using server.events;
-using com.telbeno.cabinet.hardware;
-using core.events;
 
 namespace com.telbeno.cabinet.gamefsm
 {

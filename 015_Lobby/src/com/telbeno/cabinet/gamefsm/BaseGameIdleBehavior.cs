@@ -9,7 +9,6 @@ using com.telbeno.common.model;
 using com.telbeno.common.network;
 using com.telbeno.common.utils;
 using com.telbeno.cabinet.events;
-using com.telbeno.cabinet.hardware;
 
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,6 +1,5 @@
 using com.telbeno.common.fsm;
 using com.telbeno.common.log;
-using core.events;
 using com.telbeno.cabinet.events;
 
 namespace com.telbeno.cabinet.gamefsm

@@ -1,10 +1,7 @@
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
-using com.telbeno.cabinet.hardware;
 using com.telbeno.common.fsm;
 using com.telbeno.common.log;
-using core.events;
-using server.events;
 using UnityEngine;
 
 namespace com.telbeno.cabinet.gamefsm

@@ -1,6 +1,5 @@
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
-using com.telbeno.cabinet.io.logical.door;
 using com.telbeno.common.log;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;

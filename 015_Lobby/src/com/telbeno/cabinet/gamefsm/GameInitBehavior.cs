@@ -2,18 +2,11 @@ using System;
 using System.Collections.Generic;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
-using com.telbeno.cabinet.state;
-using com.telbeno.cabinet.event_service;
-using com.telbeno.cabinet.io.device.button;
-using com.telbeno.common.device.exception;
 using com.telbeno.common.io;
 using com.telbeno.common.log;
 using UnityEngine;
 using System.Linq;
-using com.telbeno.cabinet.io.device;
 using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.io.device.scanner;
-using com.telbeno.cabinet.io.device.bill_recycler;
 
 namespace com.telbeno.cabinet.gamefsm {
   /// <summary>

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// The colour sent to one light.
+/// </summary>
+public class LightColorData
+{
+    public Color color;
+}

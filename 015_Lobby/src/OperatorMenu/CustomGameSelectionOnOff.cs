@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The operator's switch for choosing the enabled games by hand (issue 13 completes it).
+/// </summary>
+public class CustomGameSelectionOnOff : MonoBehaviour
+{
+    public Button Button;
+    public bool isON;
+}

@@ -1,0 +1,15 @@
+using com.telbeno.cabinet.log;
+using UnityEngine;
+
+/// <summary>
+/// One recalled play's row in the operator menu's game recall panel (issue 13 completes it).
+/// </summary>
+public class GameRecallEntry : MonoBehaviour
+{
+    public GameRecallLog log;
+
+    public void Load(GameRecallLog recallLog, GameRecallPanel panel, int index)
+    {
+        log = recallLog;
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// A panel of the operator menu: shown while its object is active (issue 13 completes it).
+/// </summary>
+public class OperatorPanel : MonoBehaviour
+{
+    public virtual void Activate()
+    {
+        gameObject.SetActive(true);
+    }
+
+    public virtual void Disable()
+    {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,3 @@
+public class DownloadScreen : GameTerminalScreen<DownloadScreen>
+{
+}

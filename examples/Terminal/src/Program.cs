@@ -1,0 +1,27 @@
+// The host's part of the terminal: what the engine does with the scene, on the engine stand-in.
+using System;
+using System.Threading;
+using com.telbeno.cabinet;
+using UnityEngine;
+
+namespace TerminalHost
+{
+    class Program
+    {
+        /// <summary>
+        /// Creates the scene's root objects and runs frames until Ctrl+C.
+        /// </summary>
+        static void Main(string[] args)
+        {
+            bool stopped = false;
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped = true; };
+            Application.targetFrameRate = 60;
+            new GameObject("CabinetMain").AddComponent<CabinetMain>();
+            // The lobby's scene: GameTerminal with its screens (hidden until shown) and the UI's event system.
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            Scene.Load<GameTerminal>(terminal => terminal.cabinetIntegration = true, type => type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(GameTerminalScreen<>));
+            Engine.Run(() => stopped);
+            Engine.Quit();
+        }
+    }
+}

@@ -1,0 +1,42 @@
+// Stands in for the terminal's server's lobby and game information: the games of the lobby, in order, and each game's open form.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace StandInServer
+{
+    /// <summary>
+    /// lobby_information lists Games in order (the first one marked POPULAR); game_information
+    /// answers one form of the game asked for, with no bonus games and no flares.
+    /// </summary>
+    public class LobbyRoutes
+    {
+        public List<string> Games = new List<string> { "XR", "ZR", "CT" };
+        public int Wager = 100;
+
+        public LobbyRoutes(Server server)
+        {
+            server.Route("/game/lobby_information_for_device_1_0/", call => Reply.Json(new
+            {
+                status = "ok",
+                lobby_ordering = Games.Select((title, i) => new { title, order = i, icon = i == 0 ? "POPULAR" : null, mode = "BOTH", tags = new string[0] }).ToArray(),
+                forms = Games.ToArray(),
+                update_time = DateTime.UtcNow.ToString("o"),
+            }));
+            // game_information path: comm_token/gametitle
+            server.Route("/game/game_information_for_device_1_0/", call =>
+            {
+                string title = Uri.UnescapeDataString(call.Rest.Split('/').Last());
+                if (!Games.Contains(title))
+                    return Reply.Json(new { status = "error", message = "unknown game " + title });
+                return Reply.Json(new
+                {
+                    status = "ok",
+                    pulltab_games = new[] { new { form = title + "-1", title, wager = Wager, serial = 1, rtp = "90", opened_time = DateTime.UtcNow.ToString("o"), bonusgames = new object[0], flare = new object[0], logicData = new { }, inputDef = new { } } },
+                    bingo_games = new object[0],
+                    forms = new[] { title + "-1" },
+                });
+            });
+        }
+    }
+}

@@ -1,0 +1,100 @@
+// Stands in for the engine's scene files: the terminal's scene is built from its root script, as the engine would load it with every reference set.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Scene
+    {
+        /// <summary>
+        /// Loads a scene whose root object holds a T. Each serialized field (public or
+        /// [SerializeField]) of a script in it that is left empty and holds a component or a game
+        /// object gets one of its own, a child of the field's object, filled the same way; a script
+        /// type met again gets the one made first, as scene objects point at one another, while
+        /// texts, images, buttons and bare game objects are each their own. All fields are set
+        /// before any Awake runs (the root's own values by setUp); the objects whose script
+        /// startsInactive names are loaded inactive.
+        /// </summary>
+        public static T Load<T>(Action<T> setUp = null, Func<Type, bool> startsInactive = null) where T : Component
+        {
+            var shared = new Dictionary<Type, Component>();
+            var created = new List<Component>();
+            var root = (T)Create(typeof(T), null, shared, created, startsInactive);
+            setUp?.Invoke(root);
+            for (int i = 0; i < created.Count; i++)
+                Fill(created[i], shared, created, startsInactive);
+            foreach (Component component in created)
+                if (component is MonoBehaviour behaviour)
+                    Engine.Register(behaviour);
+            return root;
+        }
+
+        /// <summary>
+        /// What the engine gives a serialized field the scene leaves empty: an empty text, array or
+        /// list, a new asset, or a serializable class with its defaults.
+        /// </summary>
+        private static object Empty(Type type)
+        {
+            if (type == typeof(string))
+                return "";
+            if (type.IsArray)
+                return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+                return Activator.CreateInstance(type);
+            if (!type.IsAbstract && (typeof(ScriptableObject).IsAssignableFrom(type) || (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type)))
+                && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(type, true);
+            return null;
+        }
+
+        private static bool IsWidget(Type type)
+        {
+            return typeof(UI.Graphic).IsAssignableFrom(type) || typeof(UI.Selectable).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type);
+        }
+
+        private static Component Create(Type type, Transform parent, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive)
+        {
+            var gameObject = new GameObject(type.Name);
+            gameObject.transform.SetParent(parent);
+            if (startsInactive != null && startsInactive(type))
+                gameObject.activeSelf = false;
+            var component = (Component)Activator.CreateInstance(type, true);
+            component.gameObject = gameObject;
+            component.name = gameObject.name;
+            gameObject.components.Add(component);
+            if (!IsWidget(type))
+                shared[type] = component;
+            created.Add(component);
+            return component;
+        }
+
+        private static void Fill(Component component, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive)
+        {
+            for (Type type = component.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.GetValue(component) != null)
+                        continue;
+                    if (field.FieldType == typeof(GameObject))
+                    {
+                        var child = new GameObject(field.Name);
+                        child.transform.SetParent(component.transform);
+                        field.SetValue(component, child);
+                    }
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && !field.FieldType.ContainsGenericParameters)
+                    {
+                        field.SetValue(component, shared.TryGetValue(field.FieldType, out Component existing)
+                            ? existing
+                            : Create(field.FieldType, component.transform, shared, created, startsInactive));
+                    }
+                    else
+                    {
+                        field.SetValue(component, Empty(field.FieldType));
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using com.telbeno.cabinet;
+using com.telbeno.cabinet.context;
+using com.telbeno.cabinet.fsm;
+using HardwareSimulator;
+using StandInServer;
+using Xunit;
+using Engine = UnityEngine.Engine;
+using GameObject = UnityEngine.GameObject;
+using Scene = UnityEngine.Scene;
+
+namespace Terminal.Tests
+{
+    /// <summary>
+    /// The terminal as its host starts it: CabinetMain and the scene of GameTerminal with its
+    /// screens, on the engine stand-in's frame loop, with the hardware simulator's window and the
+    /// server stand-in with its Pix routes in this process.
+    /// </summary>
+    public sealed class LobbyFixture : IDisposable
+    {
+        public const string Serial = "LOBBY001";
+        public readonly Server server;
+        public readonly CabinetRoutes cabinet;
+        public readonly PixRoutes pix;
+        public readonly GameTerminal terminal;
+        public MainTabController simulator;
+        private readonly Thread ui;
+
+        public LobbyFixture()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(TestRun.Folder, "config"));
+            server = new Server(port);
+            cabinet = new CabinetRoutes(server, new AgentRoutes(server)) { PollWaitMilliseconds = 500, Credit = 700 };
+            cabinet.AddCabinet(Serial, "first-key");
+            pix = new PixRoutes(server, cabinet);
+            server.Start();
+
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, "simulator"));
+            ManualResetEventSlim shown = new ManualResetEventSlim();
+            ui = new Thread(() =>
+            {
+                simulator = new MainTabController();
+                simulator.Shown += (s, e) => shown.Set();
+                System.Windows.Forms.Application.Run(simulator);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            Assert.True(shown.Wait(30000), "simulator window not shown");
+
+            CabinetModel settings = new CabinetModel();
+            settings.profile.Value = "simulator";
+            settings.serial_number.Value = Serial;
+            settings.security_key.Value = "first-key";
+            settings.lastSDResponse.Value = new WebClient().DownloadString(server.HttpAddress + "/config/cab-" + Serial + ".json");
+
+            new GameObject("CabinetMain").AddComponent<CabinetMain>();
+            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+            // As the host loads the scene: the screens start hidden.
+            terminal = Scene.Load<GameTerminal>(gt => gt.cabinetIntegration = true, type => type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(GameTerminalScreen<>));
+        }
+
+        public ScreenController screens => terminal.screenController;
+
+        public void RunUntil(Func<bool> done)
+        {
+            Assert.True(Engine.Run(done, TimeSpan.FromSeconds(40)), "timed out in " + Cabinet.FSM.currentStateName + " / " + Cabinet.gameFSM.getCurrentState()?.getState() + " / " + Cabinet.hardwareControl.ContextOwner);
+        }
+
+        /// <summary>Waits for the enabled cabinet and the game in its lobby, holding the lobby's buttons.</summary>
+        public void InLobby()
+        {
+            RunUntil(() => Cabinet.FSM.isInState(CabinetState.CABINET_ENABLED) && Cabinet.gameFSM.isInState(GameState.LOBBY)
+                && Cabinet.hardwareControl.containsAny(ControlContext.LOBBY));
+        }
+
+        public void OnSimulator(Action<IEnumerable<Control>> action)
+        {
+            simulator.Invoke((Action)(() => action(All(simulator).ToList())));
+        }
+
+        private static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        public void Dispose()
+        {
+            Cabinet.status.stopChecker();
+            foreach (Sender sender in new Sender[] { EventLogSender.instance, GameTiltStatusSender.instance, MetersSender.instance, BillAcceptorFlow.instance, PrinterAutoReset.instance })
+                sender.stop();
+            Engine.Quit();
+            simulator.Invoke((Action)(() => simulator.Close()));
+            ui.Join(10000);
+            server.Stop();
+        }
+    }
+
+    [Collection("Simulator ports")]
+    public class LobbyTerminalTests : IClassFixture<LobbyFixture>
+    {
+        private readonly LobbyFixture t;
+
+        public LobbyTerminalTests(LobbyFixture fixture)
+        {
+            t = fixture;
+        }
+
+        [Fact]
+        public void TheGameStateMachineGoesFromStartUpToTheLobbyOnceTheCabinetIsEnabled()
+        {
+            t.InLobby();
+            Assert.False(t.screens.startupScreen.IsActive);
+            Assert.True(Cabinet.hardwareControl.containsAny(ControlContext.CABINET_ENABLED));
+        }
+
+        [Fact]
+        public void AnOpenDoorShowsTheDisabledScreenWithItsTiltAndTheLobbyComesBackWhenItCloses()
+        {
+            t.InLobby();
+            Func<IEnumerable<Control>, CheckBox> main = c => c.OfType<GroupBox>().First(g => g.Text.StartsWith("main", StringComparison.OrdinalIgnoreCase)).Controls.OfType<CheckBox>().First();
+            t.OnSimulator(c => main(c).Checked = true);
+            t.RunUntil(() => t.screens.disabledScreen.IsActive && t.screens.tiltScreen.hasDoorsOpen());
+            Assert.Contains("MAIN DOOR OPEN", t.screens.tiltScreen.GetDisabledTiltReasons());
+            Assert.True(Cabinet.FSM.isInState(CabinetState.CABINET_DISABLED));
+
+            t.OnSimulator(c => main(c).Checked = false);
+            t.InLobby();
+            t.RunUntil(() => !t.screens.disabledScreen.IsActive);
+            Assert.False(t.screens.tiltScreen.HasActiveTilts());
+        }
+
+        [Fact]
+        public void CashOutFromTheLobbyPrintsAVoucherOfTheCredit()
+        {
+            t.InLobby();
+            Cabinet.HAL.billacceptor.enable(true);
+            t.RunUntil(() => Cabinet.HAL.billacceptor.status() == com.telbeno.common.io.BillAcceptorStatus.ENABLED);
+            int before = Cabinet.model.credit_meter;
+            t.OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());
+            t.RunUntil(() => Cabinet.model.credit_meter > before && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
+            int credit = Cabinet.model.credit_meter;
+            // The lobby's cash-out button opens the confirmation once the cash-in is over.
+            t.RunUntil(() =>
+            {
+                t.terminal.lobbyUI.OnCashOutClick();
+                return t.screens.cashOutScreen.IsActive;
+            });
+            t.screens.cashOutScreen.OnConfirmClick();
+            Assert.False(t.screens.cashOutScreen.IsActive);
+
+            t.RunUntil(() => Cabinet.model.credit_meter == 0 && t.cabinet.Vouchers.ContainsValue(credit));
+            t.InLobby();
+            t.OnSimulator(c => Assert.Contains(c.OfType<ListBox>().SelectMany(l => l.Items.Cast<object>()), i => i.ToString().StartsWith("print_ticket")));
+        }
+
+        [Fact]
+        public void PixDepositAndPayOutScreensGoThroughTheCabinetsPixStateAndThePixRoutes()
+        {
+            t.InLobby();
+            Cabinet.model.pixToken = "pix-token";
+            int before = Cabinet.model.credit_meter;
+            t.screens.pixInScreen.Activate();
+            t.screens.pixInScreen.AddToValue(1000);
+            t.screens.pixInScreen.OnConfirmPopupAddValueClick();
+            t.screens.pixInScreen.OnConfirmPopupConfirmationClick();
+            t.RunUntil(() => Cabinet.FSM.isInState(CabinetState.PIX_OPERATION) && t.screens.pixQRCodeScreen.IsActive);
+            t.RunUntil(() => t.screens.pixQRCodeScreen.status.text.StartsWith("Pix de 1000"));
+            t.pix.Pay();
+            t.RunUntil(() => Cabinet.model.credit_meter == before + 1000 && t.screens.pixQRCodeScreen.status.text == "Pagamento recebido");
+            t.screens.pixQRCodeScreen.OnCancelClick();
+            t.InLobby();
+            Assert.False(t.screens.pixQRCodeScreen.IsActive);
+
+            // The lobby's automatic cash-out pays the credit out by Pix.
+            t.screens.pixQRCodeScreen.SetModePixOut();
+            Cabinet.FSM.Go(CabinetState.PIX_OUT_STARTED);
+            t.RunUntil(() => Cabinet.model.credit_meter == 0 && t.screens.pixQRCodeScreen.status.text == "Pix enviado");
+            Assert.Equal(new[] { before + 1000 }, t.pix.PaidOut);
+            t.screens.pixQRCodeScreen.OnCancelClick();
+            t.InLobby();
+        }
+    }
+}
