@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using _Core._Scripts.Utility;
-using _Core.Common.Scripts.Common;
-using _ScriptsSharedByGames;
-using _ScriptsSharedByGames.GameController;
 using Spine.Unity;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
-using _ScriptsSharedByGames;
-using _ScriptsSharedByGames.GameController;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Playables;

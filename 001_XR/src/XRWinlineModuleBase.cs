@@ -3,9 +3,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PilotGames.Gaming.Context;
 using TMPro;
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 using _Core._Scripts.Utility;
 
 namespace XR

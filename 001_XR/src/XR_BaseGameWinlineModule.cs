@@ -1,10 +1,7 @@
 using UnityEngine;
 using _Core._Scripts.Utility;
-using _ScriptsSharedByGames;
-using _ScriptsSharedByGames.GameController;
 using UnityEngine.UI;
 using DG.Tweening;
-using XR.Spine;
 
 
 namespace XR

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using PilotGames.Gaming.Context;
 using UnityEngine.Playables;
 using com.telbeno.cabinet.context;
 using _Core._Scripts.Utility;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using _Core._Scripts.Utility;
-using _ScriptsSharedByGames;
-using _ScriptsSharedByGames.GameController;
 
 namespace XR
 {

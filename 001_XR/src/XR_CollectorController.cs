@@ -1,6 +1,5 @@
 using System;
 using _Core._Scripts.Utility;
-using _ScriptsSharedByGames;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.UI;

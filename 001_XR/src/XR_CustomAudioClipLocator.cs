@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using _Core._Scripts.Utility;
-using PilotGames.Gaming.Context;
 
 namespace XR
 {

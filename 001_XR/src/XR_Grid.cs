@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using _Core._Scripts.Utility;
-using PlatformModels;
 using Spine;
 using Spine.Unity;
 using XR;

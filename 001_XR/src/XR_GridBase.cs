@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Core._Scripts.Utility;
 using JazzDev.Pool;
 using Spine.Unity;
 using UnityEngine;
 using _Core._Scripts.Utility;
-using _Core.ModelManager.Models;
 
 namespace XR
 {

@@ -1,4 +1,3 @@
-using Cabinet.Utilities;
 using DG.Tweening;
 using JazzDev.Pool;
 using System;

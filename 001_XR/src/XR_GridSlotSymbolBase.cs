@@ -1,6 +1,4 @@
 using System;
-using _Core.Launcher;
-using _Core.Model.Configs;
 using _Core._Scripts.Utility;
 using UnityEngine;
 

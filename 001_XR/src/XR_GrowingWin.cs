@@ -1,8 +1,6 @@
-using Cabinet.Matchbook;
 using DG.Tweening;
 using JazzDev.Easing;
 using JazzDev.Pool;
-using Slot_Template.Scripts;
 using Spine;
 using Spine.Unity;
 using System;

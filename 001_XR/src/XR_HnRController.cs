@@ -1,5 +1,3 @@
-using _Core._Scripts.Manager.SpawnManager;
-using _Core._Scripts.PigTrails.Utility;
 using _Core._Scripts.Utility;
 using DG.Tweening;
 using Spine.Unity;
@@ -1037,13 +1035,13 @@ namespace XR
             int maxWithBonus = UnityEngine.Random.Range(stageConfig.minSpinsWithBonus, stageConfig.maxSpinsWithBonus + 1);
 
             reelData = FakeReelDataGenerator.GenerateReelData(
-                totalSpins: config.totalSpins,
+                spinCount: config.totalSpins,
                 rows: config.rows,
                 cols: config.cols,
-                symbolSet: config.symbols,
+                symbols: config.symbols,
                 paylines: domainPaylines,
-                maxSpinsWithBonus: maxWithBonus,
-                totalBonusCount: totalBonusCount,
+                spinWithBonusCount: maxWithBonus,
+                bonusCount: totalBonusCount,
                 bonusSymbol: config.bonusSymbol
             );
 
@@ -1633,11 +1631,11 @@ namespace XR
         {
             m_TransitionInSfx.Play();
 
-            gl.Play(gm);
+            transitionVideoPlayer.Play(transitionInClip);
 
             // This also applies the TRANSITION_OUT frame rule: control changes happen only once
             // the video passes the given frame.
-            while (gl.VideoPlayer.frame <= TRANSITION_IN_FEATURE_SCREEN_FRAME_NUMBER)
+            while (transitionVideoPlayer.VideoPlayer.frame <= TRANSITION_IN_FEATURE_SCREEN_FRAME_NUMBER)
             {
                 yield return null;
             }
@@ -1657,7 +1655,7 @@ namespace XR
             m_Grid.gameObject.SetActive(true);
 
             InvokeOnBonusTransitionInPointReach();
-            yield return gl.waitWhilePlaying;
+            yield return transitionVideoPlayer.waitWhilePlaying;
 
             GameTerminal.Instance.hardwareControl.contextEnter(com.telbeno.cabinet.context.ControlContext.HNR, OnHardwareControlEvent);
 
@@ -1668,11 +1666,11 @@ namespace XR
         /// </summary>
         protected override IEnumerator TransitionOutRoutineInternal()
         {
-            gl.Play(gn, callback: null);
+            transitionVideoPlayer.Play(transitionOutClip, onFinished: null);
 
             m_TransitionOutSfx.Play();
 
-            while (gl.VideoPlayer.frame <= TRANSITION_OUT_FEATURE_SCREEN_FRAME_NUMBER)
+            while (transitionVideoPlayer.VideoPlayer.frame <= TRANSITION_OUT_FEATURE_SCREEN_FRAME_NUMBER)
             {
                 yield return null;
             }
@@ -1684,7 +1682,7 @@ namespace XR
             SetBonusRendering(false);
 
             InvokeOnBonusTransitionOutPointReach();
-            yield return gl.waitWhilePlaying;
+            yield return transitionVideoPlayer.waitWhilePlaying;
         }
 
         /// <summary>Keeps only the first freeplay.</summary>

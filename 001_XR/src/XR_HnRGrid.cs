@@ -1,5 +1,3 @@
-using Cabinet.Utilities;
-using MGS.Sound;
 using System;
 using System.Collections;
 using System.Linq;

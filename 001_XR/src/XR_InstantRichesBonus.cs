@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using _Core._Scripts.Utility;
 using ScriptsSharedByGames.Utils;
+using DG.Tweening;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Cabinet.Utilities;
 using UnityEngine;
 
 namespace XR

@@ -7,7 +7,6 @@ using _Core._Scripts.Utility;
 using com.telbeno.cabinet.context;
 using com.telbeno.common.model;
 using core.models;
-using core.types;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
@@ -201,7 +200,7 @@ namespace XR {
             PlayFionaIdle();
 
             m_multiplierParentObject.SetActive(false);
-            m_MultiplierRainbow.state.SetEmptyAnimation(track:0, mixDuration:0f);
+            m_MultiplierRainbow.state.SetEmptyAnimation(trackIndex:0, mixDuration:0f);
             m_bigPotAmountText.SetText(string.Empty);
             // Must run after availablePots is filled, because PlayAnticipation picks a random pot
             // from it.
@@ -210,7 +209,7 @@ namespace XR {
             // m_MultiplierClovers, m_CloverButtons and m_multiplierValueText are indexed by the
             // fishSpots count, so each needs at least that many entries.
             for (int i = 0; i < fishSpots.Count; i++) {
-                m_MultiplierClovers[i].state.SetEmptyAnimation(track:0, mixDuration:0f);
+                m_MultiplierClovers[i].state.SetEmptyAnimation(trackIndex:0, mixDuration:0f);
                 m_CloverButtons[i].Interactable = false;
                 fishSpots[i].gameObject.SetActive(true);
                 fishSpots[i].MergePotZap.state.SetEmptyAnimations(0f);
@@ -250,7 +249,7 @@ namespace XR {
             while (transitionVideoPlayer.VideoPlayer.frame <= FULLSCREEN_COVERED_FRAME) {
                 yield return null;
             }
-            SetBaseGameActiveState(active:false);
+            SetBaseGameActiveState(activeState:false);
             InvokeOnBonusTransitionInPointReach();
             // MainRoutine starts only after the clip ends and a further 0.25 s.
             yield return transitionVideoPlayer.waitWhilePlaying;
@@ -261,8 +260,8 @@ namespace XR {
 
         protected override IEnumerator TransitionOutRoutineInternal() {
             infoPanel.gameObject.SetActive(false);
-            SetBaseGameActiveState(active:true);
-            SetBonusRendering(value:false);
+            SetBaseGameActiveState(activeState:true);
+            SetBonusRendering(enabled:false);
             InvokeOnBonusTransitionOutPointReach();
             // Yields one frame so the reactivated base game renders before the end events fire.
             yield return new WaitForEndOfFrame();
@@ -292,11 +291,11 @@ namespace XR {
 
         private void PlayHUDIntro(string txt) {
             HUDBannerPopup.gameObject.SetActive(true);
-            HUDBannerPopup.state.SetAnimation(track:0, animation:HUDIntroPopup, loop:false);
+            HUDBannerPopup.state.SetAnimation(trackIndex:0, animation:HUDIntroPopup, loop:false);
             OnShowPrompt?.Invoke(true);
             // The loop is queued behind the intro on the same track and starts when the intro
             // ends.
-            HUDBannerPopup.state.AddAnimation(track:0, animation:HUDLoopPopup, loop:true, delay:0f);
+            HUDBannerPopup.state.AddAnimation(trackIndex:0, animation:HUDLoopPopup, loop:true, delay:0f);
             HUDPromptText.text = txt;
             OnPromptUpdated?.Invoke(txt);
         }
@@ -333,7 +332,7 @@ namespace XR {
                 var anim = i == cloverIndex
                     ? m_MultiplierCloverSelectAnimations[i]
                     : m_MultiplierCloverDimAnimations[i];
-                m_MultiplierClovers[i].state.SetAnimation(track:0, animation:anim, loop:false);
+                m_MultiplierClovers[i].state.SetAnimation(trackIndex:0, animation:anim, loop:false);
 
             }
             
@@ -341,7 +340,7 @@ namespace XR {
         }
 
         private IEnumerator ClickedMultiplier(int cloverIndex) {
-            HUDBannerPopup.state.SetAnimation(track:0, animation:HUDOutroPopup, loop:false);
+            HUDBannerPopup.state.SetAnimation(trackIndex:0, animation:HUDOutroPopup, loop:false);
             OnShowPrompt?.Invoke(false);
             // The banner is hidden only after its outro animation has finished, so it does not
             // vanish mid-animation.
@@ -359,13 +358,13 @@ namespace XR {
                 var anim = i == cloverIndex
                         ? m_MultiplierCloverSelectDropAnimations[i]
                         : m_MultiplierCloverDimOutroAnimations[i];
-                m_MultiplierClovers[i].state.SetAnimation(track:0, animation:anim, loop:false);
+                m_MultiplierClovers[i].state.SetAnimation(trackIndex:0, animation:anim, loop:false);
             }
                 
             cloverToPotWinCustomAudioClip.Play();
             yield return WaitForSecondsCustom.Get(time:waitForNextPick, useUnscaledTime:true);
             HUDBannerPopup.gameObject.SetActive(false);
-            m_MultiplierRainbow.state.SetAnimation(track:0, animation:m_MultiplierRainbowOutroAnimation, loop:false);
+            m_MultiplierRainbow.state.SetAnimation(trackIndex:0, animation:m_MultiplierRainbowOutroAnimation, loop:false);
             waitingPickMultiplier = false;
             // Only the chosen clover keeps its drop animation; the others are cleared.
             for (int i = 0; i < m_MultiplierClovers.Length; i++) {
@@ -379,8 +378,8 @@ namespace XR {
             m_bigCashRectTransform.DOScale(Vector3.one * bigCashScaleFactor, tweenDuration);
             m_bigCashRectTransform.DOLocalMove(m_bigPotTextGiantPosition, tweenDuration);
             m_GiantPotSizeIncreaseCustomAudioClip.Play();
-            m_bigPotSpine.state.SetAnimation(track:0, animation:m_giantPotIntro, loop:false);
-            m_bigPotSpine.state.AddAnimation(track:0, animation:m_giantPotIdle, loop:true, delay:0);
+            m_bigPotSpine.state.SetAnimation(trackIndex:0, animation:m_giantPotIntro, loop:false);
+            m_bigPotSpine.state.AddAnimation(trackIndex:0, animation:m_giantPotIdle, loop:true, delay:0);
             // The amount is written only after the grow tween has had time to finish, so the value
             // appears at giant size and position.
             yield return WaitForSecondsCustom.Get(time:tweenDuration, useUnscaledTime:true);
@@ -401,7 +400,7 @@ namespace XR {
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
             
-            SetBaseGameActiveState(active:true);
+            SetBaseGameActiveState(activeState:true);
             
             InvokeOnTransitionOutEndEvent();
             // isPlaying is cleared and the scene is hidden only after the end events have fired.
@@ -430,7 +429,7 @@ namespace XR {
                 currentSpotIndex++;
                 if (currentSpotIndex >= availablePots.Count) currentSpotIndex = 0;
                 selectedSpot = availablePots[currentSpotIndex];
-                selectedSpot.SelectSpot();
+                selectedSpot.SelectSpot(true);
             }
         }
 
@@ -575,7 +574,7 @@ namespace XR {
                 
                 for (int i = 0; i < fishSpots.Count; i++) {
                     if (!availablePots.Contains(fishSpots[i])) {
-                        fishSpots[i].MergePotZap.state.SetAnimation(track:0, animation:fishSpots[i].MergePotZapAnimation, loop:false);
+                        fishSpots[i].MergePotZap.state.SetAnimation(trackIndex:0, animation:fishSpots[i].MergePotZapAnimation, loop:false);
                     }
                 }
                 
@@ -618,7 +617,7 @@ namespace XR {
             // ClickedMultiplier reaches over tweenDuration.
             m_bigCashRectTransform.DOScale(Vector3.one * bigCashScaleFactor, 0f);
             m_bigCashRectTransform.DOLocalMove(m_bigPotTextGiantPosition, 0f);
-            m_bigPotSpine.state.SetAnimation(track:0, animation:m_giantPotIdle, loop:true);
+            m_bigPotSpine.state.SetAnimation(trackIndex:0, animation:m_giantPotIdle, loop:true);
             m_bigPotAmountText.SetText(PulltabsUtility.FormatCash(m_GridData.totalPrize));
             AbstractGameController.Instance.TakeGameRecall("Skip");
             // The final total stays on screen for 2 unscaled seconds before the end routine

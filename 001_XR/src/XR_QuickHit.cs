@@ -91,7 +91,7 @@ namespace XR
 			for (int i = 0; i < m_Grid.slotsList.Count; i++)
 			{
 				var slot = m_Grid.slotsList[i] as XR_GridSlot;
-				slot.Darken(true);
+				slot.Darken(true, false);
 				slot.SetSymbol(m_Grid.startingSymbols[i]);
 				slot.ShowPrize(0);
 			}
@@ -486,7 +486,7 @@ namespace XR
 			}
 
 			StopCoroutine(StartSpins());
-			m_Grid.SetHnRToLastPlay(m_LastFreeplaysData.symbols, m_LastFreeplaysData.symbolValues);
+			m_Grid.SetHnRToLastPlay(m_LastFreeplaysData.symbols, m_LastFreeplaysData.symbolValues, null);
 			// -1 selects the snap branch of UpdateLadderState.
 			StartCoroutine(UpdateLadderState(bonusSymbolsCollectedFinal, -1));
 			currentPlays = availablePlays;
@@ -521,7 +521,7 @@ namespace XR
 				currentSpin.Symbols[i] = SymbolType.QuickHit;
 			}
 
-			m_Grid.SetRevealToEndState(currentSpin.Symbols);
+			m_Grid.SetRevealToEndState(currentSpin.Symbols, null);
 
 			yield return new WaitForSeconds(5f);
 			StartCoroutine(EndRoutine());

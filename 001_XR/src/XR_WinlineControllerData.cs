@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using PaytableValues.Logic;
+using static PaytableValues.Logic;
 
 namespace XR
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Core.RestApiManager;
-using Core.Terminals;
 using DG.Tweening;
 using Games;
 using Games.ZR;
@@ -11,7 +9,6 @@ using Spine;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
-using EventType = Core._Scripts.EventType;
 using UnityEngine.UI;
 
 namespace Games.ZR._Scripts

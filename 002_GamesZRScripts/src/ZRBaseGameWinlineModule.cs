@@ -1,6 +1,4 @@
 using UnityEngine;
-using CrypticCabinet.Events;
-using CrypticCabinet.WinLine;
 
 namespace Games.ZR._Scripts
 {

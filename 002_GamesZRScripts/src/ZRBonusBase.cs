@@ -38,6 +38,9 @@ namespace Games.ZR._Scripts
         
         [Header("UI")]
         [SerializeField] protected ZRInfoPanel infoPanel;
+        [SerializeField] protected RectTransform growingWinParent_RectT;
+        [SerializeField] protected Vector2 defaultGrowingWinPos;
+        [SerializeField] protected Vector2 featureGrowingWinPos;
             
         [SerializeField] protected GenericButton skipButton;
 
@@ -230,7 +233,7 @@ namespace Games.ZR._Scripts
         protected void SetBonusRendering(bool enabled)
         {
             // Without grid data or a controller nothing changes, the cameras included.
-            if (gridData == null || gameController == null)
+            if (gameController == null || gridData == null)
             {
                 logger.PLAYER_DEBUG(GameLogCategory.BONUS, "[ZRBonusBase] GridData or GameController is null");
                 return;
@@ -271,7 +274,7 @@ namespace Games.ZR._Scripts
             // StopSoundTrack stops only this source.
             Singleton<SoundManager>.Instance.StopTrack();
             soundBGMSfx = Singleton<SoundManager>.Instance.PlayTimeline(soundtrack
-                , Games.EAudioType.AUDIO_TYPE_LOOPED);
+                , EAudioType.AUDIO_TYPE_LOOPED);
         }
         
         public void StopSoundTrack()

@@ -1,6 +1,3 @@
-using Core;
-using Core.RestApiManager;
-using Core.Terminals;
 using DG.Tweening;
 using Games;
 using Games.ZR;
@@ -8,7 +5,6 @@ using QuavoVia.Pool;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using EventType = Core._Scripts.EventType;
 
 namespace Games.ZR._Scripts
 {

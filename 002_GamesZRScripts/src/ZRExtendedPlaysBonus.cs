@@ -8,7 +8,6 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Utilities.HardwareExtension;
 using Random = UnityEngine.Random;
 
 namespace Games.ZR._Scripts
@@ -328,7 +327,7 @@ namespace Games.ZR._Scripts
             for (int play = 0; play < gridData.freeplaysData.PlaysCount; play++)
             {
                 AbstractGameController.Instance.TakeGameRecall($"Reveal Ended{currentPlayCount}");
-                AbstractGridData data = gridData.currentTicket.play.freeplays[play].play;
+                var data = gridData.currentTicket.play.freeplays[play].play;
 
                 grid.PlayWithData(gridData.freeplaysData.plays[play]);
                 spinning = true;

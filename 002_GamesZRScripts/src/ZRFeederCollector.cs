@@ -153,7 +153,7 @@ namespace Games.ZR._Scripts
             m_AnticipationSkeleton.state.AddEmptyAnimation(0, 0.0f, 0.0f);
             AudioPoolObject audioPool = null;
 
-            if (bgData.ambientAudioSfx)
+            if (bgData.ambientAudioSfx != null)
             {
                 audioPool = Singleton<SoundManager>.Instance.PlayTimeline(bgData.ambientAudioSfx, EAudioType.SFX);
             }

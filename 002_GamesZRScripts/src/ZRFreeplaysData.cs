@@ -1,4 +1,3 @@
-using Games.ZR._Scripts.Utilities;
 using ScriptsSharedByGames.Utils;
 using System.Collections.Generic;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using core.models;
-using Games.ZR.Scripts;
-using Games.ZR.Scripts.Features.Pulltabs;
 using Newtonsoft.Json;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using DG.Tweening;
-using Games.ZR.Scripts;
 using _Core._Scripts.Utility;
 using QuavoVia.Easing;
 using TMPro;

@@ -49,7 +49,7 @@ namespace Games.ZR._Scripts
             SlotSymbol.SetSortingOrder(defaultSortingOrder + offsetAmount);
         }
 
-        public void Darken(bool darken, bool tweenColor)
+        public void Darken(bool darken = true, bool tweenColor = false)
         {
             Color color = darken ? darkenColor : Color.white;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using _Core._Scripts.Animation;
 using DG.Tweening;
 
 namespace Games.ZR._Scripts
@@ -42,7 +41,7 @@ namespace Games.ZR._Scripts
             // Clearing the field means a repeat call does nothing, so the same instance is not
             // stopped or released twice.
             expectationAnimation = null;
-            if (Symbol != Games.ZR._Scripts.SymbolType.ZR_Wild)
+            if (Symbol != SymbolType.ZR_Wild)
                 return;
             // The wild goes back to its idle animation.
             spriteAnimationController.SetAnimation(idleIDDescriptor.idHash, GetSymbolHash(), loops: 0);

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using _Core._Scripts.Utility;
-using Core.Models;
 using DG.Tweening;
 using Newtonsoft.Json;
 using ScriptsSharedByGames.Utils;

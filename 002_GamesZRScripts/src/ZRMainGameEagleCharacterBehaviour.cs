@@ -1,4 +1,3 @@
-using Core._Scripts.Fukiya;
 using UnityEngine;
 
 namespace Games.ZR._Scripts

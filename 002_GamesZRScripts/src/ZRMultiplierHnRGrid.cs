@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using Core._Core._Scripts;
 using _Core._Scripts.Utility;
 using ScriptsSharedByGames.Utils;
 using UnityEngine;

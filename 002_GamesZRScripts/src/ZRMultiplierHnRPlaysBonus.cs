@@ -3,24 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using _Core._Scripts.Definitions.BonusEndPopup;
 using _Core._Scripts.Utility;
-using Core._Scripts.Bonus;
-using Core._Scripts.Layout.Buttons;
-using Core._Scripts.SoundManager;
-using Core._Scripts.Utils;
-using Core.Models.Definitions.GameLog;
 using DG.Tweening;
-using Games.ZR._Scripts.Bonus;
-using Games.ZR._Scripts.Bonus.ZRFeeder;
-using Games.ZR._Scripts.Data.SlotDataComponents;
-using Games.ZR._Scripts.Slot;
-using Games.ZR._Scripts.Slot.Sticky;
 using QuavoVia.Pool;
-using ModestTree;
 using Newtonsoft.Json.Serialization;
-using PrefabsShared._Scripts.Bonus.AllAbsoluteBangUpBonusGame;
-using PrefabsShared._Scripts.Bonus.AllAbsoluteBangUpBonusGame.Slot.Grid;
 using ScriptsSharedByGames.Utils;
 using Spine;
 using Spine.Unity;
@@ -28,9 +14,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using com.telbeno.cabinet.context;
-using Core._Scripts.AbstractGame;
-using GridSlot = PrefabsShared._Scripts.Bonus.AllAbsoluteBangUpBonusGame.Slot.Grid.GridSlot;
-using PrefabsShared._Scripts.Bonus.AllAbsoluteBangUpBonusGame;
 
 namespace Games.ZR._Scripts
 {

@@ -37,6 +37,11 @@ namespace CT
         [Header("Popup Settings")]
         [SerializeField] protected CT_BonusPopupAnimationController popupAnimController;
         [SerializeField] protected FeatureType featureType;
+
+        [Header("Growing Win")]
+        [SerializeField] protected RectTransform growingWinParent_RectT;
+        [SerializeField] protected Vector2 defaultGrowingWinPos;
+        [SerializeField] protected Vector2 featureGrowingWinPos;
         
         public event Action<CT_BonusBase> OnBonusTransitionInPointReachEvent;
         public event Action<CT_BonusBase> OnBonusTransitionOutPointReachEvent;

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using _Scripts.Presenters.Slots.Bonus;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

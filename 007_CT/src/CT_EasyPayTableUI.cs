@@ -5,8 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using _Scripts.Session;
-using _Scripts.Utility;
 
 namespace CT
 {

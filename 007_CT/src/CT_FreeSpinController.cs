@@ -3,9 +3,6 @@ using System.Linq;
 using CT;
 using DG.Tweening;
 using UnityEngine;
-using static AudioSystem;
-using static TransitionCharacterAnimationManager;
-using static CT.CT_Defines;
 
 namespace CT
 {

@@ -369,7 +369,7 @@ namespace CT
                     var slotIndex = currentStep[slotStep];
                     var slot = slotsList[slotIndex] as CT_GridSlot;
                     slot.GetSlotSymbol<CT_GridSlotSymbolBase>().revealInAnimationBehaviour = revealInAnimationBehaviour;
-                    slot.ShowPrize(prize: 0);
+                    slot.ShowPrize(value: 0);
                     slot.Appear(false);
                     
                     if (slot.Symbol == freeSpinController.SpecialSymbol)
@@ -410,7 +410,7 @@ namespace CT
             {
                 foreach (var winlineData in ctData.winlinesData)
                 {
-                    if (winlineData.slotIndexes is { Length: > 0 })
+                    if (winlineData.slotIndexes is { Count: > 0 })
                     {
                         foreach (var slotIndex in winlineData.slotIndexes)
                         {

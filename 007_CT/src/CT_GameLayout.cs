@@ -57,8 +57,8 @@ namespace CT
 
         public override void PlayDefaultSoundtrack()
         {
-            // The Unity bool check skips a clip that is null or destroyed.
-            if (soundtrack)
+            // Skips a missing clip.
+            if (soundtrack != null)
             {
                 // Crossfading over 0.5 s only happens when a track is already playing; otherwise
                 // the track starts directly.

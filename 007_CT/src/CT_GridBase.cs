@@ -233,6 +233,8 @@ namespace CT
         #region Public Methods
         public void RevealRoutine() => StartCoroutine(Reveal_Routine());
 
+        public int GetIndex(Vector2Int coords) => GetIndex(coords.x, coords.y);
+
         /// <summary>
         /// Copies up to the shorter of Slots and symbols, so extra slots keep their old symbols.
         /// Every prize shown is reset to 0.

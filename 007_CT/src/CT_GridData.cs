@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ProPlLib.Logic.Win;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Assertions;

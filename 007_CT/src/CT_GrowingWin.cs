@@ -9,7 +9,6 @@ using UnityEngine.Assertions;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 using _Core._Scripts.Utility;
-using Slotomize.ModuleManager.Element.Audio;
 
 namespace CT
 {

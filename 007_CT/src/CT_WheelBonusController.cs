@@ -140,7 +140,7 @@ namespace CT
 
 			if (Combine_Wedge.AnimationState != null && Combine_WedgeVfx.AnimationState != null)
 			{
-				combine_Wedge.AnimationState.SetEmptyAnimations(0);
+				Combine_Wedge.AnimationState.SetEmptyAnimations(0);
 				Combine_WedgeVfx.AnimationState.SetEmptyAnimations(0);
 			}
 

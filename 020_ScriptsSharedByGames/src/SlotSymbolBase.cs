@@ -23,7 +23,7 @@ public abstract class SlotSymbolBase : MonoBehaviour
     protected Coroutine scaleToCoroutine;
     protected Coroutine colorCoroutine;
 
-    public SymbolType Symbol { get; private set; }
+    public SymbolType Symbol { get; protected set; }
 
     /// <summary>
     /// The render's scale as the scene sets it, which a reset returns to.

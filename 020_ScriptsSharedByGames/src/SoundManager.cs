@@ -74,6 +74,11 @@ public class SoundManager : Singleton<SoundManager>
     public CustomAudioClip CurrentTrack { get; private set; }
 
     /// <summary>
+    /// The source the soundtrack plays on; with no soundtrack, the manager's own (silent) source.
+    /// </summary>
+    public AudioSource TrackSource => track != null ? track.Source : GetComponent<AudioSource>() ?? gameObject.AddComponent<AudioSource>();
+
+    /// <summary>
     /// The soundtrack's volume, 0..1.
     /// </summary>
     public float TrackVolume { get; private set; } = 1f;
