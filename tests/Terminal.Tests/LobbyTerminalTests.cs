@@ -23,52 +23,23 @@ namespace Terminal.Tests
     /// screens, on the engine stand-in's frame loop, with the hardware simulator's window and the
     /// server stand-in with its Pix routes in this process.
     /// </summary>
-    public sealed class LobbyFixture : IDisposable
+    public sealed class LobbyFixture : TerminalRun
     {
         public const string Serial = "LOBBY001";
-        public readonly Server server;
-        public readonly CabinetRoutes cabinet;
-        public readonly PixRoutes pix;
+        public PixRoutes pix;
         public readonly GameTerminal terminal;
-        public MainTabController simulator;
-        private readonly Thread ui;
 
-        public LobbyFixture()
+        public LobbyFixture() : base(Serial)
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(TestRun.Folder, "config"));
-            server = new Server(port);
-            cabinet = new CabinetRoutes(server, new AgentRoutes(server)) { PollWaitMilliseconds = 500, Credit = 700 };
-            cabinet.AddCabinet(Serial, "first-key");
-            pix = new PixRoutes(server, cabinet);
-            server.Start();
-
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, "simulator"));
-            ManualResetEventSlim shown = new ManualResetEventSlim();
-            ui = new Thread(() =>
-            {
-                simulator = new MainTabController();
-                simulator.Shown += (s, e) => shown.Set();
-                System.Windows.Forms.Application.Run(simulator);
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
-            Assert.True(shown.Wait(30000), "simulator window not shown");
-
-            CabinetModel settings = new CabinetModel();
-            settings.profile.Value = "simulator";
-            settings.serial_number.Value = Serial;
-            settings.security_key.Value = "first-key";
-            settings.lastSDResponse.Value = new WebClient().DownloadString(server.HttpAddress + "/config/cab-" + Serial + ".json");
-
-            new GameObject("CabinetMain").AddComponent<CabinetMain>();
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             // As the host loads the scene: the screens start hidden.
             terminal = Scene.Load<GameTerminal>(gt => gt.cabinetIntegration = true, type => type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(GameTerminalScreen<>));
+        }
+
+        protected override void AddRoutes()
+        {
+            cabinet.Credit = 700;
+            pix = new PixRoutes(server, cabinet);
         }
 
         public ScreenController screens => terminal.screenController;
@@ -83,25 +54,6 @@ namespace Terminal.Tests
         {
             RunUntil(() => Cabinet.FSM.isInState(CabinetState.CABINET_ENABLED) && Cabinet.gameFSM.isInState(GameState.LOBBY)
                 && Cabinet.hardwareControl.containsAny(ControlContext.LOBBY));
-        }
-
-        public void OnSimulator(Action<IEnumerable<Control>> action)
-        {
-            simulator.Invoke((Action)(() => action(All(simulator).ToList())));
-        }
-
-        private static IEnumerable<Control> All(Control parent) =>
-            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-
-        public void Dispose()
-        {
-            Cabinet.status.stopChecker();
-            foreach (Sender sender in new Sender[] { EventLogSender.instance, GameTiltStatusSender.instance, MetersSender.instance, BillAcceptorFlow.instance, PrinterAutoReset.instance })
-                sender.stop();
-            Engine.Quit();
-            simulator.Invoke((Action)(() => simulator.Close()));
-            ui.Join(10000);
-            server.Stop();
         }
     }
 

@@ -23,18 +23,16 @@ namespace Terminal.Tests
     /// <summary>
     /// The terminal started as its host starts it (CabinetMain on the engine stand-in's frame
     /// loop), with the settings in this run's registry, the hardware simulator's window and the
-    /// server stand-in in this process. The test plays the game's side of the start as the lobby
-    /// does, and a cash-out button pressed in the lobby asks for the cash-out.
+    /// server stand-in in this process.
     /// </summary>
-    public sealed class TerminalFixture : IDisposable
+    public abstract class TerminalRun : IDisposable
     {
-        public const string Serial = "TEST0001";
         public readonly Server server;
         public readonly CabinetRoutes cabinet;
         public MainTabController simulator;
         private readonly Thread ui;
 
-        public TerminalFixture()
+        protected TerminalRun(string serial)
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
@@ -44,7 +42,8 @@ namespace Terminal.Tests
             server = new Server(port);
             AgentRoutes agent = new AgentRoutes(server);
             cabinet = new CabinetRoutes(server, agent) { PollWaitMilliseconds = 500 };
-            cabinet.AddCabinet(Serial, "first-key");
+            cabinet.AddCabinet(serial, "first-key");
+            AddRoutes();
             server.Start();
 
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, "simulator"));
@@ -63,11 +62,49 @@ namespace Terminal.Tests
             // The settings the start reads, as README writes them.
             CabinetModel settings = new CabinetModel();
             settings.profile.Value = "simulator";
-            settings.serial_number.Value = Serial;
+            settings.serial_number.Value = serial;
             settings.security_key.Value = "first-key";
-            settings.lastSDResponse.Value = new WebClient().DownloadString(server.HttpAddress + "/config/cab-" + Serial + ".json");
+            settings.lastSDResponse.Value = new WebClient().DownloadString(server.HttpAddress + "/config/cab-" + serial + ".json");
 
             new GameObject("CabinetMain").AddComponent<CabinetMain>();
+        }
+
+        /// <summary>Routes the server stand-in answers beside the cabinet's, and its state before it starts.</summary>
+        protected virtual void AddRoutes()
+        {
+        }
+
+        /// <summary>Does something on the simulator's window, as a user clicking it.</summary>
+        public void OnSimulator(Action<IEnumerable<Control>> action)
+        {
+            simulator.Invoke((Action)(() => action(All(simulator).ToList())));
+        }
+
+        private static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        public void Dispose()
+        {
+            Cabinet.status.stopChecker();
+            foreach (Sender sender in new Sender[] { EventLogSender.instance, GameTiltStatusSender.instance, MetersSender.instance, BillAcceptorFlow.instance, PrinterAutoReset.instance })
+                sender.stop();
+            Engine.Quit();
+            simulator.Invoke((Action)(() => simulator.Close()));
+            ui.Join(10000);
+            server.Stop();
+        }
+    }
+
+    /// <summary>
+    /// The terminal without the lobby: the test plays the game's side of the start as the lobby
+    /// does, and a cash-out button pressed in the lobby asks for the cash-out.
+    /// </summary>
+    public sealed class TerminalFixture : TerminalRun
+    {
+        public const string Serial = "TEST0001";
+
+        public TerminalFixture() : base(Serial)
+        {
             Cabinet.gameEvents.registerCallback(gameEvent =>
             {
                 if (gameEvent.EventType == GameEventType.GAME_START_HAL_SUCCEEDED)
@@ -93,26 +130,6 @@ namespace Terminal.Tests
             Cabinet.HAL.billacceptor.enable(false);
             Cabinet.HAL.billacceptor.enable(true);
             RunUntil(() => Cabinet.HAL.billacceptor.status() == com.telbeno.common.io.BillAcceptorStatus.ENABLED);
-        }
-
-        /// <summary>Does something on the simulator's window, as a user clicking it.</summary>
-        public void OnSimulator(Action<IEnumerable<Control>> action)
-        {
-            simulator.Invoke((Action)(() => action(All(simulator).ToList())));
-        }
-
-        private static IEnumerable<Control> All(Control parent) =>
-            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
-
-        public void Dispose()
-        {
-            Cabinet.status.stopChecker();
-            foreach (Sender sender in new Sender[] { EventLogSender.instance, GameTiltStatusSender.instance, MetersSender.instance, BillAcceptorFlow.instance, PrinterAutoReset.instance })
-                sender.stop();
-            Engine.Quit();
-            simulator.Invoke((Action)(() => simulator.Close()));
-            ui.Join(10000);
-            server.Stop();
         }
     }
 
