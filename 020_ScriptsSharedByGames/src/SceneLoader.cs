@@ -11,13 +11,14 @@ public static class SceneLoader
     public static event Action OnLoadScreenFadeStartEvent;
 
     /// <summary>
-    /// The game whose scene was asked for last (issue 13 loads it).
+    /// The game whose scene was asked for last (the engine loads it).
     /// </summary>
     public static LobbyGameData RequestedGame { get; private set; }
 
     public static IEnumerator LoadGame_Routine(LobbyGameData game, bool showLoadScreen)
     {
         RequestedGame = game;
+        if (showLoadScreen) OnLoadScreenFadeStartEvent?.Invoke();
         yield break;
     }
 }

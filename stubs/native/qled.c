@@ -179,3 +179,10 @@ int qlcDevCtl(void *h, int code, uint8_t *payload, uint32_t size) {
     }
     return done(d, Q_SUCCESS);
 }
+
+/* Not in the real library: lets a test see what the adapter shows. Copies the first max_pixels LEDs of the frame to out and returns the frame's LED count. */
+uint32_t qlcStandInFrame(uint8_t *out, uint32_t max_pixels) {
+    uint32_t n = adapter.pixels < max_pixels ? adapter.pixels : max_pixels;
+    memcpy(out, adapter.frame, n * 3);
+    return adapter.pixels;
+}

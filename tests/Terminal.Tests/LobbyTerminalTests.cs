@@ -27,6 +27,7 @@ namespace Terminal.Tests
     {
         public const string Serial = "LOBBY001";
         public PixRoutes pix;
+        public LobbyRoutes lobby;
         public readonly GameTerminal terminal;
 
         public LobbyFixture() : base(Serial)
@@ -39,7 +40,8 @@ namespace Terminal.Tests
         protected override void AddRoutes()
         {
             cabinet.Credit = 700;
-            pix = new PixRoutes(server, cabinet);
+            lobby = new LobbyRoutes(server);
+            pix = new PixRoutes(server, cabinet, lobby);
         }
 
         public ScreenController screens => terminal.screenController;
@@ -58,7 +60,7 @@ namespace Terminal.Tests
     }
 
     [Collection("Simulator ports")]
-    public class LobbyTerminalTests : IClassFixture<LobbyFixture>
+    public partial class LobbyTerminalTests : IClassFixture<LobbyFixture>
     {
         private readonly LobbyFixture t;
 

@@ -102,6 +102,7 @@ namespace Terminal.Tests
     public sealed class TerminalFixture : TerminalRun
     {
         public const string Serial = "TEST0001";
+        public LobbyRoutes lobby;
 
         public TerminalFixture() : base(Serial)
         {
@@ -113,6 +114,12 @@ namespace Terminal.Tests
                     Cabinet.gameEvents.dispatch(GameEventType.CABINET_GAME_READY_TO_ENABLE);
             });
             RunUntil(() => Cabinet.HAL.isHardwareInitialized);
+        }
+
+        protected override void AddRoutes()
+        {
+            lobby = new LobbyRoutes(server);
+            new PixRoutes(server, cabinet, lobby);
         }
 
         public void RunUntil(Func<bool> done)
@@ -130,6 +137,8 @@ namespace Terminal.Tests
             Cabinet.HAL.billacceptor.enable(false);
             Cabinet.HAL.billacceptor.enable(true);
             RunUntil(() => Cabinet.HAL.billacceptor.status() == com.telbeno.common.io.BillAcceptorStatus.ENABLED);
+            // The status may come from an earlier enable: let the simulator take the last toggle.
+            Engine.Run(() => false, TimeSpan.FromMilliseconds(500));
         }
     }
 
@@ -212,6 +221,24 @@ namespace Terminal.Tests
             Assert.Equal(0, t.cabinet.Credit);
             Assert.Contains(credit, t.cabinet.Vouchers.Values);
             t.OnSimulator(c => Assert.Contains(c.OfType<ListBox>().SelectMany(l => l.Items.Cast<object>()), i => i.ToString().StartsWith("print_ticket")));
+        }
+
+        [Fact]
+        public void APlayedTicketIsChargedItsWagerAndCreditedItsPrize()
+        {
+            t.Enabled();
+            t.OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());
+            t.RunUntil(() => Cabinet.model.credit_meter >= t.lobby.Wager);
+            int before = t.cabinet.Credit;
+            lock (t.lobby.Deck)
+                t.lobby.Deck.Enqueue(Newtonsoft.Json.Linq.JObject.Parse("{\"ticket\":{\"total_prize\":150},\"play\":{}}"));
+            // As the game asks for its forms, then GameTerminal.ConsumeTicket for a play of one.
+            Cabinet.network.gameInformation("XR");
+            t.RunUntil(() => Cabinet.model.gamesDefinitions != null);
+            string form = Cabinet.model.gamesDefinitions[0].game_id;
+            Cabinet.gameEvents.dispatch(GameEventType.REQUEST_NEXT_PLAY, new com.telbeno.cabinet.network.PlayTicketData { game = "XR", gameId = form, form = form, wager = t.lobby.Wager, guid = Guid.NewGuid() });
+            t.RunUntil(() => Cabinet.model.credit_meter == before - t.lobby.Wager + 150);
+            Assert.Equal(before - t.lobby.Wager + 150, t.cabinet.Credit);
         }
 
         [Fact]

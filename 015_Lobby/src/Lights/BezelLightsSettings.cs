@@ -1,5 +1,5 @@
 /// <summary>
-/// The settings a bezel board's manager keeps (issue 13 fills them).
+/// The settings a bezel board's manager keeps; nothing reads them, so none is kept here.
 /// </summary>
 [System.Serializable]
 public class BezelLightsSettings

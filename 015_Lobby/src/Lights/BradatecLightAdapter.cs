@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The light controller of one bezel board; issue 13 drives the board. Here it keeps which light
-/// settings are playing.
+/// The light controller of the legacy Bradatec board. Its light animations are the engine's
+/// timelines, whose CabinetLightDataSenders give the colours to BradatecLightManager; here it
+/// keeps which light settings are playing.
 /// </summary>
 public class BradatecLightAdapter : AbstractLightController
 {

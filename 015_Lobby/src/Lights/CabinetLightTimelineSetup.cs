@@ -1,5 +1,5 @@
 /// <summary>
-/// A light timeline of the legacy Bradatec board (issue 13).
+/// A light timeline of the legacy Bradatec board; nothing calls GetSetup, so it holds nothing.
 /// </summary>
 public class CabinetLightTimelineSetup
 {

@@ -1,8 +1,8 @@
+// Stand-in for the Replayer board's light controller (no device library for that board here).
 using System.Collections.Generic;
 
 /// <summary>
-/// The light controller of one bezel board; issue 13 drives the board. Here it keeps which light
-/// settings are playing.
+/// Here it keeps which light settings would play on the board.
 /// </summary>
 public class ReplayerLightController : AbstractLightController
 {

@@ -1,5 +1,6 @@
+// Stand-in for the Replayer board's light manager (no device library for that board here).
 /// <summary>
-/// The light manager of one bezel board; issue 13 sends the lights data to the board.
+/// Here it sends no lights data.
 /// </summary>
 public class ReplayerLightManager : AbstractLightManager
 {

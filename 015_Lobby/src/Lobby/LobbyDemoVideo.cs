@@ -5,7 +5,7 @@ using UnityEngine.Video;
 namespace Lobby
 {
     /// <summary>
-    /// The lobby's demo video player (issue 13 completes it).
+    /// The lobby's demo video player.
     /// </summary>
     public class LobbyDemoVideo : MonoBehaviour
     {

@@ -4,8 +4,7 @@ using UnityEngine.Video;
 namespace Lobby
 {
     /// <summary>
-    /// A game the lobby shows: its title, tag, demo videos and where they load from (issue 13
-    /// completes it).
+    /// A game the lobby shows: its title, tag, demo videos and where they load from.
     /// </summary>
     public class LobbyGameData : ScriptableObject
     {

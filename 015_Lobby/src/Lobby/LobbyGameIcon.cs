@@ -3,8 +3,7 @@ using UnityEngine;
 namespace Lobby
 {
     /// <summary>
-    /// A game's icon in the lobby: shows its game, can be selected and entered (issue 13 completes
-    /// it).
+    /// A game's icon in the lobby: shows its game, can be selected and entered.
     /// </summary>
     public class LobbyGameIcon : MonoBehaviour
     {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The operator's switch for choosing the enabled games by hand (issue 13 completes it).
+/// The operator's switch for choosing the enabled games by hand.
 /// </summary>
 public class CustomGameSelectionOnOff : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The details of one recalled play (issue 13 completes it).
+/// The details of one recalled play.
 /// </summary>
 public class GameRecallDetails : MonoBehaviour
 {

@@ -2,7 +2,7 @@ using com.telbeno.cabinet.log;
 using UnityEngine;
 
 /// <summary>
-/// One recalled play's row in the operator menu's game recall panel (issue 13 completes it).
+/// One recalled play's row in the operator menu's game recall panel.
 /// </summary>
 public class GameRecallEntry : MonoBehaviour
 {

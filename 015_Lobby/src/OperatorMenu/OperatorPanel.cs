@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A panel of the operator menu: shown while its object is active (issue 13 completes it).
+/// A panel of the operator menu: shown while its object is active.
 /// </summary>
 public class OperatorPanel : MonoBehaviour
 {

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The image of the day the client's server sends, shown on the client message screen (issue 13
-/// completes it).
+/// The image of the day the client's server sends, shown on the client message screen.
 /// </summary>
 public class ImageOfTheDay : MonoBehaviour
 {

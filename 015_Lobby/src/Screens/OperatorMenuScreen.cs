@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The operator menu: its panels list the event logs, the recalled plays and the games to enable
-/// (issue 13); a warning from the cabinet is shown on it.
+/// The operator menu: its panels list the event logs, the recalled plays and the games to enable;
+/// a warning from the cabinet is shown on it.
 /// </summary>
 public class OperatorMenuScreen : GameTerminalScreen<OperatorMenuScreen>
 {

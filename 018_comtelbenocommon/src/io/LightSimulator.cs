@@ -111,22 +111,36 @@ namespace com.telbeno.common.io
             HardwareSimulatorBridge.instance.sendCommand(deviceName, "play_one_shot", name);
         }
 
+        /// <summary>
+        /// rgbvalues holds three bytes (red, green, blue) per light; the simulator gets them as
+        /// "light_data|r,g,b|r,g,b...", light 1 first.
+        /// </summary>
         public void writeFrame(ref byte[] rgbvalues)
         {
-
+            if (!lightEnabled)
+            {
+                return;
+            }
+            string[] command = new string[1 + rgbvalues.Length / 3];
+            command[0] = "light_data";
+            for (int light = 0; light < rgbvalues.Length / 3; light++)
+            {
+                command[light + 1] = String.Format("{0},{1},{2}", rgbvalues[light * 3], rgbvalues[light * 3 + 1], rgbvalues[light * 3 + 2]);
+            }
+            HardwareSimulatorBridge.instance.sendCommand(deviceName, command);
         }
 
         /// <summary>
         /// Not gated by lightEnabled, so it still works after disabling.
         /// </summary>
-        public int getSchema()
-        {
-            return 0;
-        }
-
         public void stopBackgroundLoop()
         {
             HardwareSimulatorBridge.instance.sendCommand(deviceName, "stop_background_loop");
+        }
+
+        public int getSchema()
+        {
+            return 0;
         }
 
         public void setEnabled(bool enabled)

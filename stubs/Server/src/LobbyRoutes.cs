@@ -1,18 +1,21 @@
-// Stands in for the terminal's server's lobby and game information: the games of the lobby, in order, and each game's open form.
+// Stands in for the terminal's server's lobby and game information: the games of the lobby, in order, each game's open form, and the deck of tickets its plays draw.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 
 namespace StandInServer
 {
     /// <summary>
     /// lobby_information lists Games in order (the first one marked POPULAR); game_information
-    /// answers one form of the game asked for, with no bonus games and no flares.
+    /// answers one form of the game asked for, with no bonus games and no flares. Every form
+    /// costs Wager a play and draws the next ticket of Deck (POST /standin/lobby/ticket adds one).
     /// </summary>
     public class LobbyRoutes
     {
         public List<string> Games = new List<string> { "XR", "ZR", "CT" };
         public int Wager = 100;
+        public readonly Queue<JObject> Deck = new Queue<JObject>();
 
         public LobbyRoutes(Server server)
         {
@@ -37,6 +40,7 @@ namespace StandInServer
                     forms = new[] { title + "-1" },
                 });
             });
+            server.Route("/standin/lobby/ticket", call => { lock (Deck) Deck.Enqueue(JObject.Parse(call.Body)); return Reply.Json(new { status = "ok" }); });
         }
     }
 }

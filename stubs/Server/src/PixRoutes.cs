@@ -1,7 +1,8 @@
-// Stands in for the Pix payment service behind the terminal's server: a deposit shows a QR code and is credited once the payer pays (Pay, or GET /standin/pix/pay), a pay-out sends the whole credit, and the keep-alive reports the balance.
+// Stands in for the Pix payment service behind the terminal's server: a deposit shows a QR code and is credited once the payer pays (Pay, or GET /standin/pix/pay), a pay-out sends the whole credit, a played ticket is charged its wager and credited its prize, and the keep-alive reports the balance.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace StandInServer
 {
@@ -12,6 +13,7 @@ namespace StandInServer
     public class PixRoutes
     {
         private readonly CabinetRoutes cabinet;
+        private readonly LobbyRoutes lobby;
         private readonly object sync = new object();
         private int nextTransaction = 1;
         private string transaction;
@@ -22,10 +24,12 @@ namespace StandInServer
         /// <summary>The amounts paid out, in order.</summary>
         public readonly List<int> PaidOut = new List<int>();
 
-        public PixRoutes(Server server, CabinetRoutes cabinet)
+        public PixRoutes(Server server, CabinetRoutes cabinet, LobbyRoutes lobby)
         {
             this.cabinet = cabinet;
+            this.lobby = lobby;
             server.Route("/pix/pix_in/", PixIn);
+            server.Route("/pix/consume_ticket/", ConsumeTicket);
             server.Route("/pix/pix_out/", PixOut);
             server.Route("/pix/keep_alive/", call => Answer(new { status = "ativo", balance = cabinet.Credit.ToString(), keepinterval = 5000 }));
             server.Route("/standin/pix/pay", call => { Pay(); return Reply.Json(new { status = "ok" }); });
@@ -109,6 +113,33 @@ namespace StandInServer
                     status = "ok",
                     cash = 0,
                     pixResponse = new { status = "ok", body = JsonConvert.SerializeObject(new { status = "ok", message = details }) },
+                });
+            }
+        }
+
+        /// <summary>consume_ticket path: comm_token/pix_token/form/player_session_token/gamecod/validacao/transactionId; the next ticket of the deck is played for the form's wager, its "ticket.total_prize" is won.</summary>
+        private Reply ConsumeTicket(Call call)
+        {
+            string form = call.Rest.Split('/')[2];
+            lock (sync)
+            {
+                JObject ticket;
+                lock (lobby.Deck)
+                    ticket = cabinet.Credit < lobby.Wager || lobby.Deck.Count == 0 ? null : lobby.Deck.Dequeue();
+                if (ticket == null)
+                    return Reply.Json(new { status = "error", message = cabinet.Credit < lobby.Wager ? "not enough credits" : "no tickets left" });
+                int before = cabinet.Credit;
+                cabinet.Credit = before - lobby.Wager + ((int?)ticket.SelectToken("ticket.total_prize") ?? 0);
+                int id = nextTransaction++;
+                return Reply.Json(new
+                {
+                    status = "ok",
+                    serial = 1,
+                    form,
+                    balance = new[] { before, before - lobby.Wager, cabinet.Credit },
+                    ticket_id = id,
+                    ticket,
+                    pixResponse = new { status = "ok", body = JsonConvert.SerializeObject(new { error = 0, message = "", ticketid = id.ToString(), balance = cabinet.Credit }) },
                 });
             }
         }

@@ -18,8 +18,7 @@ namespace StandInServer
             Server server = new Server(port);
             AgentRoutes agent = new AgentRoutes(server);
             CabinetRoutes cabinet = new CabinetRoutes(server, agent);
-            new LobbyRoutes(server);
-            new PixRoutes(server, cabinet);
+            new PixRoutes(server, cabinet, new LobbyRoutes(server));
             // --cabinet SERIAL KEY: a cabinet this server knows, with its security key.
             int at = Array.IndexOf(args, "--cabinet");
             if (at > 0 && at + 2 < args.Length)
@@ -32,6 +31,7 @@ namespace StandInServer
             server.Start();
             Console.WriteLine("Stand-in server on {0} and https://{1}:{2}", server.HttpAddress, Server.SslHost, server.SslPort);
             Console.WriteLine("Queue a notification for the agent: GET {0}/standin/notify/NAME (e.g. kill-app)", server.HttpAddress);
+            Console.WriteLine("A ticket for the next play: POST {0}/standin/lobby/ticket with the ticket's JSON", server.HttpAddress);
             Console.WriteLine("The cabinet's side: GET {0}/standin/cabinet/(credit|vouchers|meters|logs|enable|disable|notify/NAME[/TYPE]|add/SERIAL/KEY)", server.HttpAddress);
             Thread.Sleep(Timeout.Infinite);
             return 0;

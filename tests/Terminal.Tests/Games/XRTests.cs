@@ -8,20 +8,6 @@ using Xunit;
 
 namespace Terminal.Tests.Games
 {
-    /// <summary>A bonus of the scene that counts its starts.</summary>
-    public class XRTestBonus : XR_BonusBase
-    {
-        public int setups;
-
-        public override void Setup() => setups++;
-
-        protected override System.Collections.IEnumerator MainRoutine() { yield break; }
-
-        protected override System.Collections.IEnumerator TransitionInRoutineInternal() { yield break; }
-
-        protected override System.Collections.IEnumerator TransitionOutRoutineInternal() { yield break; }
-    }
-
     /// <summary>The XR controller of a scene holding its grid and layout; its canvas renders through a camera.</summary>
     public class XRTestGame : XRGameController
     {
@@ -37,12 +23,6 @@ namespace Terminal.Tests.Games
             var canvas = (Canvas)typeof(XRGameController).GetField("mainGameUICanvas", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(this);
             canvas.worldCamera = canvas.gameObject.AddComponent<Camera>();
             base.Awake();
-        }
-
-        public void Hand(XR_GridData data)
-        {
-            RefineGridData(data);
-            StartBonus();
         }
     }
 
@@ -108,13 +88,26 @@ namespace Terminal.Tests.Games
         [Fact]
         public void ABonusTicketIsHandedToTheBonusItsIndexNames()
         {
-            var bonuses = Enumerable.Range(0, 3).Select(i => Scene.Load<XRTestBonus>()).ToArray();
+            // The scene fills the game's three bonus places; the five kinds take them in turn,
+            // each loaded afresh, as a bonus runs once until its end (XR_BonusBase.IsPlaying).
+            var kinds = new Func<XR_BonusBase>[] { () => Scene.Load<XR_HnRBonus>(), () => Scene.Load<XRWheelBonus>(), () => Scene.Load<XR_InstantCash>(), () => Scene.Load<XR_PickPotBonus>(), () => Scene.Load<XR_QuickHit>() };
+            XR_BonusBase[] bonuses = kinds.Take(3).Select(kind => kind()).ToArray();
             XRTestGame game = NewGame(bonuses);
-
-            game.Hand(Read(Ticket("\"bonus\":2,\"prizes\":[]")));
-
-            Assert.Equal(new[] { 0, 1, 0 }, bonuses.Select(b => b.setups).ToArray());
-            Assert.True(game.InBonus);
+            // The paytable the scene sets for local play.
+            typeof(ServerData).GetField("localPaytable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(game.ServerData, new PaytableValues());
+            for (int i = 0; i < kinds.Length; i++)
+            {
+                UnityEngine.Object.Destroy(bonuses[i % 3].gameObject);
+                XR_BonusBase bonus = bonuses[i % 3] = kinds[i]();
+                Engine.Tick(0f);
+                game.OnServerTicketArrival("{\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + (i % 3 + 1) + "},\"ticket\":{\"total_prize\":80}}", new[] { 0, 1000 });
+                // What the grid calls when its reveal ends.
+                game.RevealInEnded();
+                for (int frame = 0; frame < 4; frame++)
+                    Engine.Tick(0.5f);
+                Assert.Same(bonus, game.CurrentBonus);
+                Assert.True(XR_BonusBase.IsPlaying);
+            }
             Destroy(game, bonuses);
         }
 
@@ -135,6 +128,10 @@ namespace Terminal.Tests.Games
             foreach (int step in game.WagerAmounts)
                 decrease.Invoke(game.ButtonBar, null);
             Assert.Equal((0, game.WagerAmounts[0]), (game.WagerIndex, changed));
+            // The lobby's load of the game fades the load screen out over it: back to the first wager.
+            increase.Invoke(game.ButtonBar, null);
+            SceneLoader.LoadGame_Routine(null, true).MoveNext();
+            Assert.Equal(0, game.WagerIndex);
             Destroy(game, new XR_BonusBase[0]);
         }
 

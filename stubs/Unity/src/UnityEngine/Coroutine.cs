@@ -12,7 +12,7 @@ namespace UnityEngine
     /// <summary>
     /// A running routine: a yielded IEnumerator runs nested in it, and the routine goes on when
     /// the nested one ends. Yielding null waits a frame, WaitForSeconds waits on Time.time, and a
-    /// Coroutine waits for that one to end.
+    /// Coroutine waits for that one to end; a CustomYieldInstruction holds it at least a frame.
     /// </summary>
     public sealed class Coroutine : YieldInstruction
     {
@@ -55,6 +55,9 @@ namespace UnityEngine
                 if (yielded is IEnumerator nested)
                 {
                     stack.Push(nested);
+                    // A custom yield instruction is first asked in the next frame.
+                    if (nested is CustomYieldInstruction)
+                        return;
                     continue;
                 }
                 if (yielded is WaitForSeconds wait)

@@ -8,8 +8,8 @@ namespace UnityEngine
 {
     /// <summary>
     /// Each Tick is one frame: the clock moves on, Start runs for behaviours new since the last
-    /// frame, then every Update, then the coroutines that are due, then the destroys asked for
-    /// during the frame.
+    /// frame, then FixedUpdate once for each fixed step the clock passed, then every Update, then
+    /// the coroutines that are due, then the destroys asked for during the frame.
     /// </summary>
     public static partial class Engine
     {
@@ -18,6 +18,7 @@ namespace UnityEngine
         private static readonly List<Object> pendingDestroys = new List<Object>();
         private static readonly Stopwatch clock = Stopwatch.StartNew();
         private static double lastTickSeconds = -1;
+        private static float fixedTimeLeft;
         private static bool inFrame;
 
         /// <summary>
@@ -44,6 +45,10 @@ namespace UnityEngine
                             behaviour.SendMessageToSelf("Start");
                         }
                     }
+                    for (fixedTimeLeft += Time.deltaTime; fixedTimeLeft >= Time.fixedDeltaTime; fixedTimeLeft -= Time.fixedDeltaTime)
+                        foreach (MonoBehaviour behaviour in frame)
+                            if (behaviour.isActiveAndEnabled)
+                                behaviour.SendMessageToSelf("FixedUpdate");
                     foreach (MonoBehaviour behaviour in frame)
                         if (behaviour.isActiveAndEnabled)
                             behaviour.SendMessageToSelf("Update");
