@@ -17,6 +17,14 @@ namespace TerminalHost
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stopped = true; };
             Application.targetFrameRate = 60;
             new GameObject("CabinetMain").AddComponent<CabinetMain>();
+            // The bezel lights: their controller picks the board once the cabinet's hardware is up.
+            Scene.Load<CabinetLightManager>();
+            CabinetLightController lights = Scene.Load<CabinetLightController>();
+            Cabinet.gameEvents.registerCallback(e =>
+            {
+                if (e.EventType == com.telbeno.cabinet.events.GameEventType.PREPARED_PERIPHERY)
+                    lights.Initialize();
+            });
             // The lobby's scene: GameTerminal with its screens (hidden until shown) and the UI's event system.
             new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
             Scene.Load<GameTerminal>(terminal => terminal.cabinetIntegration = true, type => type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(GameTerminalScreen<>));
