@@ -29,19 +29,7 @@ namespace Terminal.Tests
         [Fact]
         public void ALightColourSetByTheCabinetReachesTheLedBoardAndTheSimulatorsLightsPanel()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, "simulator"));
-            MainTabController form = null;
-            ManualResetEventSlim shown = new ManualResetEventSlim();
-            Thread ui = new Thread(() =>
-            {
-                form = new MainTabController();
-                form.Shown += (s, e) => shown.Set();
-                System.Windows.Forms.Application.Run(form);
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
-            Assert.True(shown.Wait(30000), "simulator window not shown");
+            MainTabController form = TestRun.OpenSimulator(out Thread ui);
 
             SimpleCabinetHAL hal = new SimpleCabinetHAL();
             Cabinet.HAL = hal;

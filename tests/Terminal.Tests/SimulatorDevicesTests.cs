@@ -20,19 +20,7 @@ namespace Terminal.Tests
         [Fact]
         public void ANoteInsertedOnTheSimulatorIsEscrowedThenStackedThroughTheBridge()
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, "simulator"));
-            MainTabController form = null;
-            ManualResetEventSlim shown = new ManualResetEventSlim();
-            Thread ui = new Thread(() =>
-            {
-                form = new MainTabController();
-                form.Shown += (s, e) => shown.Set();
-                Application.Run(form);
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
-            Assert.True(shown.Wait(30000), "simulator window not shown");
+            MainTabController form = TestRun.OpenSimulator(out Thread ui);
 
             IOEventManager events = new IOEventManager();
             List<IOEvent> received = new List<IOEvent>();

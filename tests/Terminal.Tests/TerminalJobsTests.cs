@@ -46,18 +46,7 @@ namespace Terminal.Tests
             AddRoutes();
             server.Start();
 
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(TestRun.Folder, "simulator"));
-            ManualResetEventSlim shown = new ManualResetEventSlim();
-            ui = new Thread(() =>
-            {
-                simulator = new MainTabController();
-                simulator.Shown += (s, e) => shown.Set();
-                System.Windows.Forms.Application.Run(simulator);
-            });
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.IsBackground = true;
-            ui.Start();
-            Assert.True(shown.Wait(30000), "simulator window not shown");
+            simulator = TestRun.OpenSimulator(out ui);
 
             // The settings the start reads, as README writes them.
             CabinetModel settings = new CabinetModel();

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using com.telbeno.common.log;
+using HardwareSimulator;
+using Xunit;
 
 namespace System.Runtime.CompilerServices
 {
@@ -29,6 +32,28 @@ namespace Terminal.Tests
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryFolder);
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Folder);
             HydraLogger.configure(Path.Combine(Folder, "logs"), "tests");
+        }
+
+        /// <summary>
+        /// Opens the hardware simulator's window on a UI thread of its own, as its program runs it,
+        /// with its settings in this run's folder; closing the window ends the thread.
+        /// </summary>
+        public static MainTabController OpenSimulator(out Thread ui)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Folder, "simulator"));
+            MainTabController form = null;
+            ManualResetEventSlim shown = new ManualResetEventSlim();
+            ui = new Thread(() =>
+            {
+                form = new MainTabController();
+                form.Shown += (s, e) => shown.Set();
+                System.Windows.Forms.Application.Run(form);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.IsBackground = true;
+            ui.Start();
+            Assert.True(shown.Wait(30000), "simulator window not shown");
+            return form;
         }
 
         public static string NewFolder()
