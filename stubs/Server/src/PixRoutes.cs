@@ -122,12 +122,13 @@ namespace StandInServer
         {
             string form = call.Rest.Split('/')[2];
             lock (sync)
+            lock (lobby.Deck)
             {
-                JObject ticket;
-                lock (lobby.Deck)
-                    ticket = cabinet.Credit < lobby.Wager || lobby.Deck.Count == 0 ? null : lobby.Deck.Dequeue();
-                if (ticket == null)
-                    return Reply.Json(new { status = "error", message = cabinet.Credit < lobby.Wager ? "not enough credits" : "no tickets left" });
+                if (cabinet.Credit < lobby.Wager)
+                    return Reply.Json(new { status = "error", message = "not enough credits" });
+                if (lobby.Deck.Count == 0)
+                    return Reply.Json(new { status = "error", message = "no tickets left" });
+                JObject ticket = lobby.Deck.Dequeue();
                 int before = cabinet.Credit;
                 cabinet.Credit = before - lobby.Wager + ((int?)ticket.SelectToken("ticket.total_prize") ?? 0);
                 int id = nextTransaction++;
