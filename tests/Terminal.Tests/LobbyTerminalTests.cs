@@ -97,7 +97,6 @@ namespace Terminal.Tests
         public void CashOutFromTheLobbyPrintsAVoucherOfTheCredit()
         {
             t.InLobby();
-            Cabinet.HAL.billacceptor.enable(true);
             t.RunUntil(() => Cabinet.HAL.billacceptor.status() == com.telbeno.common.io.BillAcceptorStatus.ENABLED);
             int before = Cabinet.model.credit_meter;
             t.OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());

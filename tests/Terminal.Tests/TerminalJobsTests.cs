@@ -117,15 +117,11 @@ namespace Terminal.Tests
         }
 
         /// <summary>
-        /// Waits for CABINET_ENABLED, then turns the bill acceptor on as the game does.
+        /// Waits for CABINET_ENABLED and the bill acceptor that the cabinet turns on with it.
         /// </summary>
         public void Enabled()
         {
-            RunUntil(() => Cabinet.FSM.isInState(CabinetState.CABINET_ENABLED));
-            // Off and on again: the simulator keeps a note it was told to return in escrow.
-            Cabinet.HAL.billacceptor.enable(false);
-            Cabinet.HAL.billacceptor.enable(true);
-            RunUntil(() => Cabinet.HAL.billacceptor.status() == com.telbeno.common.io.BillAcceptorStatus.ENABLED);
+            RunUntil(() => Cabinet.FSM.isInState(CabinetState.CABINET_ENABLED) && Cabinet.HAL.billacceptor.status() == BillAcceptorStatus.ENABLED);
             // The status may come from an earlier enable: let the simulator take the last toggle.
             Engine.Run(() => false, TimeSpan.FromMilliseconds(500));
         }

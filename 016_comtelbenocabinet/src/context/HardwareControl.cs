@@ -12,7 +12,7 @@ namespace com.telbeno.cabinet.context
     /// <summary>
     /// Who gets the cabinet's buttons and keys. Contexts are held in the order they were entered,
     /// and the last one entered and not yet left owns them: only its callback gets the events.
-    /// CABINET_ENABLED is a state flag, never the owner.
+    /// CABINET_ENABLED is a state flag, never the owner; the bill acceptor is on while it is held.
     /// Entering a held context again moves it to the top with the new callback.
     /// </summary>
     public class HardwareControl
@@ -28,6 +28,7 @@ namespace com.telbeno.cabinet.context
         private readonly List<HeldContext> contexts = new List<HeldContext>();
         private readonly ControlState state = new ControlState();
         private bool hardwareInitialized;
+        private bool billAcceptorEnabled;
         private Func<int> credits;
         private Func<int> wager;
         private int lastCredits;
@@ -131,6 +132,13 @@ namespace com.telbeno.cabinet.context
                 Cabinet.HAL.buttons.buttonLight(ButtonAction.CASHOUT, state.cashoutActive);
                 Cabinet.HAL.buttons.buttonLight(ButtonAction.SELECT, state.selectActive);
                 Cabinet.HAL.buttons.buttonLight(ButtonAction.OPTION, state.selectActive);
+            }
+
+            // The bill acceptor takes notes and vouchers only while the cabinet is enabled.
+            if (hardwareInitialized && Cabinet.HAL.billacceptor != null && billAcceptorEnabled != enabled)
+            {
+                billAcceptorEnabled = enabled;
+                Cabinet.HAL.billacceptor.enable(enabled);
             }
 
             if (ContextOwner == ControlContext.LOBBY_IDLE && Cabinet.model != null && Cabinet.model.reactivateDeviceRequested)
