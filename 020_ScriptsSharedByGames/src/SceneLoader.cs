@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Lobby;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Loads the games' scenes behind the load screen; OnLoadScreenFadeStartEvent tells that the load
@@ -11,14 +12,11 @@ public static class SceneLoader
     public static event Action OnLoadScreenFadeStartEvent;
 
     /// <summary>
-    /// The game whose scene was asked for last (the engine loads it).
+    /// Loads the game's scene, named after the game, beside the lobby's.
     /// </summary>
-    public static LobbyGameData RequestedGame { get; private set; }
-
     public static IEnumerator LoadGame_Routine(LobbyGameData game, bool showLoadScreen)
     {
-        RequestedGame = game;
+        yield return SceneManager.LoadSceneAsync(game.gameTitle, LoadSceneMode.Additive);
         if (showLoadScreen) OnLoadScreenFadeStartEvent?.Invoke();
-        yield break;
     }
 }

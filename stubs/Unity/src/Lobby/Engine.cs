@@ -436,7 +436,6 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine.Networking { internal class NamespaceHolder { } }
 namespace UnityEngine.Rendering { internal class NamespaceHolder { } }
-namespace UnityEngine.SceneManagement { internal class NamespaceHolder { } }
 namespace UnityEngine.Serialization { internal class NamespaceHolder { } }
 namespace DG.Tweening { internal class NamespaceHolder { } }
 namespace NaughtyAttributes { internal class NamespaceHolder { } }

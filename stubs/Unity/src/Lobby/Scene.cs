@@ -1,29 +1,47 @@
 // Stands in for the engine's scene files: the terminal's scene is built from its root script, as the engine would load it with every reference set.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
 {
     public static class Scene
     {
+        private static readonly Dictionary<string, Func<Component>> build = new Dictionary<string, Func<Component>>();
+
+        /// <summary>
+        /// Adds a scene to the build under its name: SceneManager loads it by that name with load,
+        /// which gives the scene's root.
+        /// </summary>
+        public static void Register(string name, Func<Component> load)
+        {
+            build[name] = load;
+        }
+
+        internal static Component LoadByName(string name)
+        {
+            return build.TryGetValue(name, out Func<Component> load) ? load() : null;
+        }
+
         /// <summary>
         /// Loads a scene whose root object holds a T. Each serialized field (public or
         /// [SerializeField]) of a script in it that is left empty and holds a component or a game
         /// object gets one of its own, a child of the field's object, filled the same way; a script
         /// type met again gets the one made first, as scene objects point at one another, while
-        /// texts, images, buttons and bare game objects are each their own. All fields are set
+        /// texts, images, buttons, canvas groups and bare game objects are each their own. All fields are set
         /// before any Awake runs (the root's own values by setUp); the objects whose script
-        /// startsInactive names are loaded inactive.
+        /// startsInactive names are loaded inactive. A field of a type that one of placed derives
+        /// from gets that one (the scene's concrete script); a canvas renders through a camera.
         /// </summary>
-        public static T Load<T>(Action<T> setUp = null, Func<Type, bool> startsInactive = null) where T : Component
+        public static T Load<T>(Action<T> setUp = null, Func<Type, bool> startsInactive = null, params Type[] placed) where T : Component
         {
             var shared = new Dictionary<Type, Component>();
             var created = new List<Component>();
             var root = (T)Create(typeof(T), null, shared, created, startsInactive);
             setUp?.Invoke(root);
             for (int i = 0; i < created.Count; i++)
-                Fill(created[i], shared, created, startsInactive);
+                Fill(created[i], shared, created, startsInactive, placed);
             foreach (Component component in created)
                 if (component is MonoBehaviour behaviour)
                     Engine.Register(behaviour);
@@ -50,7 +68,7 @@ namespace UnityEngine
 
         private static bool IsWidget(Type type)
         {
-            return typeof(UI.Graphic).IsAssignableFrom(type) || typeof(UI.Selectable).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type);
+            return typeof(UI.Graphic).IsAssignableFrom(type) || typeof(UI.Selectable).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type) || type == typeof(CanvasGroup);
         }
 
         private static Component Create(Type type, Transform parent, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive)
@@ -63,13 +81,15 @@ namespace UnityEngine
             component.gameObject = gameObject;
             component.name = gameObject.name;
             gameObject.components.Add(component);
+            if (component is Canvas canvas)
+                canvas.worldCamera = gameObject.AddComponent<Camera>();
             if (!IsWidget(type))
                 shared[type] = component;
             created.Add(component);
             return component;
         }
 
-        private static void Fill(Component component, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive)
+        private static void Fill(Component component, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive, Type[] placed)
         {
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
             {
@@ -83,11 +103,13 @@ namespace UnityEngine
                         child.transform.SetParent(component.transform);
                         field.SetValue(component, child);
                     }
-                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && !field.FieldType.ContainsGenericParameters)
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.ContainsGenericParameters
+                        && (!field.FieldType.IsAbstract || placed.Any(field.FieldType.IsAssignableFrom)))
                     {
-                        field.SetValue(component, shared.TryGetValue(field.FieldType, out Component existing)
+                        Type script = placed.FirstOrDefault(field.FieldType.IsAssignableFrom) ?? field.FieldType;
+                        field.SetValue(component, shared.TryGetValue(script, out Component existing)
                             ? existing
-                            : Create(field.FieldType, component.transform, shared, created, startsInactive));
+                            : Create(script, component.transform, shared, created, startsInactive));
                     }
                     else
                     {
