@@ -25,9 +25,15 @@ namespace com.telbeno.cabinet.fsm
             currentState?.onStateUpdate(Time.deltaTime);
         }
 
+        /// <summary>
+        /// Hands the event to the current state; a game selected in the lobby is then entered, in
+        /// IN_GAME_ENABLED while it loads.
+        /// </summary>
         public void DispatchEventInStates(GameEventType eventType, object data = null)
         {
             currentState?.processInternalEvents(new GameStateEvent(eventType, data));
+            if (eventType == GameEventType.SELECT_GAME)
+                transition(GameState.IN_GAME_ENABLED);
         }
     }
 }

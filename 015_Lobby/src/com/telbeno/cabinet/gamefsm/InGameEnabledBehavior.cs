@@ -1,6 +1,7 @@
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using UnityEngine.SceneManagement;
 
 namespace com.telbeno.cabinet.gamefsm
 {
@@ -25,7 +26,7 @@ namespace com.telbeno.cabinet.gamefsm
 
         public override void processInternalEvents(GameStateEvent eventObj)
         {
-            if (eventObj.EventType == GameEventType.REQUEST_LOBBY_EXIT)
+            if (eventObj.EventType == GameEventType.REQUEST_LOBBY_EXIT || eventObj.EventType == GameEventType.REQUEST_LOBBY)
                 goToLobby();
             else
                 base.processInternalEvents(eventObj);
@@ -50,9 +51,18 @@ namespace com.telbeno.cabinet.gamefsm
             Cabinet.gameEvents.unregisterCallback(handleCommonGameEvents);
         }
 
+        /// <summary>
+        /// The game is left (checkAndGoToLobby): its scene is unloaded and the lobby comes back.
+        /// </summary>
         protected void OnGameEvent(GameEvent gameEvent)
         {
             handleCommonGameEvents(gameEvent);
+            if (gameEvent.EventType == GameEventType.EXIT_GAME_REQUEST)
+            {
+                SceneManager.UnloadSceneAsync(gameTerminal.SelectedGame);
+                gameTerminal.GameController = null;
+                Cabinet.gameFSM.transition(GameState.LOBBY);
+            }
         }
 
         protected void TakeGameRecall(string nameContext, float delay)
