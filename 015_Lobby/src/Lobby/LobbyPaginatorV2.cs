@@ -3,8 +3,9 @@ using UnityEngine;
 
 namespace Lobby {
 /// <summary>
-/// Passes hot and top genre lists from LobbyGamesHandler to their containers and controls whether
-/// their icons accept input.
+/// Passes hot and top genre lists from LobbyGamesHandler to their containers, and all its games to
+/// the container whose icons the button cycler steps through, and controls whether their icons
+/// accept input.
 /// </summary>
 public class LobbyPaginatorV2 : MonoBehaviour
 {
@@ -21,6 +22,7 @@ public class LobbyPaginatorV2 : MonoBehaviour
     [Header("Genre containers")]
     [SerializeField] private LobbyHotGamesContainer hotGamesContainer;
     [SerializeField] private LobbyTopGamesContainer topGamesContainer;
+    [SerializeField] private LobbyIconsStaticContainer cyclerGamesContainer;
 
     private bool forcedDisable = false;
 
@@ -33,6 +35,7 @@ public class LobbyPaginatorV2 : MonoBehaviour
         {
             lobbyGamesHandler.onHotGamesListUpdated  += OnHotGamesUpdated;
             lobbyGamesHandler.onTopGamesListUpdated  += OnTopGamesUpdated;
+            lobbyGamesHandler.onGamesListUpdated     += cyclerGamesContainer.SetGamesList;
         }
         else
             Debug.LogWarning("[LobbyPaginatorV2] lobbyGamesHandler is not assigned. Genre updates will be ignored.");
