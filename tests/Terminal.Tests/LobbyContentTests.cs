@@ -67,8 +67,8 @@ namespace Terminal.Tests
             t.RunUntil(() => Handler.games.Count == 3);
             LobbyGameIcon icon = t.terminal.lobbyUI.lobbyPaginator.TopGamesContainer.GetSpawnedIcons().First(i => i.GameData.gameTitle == "CT");
             icon.EnterGame();
-            Assert.Equal("CT", SceneLoader.RequestedGame.gameTitle);
             Assert.Equal("CT", t.terminal.SelectedGame);
+            t.PlaysThenLeaves<CT.CTGameController>();
         }
 
         [Fact]

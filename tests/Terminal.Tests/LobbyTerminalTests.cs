@@ -14,7 +14,7 @@ using StandInServer;
 using Xunit;
 using Engine = UnityEngine.Engine;
 using GameObject = UnityEngine.GameObject;
-using Scene = UnityEngine.Scene;
+using Object = UnityEngine.Object;
 
 namespace Terminal.Tests
 {
@@ -32,9 +32,8 @@ namespace Terminal.Tests
 
         public LobbyFixture() : base(Serial)
         {
-            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-            // As the host loads the scene: the screens start hidden.
-            terminal = Scene.Load<GameTerminal>(gt => gt.cabinetIntegration = true, type => type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(GameTerminalScreen<>));
+            terminal = TerminalHost.Scenes.LoadLobby();
+            TerminalHost.Scenes.RegisterGames();
         }
 
         protected override void AddRoutes()
@@ -57,6 +56,18 @@ namespace Terminal.Tests
             RunUntil(() => Cabinet.FSM.isInState(CabinetState.CABINET_ENABLED) && Cabinet.gameFSM.isInState(GameState.LOBBY)
                 && Cabinet.hardwareControl.containsAny(ControlContext.LOBBY));
         }
+
+        /// <summary>Waits for the game's controller in its idle state, where it stays, then goes back to the lobby, which unloads the game.</summary>
+        public void PlaysThenLeaves<T>() where T : AbstractGameController
+        {
+            RunUntil(() => Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE));
+            Assert.False(Engine.Run(() => !Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE), TimeSpan.FromSeconds(1)), "the game was left");
+            T game = Assert.IsType<T>(AbstractGameController.Instance);
+            terminal.RequestLobby();
+            InLobby();
+            RunUntil(() => AbstractGameController.Instance == null);
+            Assert.False(game);
+        }
     }
 
     [Collection("Simulator ports")]
@@ -75,6 +86,22 @@ namespace Terminal.Tests
             t.InLobby();
             Assert.False(t.screens.startupScreen.IsActive);
             Assert.True(Cabinet.hardwareControl.containsAny(ControlContext.CABINET_ENABLED));
+        }
+
+        [Fact]
+        public void TheCabinetsButtonsPickAGameInTheLobbyAndLoadIt()
+        {
+            t.InLobby();
+            t.RunUntil(() => Object.FindObjectOfType<Lobby.LobbyGamesHandler>().games.Count == 3);
+            foreach (string button in new[] { "BUTTON2", "BUTTON3" })
+                t.OnSimulator(c =>
+                {
+                    CheckBox box = c.OfType<CheckBox>().First(x => x.Text == button);
+                    box.Checked = true;
+                    box.Checked = false;
+                });
+            t.PlaysThenLeaves<XR.XRGameController>();
+            Assert.Equal("XR", t.terminal.SelectedGame);
         }
 
         [Fact]

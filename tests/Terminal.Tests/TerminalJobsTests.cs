@@ -53,6 +53,7 @@ namespace Terminal.Tests
             settings.profile.Value = "simulator";
             settings.serial_number.Value = serial;
             settings.security_key.Value = "first-key";
+            settings.enrolled.Value = true;
             settings.lastSDResponse.Value = new WebClient().DownloadString(server.HttpAddress + "/config/cab-" + serial + ".json");
 
             new GameObject("CabinetMain").AddComponent<CabinetMain>();

@@ -25,9 +25,8 @@ namespace TerminalHost
                 if (e.EventType == com.telbeno.cabinet.events.GameEventType.PREPARED_PERIPHERY)
                     lights.Initialize();
             });
-            // The lobby's scene: GameTerminal with its screens (hidden until shown) and the UI's event system.
-            new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
-            Scene.Load<GameTerminal>(terminal => terminal.cabinetIntegration = true, type => type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(GameTerminalScreen<>));
+            Scenes.LoadLobby();
+            Scenes.RegisterGames();
             Engine.Run(() => stopped);
             Engine.Quit();
         }
