@@ -130,7 +130,8 @@ namespace Terminal.Tests.Games
             Assert.Equal((0, game.WagerAmounts[0]), (game.WagerIndex, changed));
             // The lobby's load of the game fades the load screen out over it: back to the first wager.
             increase.Invoke(game.ButtonBar, null);
-            SceneLoader.LoadGame_Routine(null, true).MoveNext();
+            System.Collections.IEnumerator load = SceneLoader.LoadGame_Routine(new Lobby.LobbyGameData { gameTitle = "" }, true);
+            while (load.MoveNext()) { }
             Assert.Equal(0, game.WagerIndex);
             Destroy(game, new XR_BonusBase[0]);
         }
