@@ -8,7 +8,7 @@ namespace StandInServer
 {
     /// <summary>
     /// lobby_information lists Games in order (the first one marked POPULAR); game_information
-    /// answers one form of the game asked for, with no bonus games and no flares. Every form
+    /// answers one form of the game asked for, with no bonus games, no flares and an empty paytable. Every form
     /// costs Wager a play and draws the next ticket of Deck (POST /standin/lobby/ticket adds one).
     /// </summary>
     public class LobbyRoutes
@@ -35,7 +35,7 @@ namespace StandInServer
                 return Reply.Json(new
                 {
                     status = "ok",
-                    pulltab_games = new[] { new { form = title + "-1", title, wager = Wager, serial = 1, rtp = "90", opened_time = DateTime.UtcNow.ToString("o"), bonusgames = new object[0], flare = new object[0], logicData = new { }, inputDef = new { } } },
+                    pulltab_games = new[] { new { form = title + "-1", title, wager = Wager, serial = 1, rtp = "90", opened_time = DateTime.UtcNow.ToString("o"), bonusgames = new object[0], flare = new object[0], logicData = new { paytable = new { prizes = new object[0] } }, inputDef = new { } } },
                     bingo_games = new object[0],
                     forms = new[] { title + "-1" },
                 });
