@@ -94,6 +94,22 @@ namespace Terminal.Tests
         }
 
         [Fact]
+        public void StartDropFromTheLongPollShowsTheDropScreenUntilTheCashboxDoorIsOpenedAndClosed()
+        {
+            t.InLobby();
+            Func<IEnumerable<Control>, CheckBox> cashbox = c => c.OfType<GroupBox>().First(g => g.Text.StartsWith("CASHBOX")).Controls.OfType<CheckBox>().First();
+            t.cabinet.QueueNotification("START_DROP");
+            t.RunUntil(() => Cabinet.FSM.isInState(CabinetState.DROP) && Cabinet.gameFSM.isInState(GameState.DROP)
+                && t.screens.dropScreen.IsActive && t.screens.dropScreen.status.text == "WAIT_STACKER_OPEN");
+            t.OnSimulator(c => cashbox(c).Checked = true);
+            t.RunUntil(() => t.screens.dropScreen.status.text == "WAIT_DROP_END");
+            t.OnSimulator(c => cashbox(c).Checked = false);
+            t.InLobby();
+            Assert.Contains(LogHelper.readHistoricalLog(), line => line.EndsWith("DROP FINISHED"));
+            Assert.False(t.screens.dropScreen.IsActive);
+        }
+
+        [Fact]
         public void CashOutFromTheLobbyPrintsAVoucherOfTheCredit()
         {
             t.InLobby();

@@ -436,6 +436,16 @@ namespace com.telbeno.cabinet.fsm
                     {
                         Cabinet.gameEvents.dispatch(GameEventType.GAME_LOBBY_INFO_CHANGED);
                     }
+                    else if (genericNotification.nameEnum == GenericNotificationType.START_DROP)
+                    {
+                        // From CABINET_ENABLED the drop starts at once; otherwise it waits for the
+                        // next ticket the server confirms (PENDING_TICKET_CONFIRMATION).
+                        Cabinet.model.dropRequested = true;
+                        if (Cabinet.FSM.isInState(CabinetState.CABINET_ENABLED))
+                        {
+                            Cabinet.FSM.Go(CabinetState.DROP);
+                        }
+                    }
 
                     break;
 

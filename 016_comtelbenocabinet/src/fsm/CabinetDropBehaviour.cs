@@ -27,6 +27,7 @@ namespace com.telbeno.cabinet.fsm
             Cabinet.gameEvents.registerCallback(OnGameEvent);
             Cabinet.hardwareControl.contextEnter(ControlContext.DROP);
             Cabinet.gameEvents.dispatch(GameEventType.GAME_GO_TO_DROP);
+            Cabinet.gameEvents.dispatch(GameEventType.GAME_DROP_STATUS_UPDATED, Cabinet.status.currentDropPhase.ToString());
         }
 
         private void OnGameEvent(GameEvent gameEvent)
@@ -43,7 +44,7 @@ namespace com.telbeno.cabinet.fsm
                 if (ioEvent.EventType == IOEventType.DOOR_OPENED && Cabinet.status.currentDropPhase == DropPhase.WAIT_STACKER_OPEN)
                 {
                     Cabinet.status.currentDropPhase = DropPhase.WAIT_DROP_END;
-                    Cabinet.gameEvents.dispatch(GameEventType.GAME_DROP_STATUS_UPDATED, Cabinet.status.currentDropPhase);
+                    Cabinet.gameEvents.dispatch(GameEventType.GAME_DROP_STATUS_UPDATED, Cabinet.status.currentDropPhase.ToString());
                 }
                 else if (ioEvent.EventType == IOEventType.DOOR_CLOSED && Cabinet.status.currentDropPhase == DropPhase.WAIT_DROP_END)
                 {

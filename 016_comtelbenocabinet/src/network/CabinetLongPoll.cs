@@ -156,6 +156,10 @@ namespace com.telbeno.cabinet.network
                             // the other FSM notifications here use DispatchEventInStates.
                             Cabinet.FSM.DispatchInAllStates(stateEvent);
                             break;
+                        case "START_DROP":
+                            // A generic notification under its own name, as "EBD-now" hands one on.
+                            Cabinet.FSM.DispatchEventInStates(CabinetStateEventType.GENERIC_NOTIFICATION, new GenericNotification { name = notification.notification }, Guid.NewGuid());
+                            break;
                         case "bigwin":
                             Cabinet.gameEvents.dispatch<object>(GameEventType.GAME_BIG_WIN, null);
                             break;
