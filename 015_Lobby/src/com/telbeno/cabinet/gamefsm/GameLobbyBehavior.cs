@@ -269,9 +269,9 @@ namespace com.telbeno.cabinet.gamefsm {
           logger.PLAYER_DEBUG(LogCategory.NULL,
                               "Cabinet reactivated, probably after a server failure");
           Cabinet.gameEvents.dispatch(GameEventType.TILT_UNLOCK);
-          // Only a false payload sends the lobby to bundle preparation. With true it stays in the
-          // lobby after the tilt unlock.
-          if (!(bool)gameEvent.Data) {
+          // Only a true payload keeps the lobby after the tilt unlock. Without one (the cabinet's
+          // enable sends none) or with false it goes to bundle preparation, as the other states do.
+          if (gameEvent.Data == null || !(bool)gameEvent.Data) {
             Cabinet.gameFSM.transition(GameState.GAME_PREPARE_BUNDLES);
           }
           break;
