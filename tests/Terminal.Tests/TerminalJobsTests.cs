@@ -259,6 +259,11 @@ namespace Terminal.Tests
             Assert.Equal(CabinetDisableReasonType.TERMINAL_DISABLED, Cabinet.status.currentDisabledReason.type);
             t.cabinet.SetEnabled(true);
             t.Enabled();
+            // The long poll runs again: a notification queued now reaches the cabinet.
+            int meters;
+            lock (t.cabinet.Meters) meters = t.cabinet.Meters.Count;
+            t.cabinet.QueueNotification("meter-snapshot");
+            t.RunUntil(() => { lock (t.cabinet.Meters) return t.cabinet.Meters.Count > meters; });
         }
     }
 }

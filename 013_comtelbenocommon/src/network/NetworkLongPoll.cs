@@ -67,9 +67,8 @@ namespace com.telbeno.common.network
         {
             pollingEnabled = false;
             logger.INFO(LogCategory.LONG_POLL, "Stopped polling");
-            // Clears scheduled sends. A request already sent still gets its reply, which then ends
-            // the chain.
-            scheduler.Clear();
+            // A scheduled send or a request already sent ends the chain when it finds polling
+            // stopped, and a StartPolling before then continues that chain.
         }
 
 
@@ -165,6 +164,10 @@ namespace com.telbeno.common.network
                     networkManager.CALL<string>("server", "long_poll", null, null, null,
                         pollData.toJson(), 2, 5000,
                         180000);
+                }
+                else
+                {
+                    requestPending = false;
                 }
             }, false);
         }
