@@ -100,6 +100,7 @@ namespace com.telbeno.cabinet.io.Persistence
         public bool TryGetValue(out long value)
         {
             value = 0L;
+            lock (PersistedInRegistry.keyLock)
             using (var key = openKey())
             {
                 object text = key.GetValue(name);

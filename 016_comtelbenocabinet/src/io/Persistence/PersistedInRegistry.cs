@@ -6,6 +6,17 @@ using Newtonsoft.Json;
 
 namespace com.telbeno.cabinet.io.Persistence
 {
+    public static class PersistedInRegistry
+    {
+        /// <summary>
+        /// Held while a value's key is open. Mono's registry shares one handle among all open
+        /// RegistryKey objects of a path, and disposing one marks the others deleted (SetValue
+        /// throws, GetValue gives null), so no thread (e.g. a sender reading the serial) may
+        /// dispose a key another thread is using.
+        /// </summary>
+        public static readonly object keyLock = new object();
+    }
+
     /// <summary>
     /// A named value in a registry key, read on every get and written on every set. Until it is
     /// first set, get returns the default. The key is the game terminal's (SOFTWARE\TelbeNo\Game
@@ -39,6 +50,7 @@ namespace com.telbeno.cabinet.io.Persistence
         {
             get
             {
+                lock (PersistedInRegistry.keyLock)
                 using (RegistryKey key = openKey())
                 {
                     object text = key.GetValue(name);
@@ -47,6 +59,7 @@ namespace com.telbeno.cabinet.io.Persistence
             }
             set
             {
+                lock (PersistedInRegistry.keyLock)
                 using (RegistryKey key = openKey())
                 {
                     string text = toText(value);
