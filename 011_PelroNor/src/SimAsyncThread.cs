@@ -142,14 +142,14 @@ namespace PelroNor
                                                 {
                                                     // The value named by Program.windowsUpdates is set
                                                     // to "1" here and to "0" for windows-update-off.
-                                                    Utilities.setRegistryEntry(@"SOFTWARE\TelbeNo", Program.windowsUpdates, "1");
+                                                    Utilities.setRegistryEntry(Program.baseRegistryKey, Program.windowsUpdates, "1");
                                                     Program.receivedEnableWindowsUpdates = true;
                                                     Utilities.checkWindowsUpdates();
                                                     Program.wuMFR.activateResp = null;
                                                 }
                                                 else if (responseType == "windows-update-off")
                                                 {
-                                                    Utilities.setRegistryEntry(@"SOFTWARE\TelbeNo", Program.windowsUpdates, "0");
+                                                    Utilities.setRegistryEntry(Program.baseRegistryKey, Program.windowsUpdates, "0");
                                                     Program.receivedDisableWindowsUpdates = true;
                                                     Utilities.checkWindowsUpdates();
                                                     Program.wuMFR.activateResp = null;

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Microsoft.Win32;
 using Newtonsoft.Json;
 using PelroNor;
 using Xunit;
@@ -85,6 +87,45 @@ namespace PelroNor.Tests
             AgentFixture.WaitFor(() => !Program.receivedStopCommand, 90, "restart-app to start the app");
             AgentFixture.WaitFor(() => run.AppIds().Length > 0, 5, "the app");
             Assert.Single(run.AppIds());
+        }
+
+        [Fact]
+        public void WindowsUpdateOffStopsTheUpdateService()
+        {
+            run.WaitForActive();
+            // The update service as Windows installs it: automatic start.
+            using (RegistryKey service = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\wuauserv"))
+                service.SetValue("Start", 2);
+            TraceLines trace = new TraceLines();
+            Trace.Listeners.Add(trace);
+            try
+            {
+                run.Routes.QueueNotification("windows-update-off");
+                // Mono has no service control, so the stop branch ends in its error line.
+                AgentFixture.WaitFor(() => trace.Contains("stopWindowsUpdates"), 60, "the stop branch");
+            }
+            finally
+            {
+                Trace.Listeners.Remove(trace);
+            }
+            run.WaitForActive();
+        }
+
+        private class TraceLines : TraceListener
+        {
+            private readonly List<string> lines = new List<string>();
+
+            public override void Write(string message) => WriteLine(message);
+
+            public override void WriteLine(string message)
+            {
+                lock (lines) lines.Add(message);
+            }
+
+            public bool Contains(string text)
+            {
+                lock (lines) return lines.Exists(line => line.Contains(text));
+            }
         }
 
         [Fact]
