@@ -29,6 +29,10 @@ namespace com.telbeno.common.utils
         /// Counts every job ever added and is the progress denominator.
         /// </summary>
         private float total = 0;
+        /// <summary>
+        /// Jobs that have run to their end (or thrown).
+        /// </summary>
+        private int finished = 0;
 
         public bool wasInterrupted = false;
 
@@ -82,8 +86,9 @@ namespace com.telbeno.common.utils
             // 2 processing reports 8 of 10, or 0.8.
             var processingWorkers = workers.Count(x => x.processing);
             // With nothing added the loop is skipped, so the callback never divides by a zero
-            // total.
-            while (jobQueue.Count > 0 || processingWorkers > 0)
+            // total. The finished count, not the queue and the processing flags, ends the wait: a
+            // worker that has taken the last job may not have flagged itself yet.
+            while (finished < total && !wasInterrupted)
             {
                 Thread.Sleep(250);
                 float done = Math.Min(total, total - jobQueue.Count + processingWorkers);
@@ -92,7 +97,7 @@ namespace com.telbeno.common.utils
                 processingWorkers = workers.Count(x => x.processing);
 
                 // interruptCondition must be non-null. stop runs at most once, and it clears
-                // workers and empties the queue, so the loop then ends.
+                // workers and empties the queue, and the loop then ends.
                 if (this.interruptCondition.Invoke() && wasInterrupted == false)
                 {
                     wasInterrupted = true;
@@ -137,6 +142,7 @@ namespace com.telbeno.common.utils
                         {
                             logger.EXCEPTION(LogCategory.WORKER, ex);
                         }
+                        Interlocked.Increment(ref manager.finished);
                     }
 
                     // Cleared on every pass, including passes where no job was taken.
