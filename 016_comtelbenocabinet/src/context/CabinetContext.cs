@@ -79,7 +79,7 @@ namespace com.telbeno.cabinet.context
         SPIN = PLAYING,
 
         // The names the CT game (007) uses
-        Game = GAME,
+        Game = GAME_IDLE,
         Autoplay = WARNING + 1,
         SKIP_BONUS,
         TAP_TO_CONTINUE,
@@ -94,7 +94,7 @@ namespace com.telbeno.cabinet.context
         MANUAL_BONUS,
 
         // The names the XR game (001) uses
-        game = GAME,
+        game = GAME_IDLE,
         select = MANUAL_BONUS + 1,
         BonusGame,
         BonusGame_Introduction,
@@ -127,8 +127,8 @@ namespace com.telbeno.cabinet.context
         ButtonHeld = STATE_UPDATE + 1,
 
         // The names the ZR game (002) uses
-        CASH_PRIMARY_BUTTON = ButtonHeld + 1,
-        LONG_PRESS_EVENT,
+        CASH_PRIMARY_BUTTON = BUTTON_DOWN,
+        LONG_PRESS_EVENT = ButtonHeld + 1,
 
         // The names the XR game (001) uses
         STATE_CHANGED = STATE_UPDATE,

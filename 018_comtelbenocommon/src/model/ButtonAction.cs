@@ -30,15 +30,15 @@ namespace com.telbeno.common.model
         RELEASE,
 
         // The names the ZR game (002) uses
-        CASH_OUT_SINGLE_PRESS = RELEASE + 1,
-        CASH_OUT_LONG_PRESS,
+        CASH_OUT_SINGLE_PRESS = CASHOUT,
+        CASH_OUT_LONG_PRESS = RELEASE + 2,
         CASH_INSERT_BETWEEN_GAMES,
-        CASH_INSERT_START_GAME,
+        CASH_INSERT_START_GAME = SELECT,
 
         // The names the XR game (001) uses
         TAKE_PRIZE = CASHOUT,
         PLAY = SELECT,
-        AUTOPLAY = CASH_INSERT_START_GAME + 1,
+        AUTOPLAY = CASH_INSERT_BETWEEN_GAMES + 2,
         TOUCH,
         CLICK,
         LEFT_CLICK,
