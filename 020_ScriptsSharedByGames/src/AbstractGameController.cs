@@ -125,8 +125,9 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
             layout.OnWinOutputRollupEndedEvent += OnPrizeShown;
         if (buttonBar != null)
         {
-            // The button bar's requests: a play, and the wager one step along the list.
+            // The button bar's requests: a play, the wager one step along the list, and the lobby.
             buttonBar.OnPlayActionEvent += () => PlayLocalGame();
+            buttonBar.OnReturnToLobbyActionEvent += () => gameTerminal.RequestLobby();
             buttonBar.OnIncreaseWagerActionEvent += () => ChangeWager(WagerIndex + 1);
             buttonBar.OnDecreaseWagerActionEvent += () => ChangeWager(WagerIndex - 1);
         }

@@ -28,7 +28,9 @@ namespace com.telbeno.cabinet.gamefsm
         {
             if (eventObj.EventType == GameEventType.REQUEST_LOBBY_EXIT || eventObj.EventType == GameEventType.REQUEST_LOBBY)
                 goToLobby();
-            else
+            // The cabinet hands the game's own play request back once it has started it: it goes
+            // no further (the bus would hand it to the cabinet again).
+            else if (eventObj.EventType != GameEventType.REQUEST_NEXT_PLAY)
                 base.processInternalEvents(eventObj);
         }
 
