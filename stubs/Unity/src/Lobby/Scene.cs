@@ -28,8 +28,9 @@ namespace UnityEngine
         /// Loads a scene whose root object holds a T. Each serialized field (public or
         /// [SerializeField]) of a script in it that is left empty and holds a component or a game
         /// object gets one of its own, a child of the field's object, filled the same way; a script
-        /// type met again gets the one made first, as scene objects point at one another, while
-        /// texts, images, buttons, canvas groups and bare game objects are each their own. All fields are set
+        /// type met again in another script gets the one made first, as scene objects point at one
+        /// another, while texts, images, buttons, canvas groups, bare game objects and a script's
+        /// second field of one type (a bar's buttons) are each their own. All fields are set
         /// before any Awake runs (the root's own values by setUp); the objects whose script
         /// startsInactive names are loaded inactive. A field of a type that one of placed derives
         /// from gets that one (the scene's concrete script); a canvas renders through a camera.
@@ -83,7 +84,7 @@ namespace UnityEngine
             gameObject.components.Add(component);
             if (component is Canvas canvas)
                 canvas.worldCamera = gameObject.AddComponent<Camera>();
-            if (!IsWidget(type))
+            if (!IsWidget(type) && !shared.ContainsKey(type))
                 shared[type] = component;
             created.Add(component);
             return component;
@@ -91,6 +92,7 @@ namespace UnityEngine
 
         private static void Fill(Component component, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive, Type[] placed)
         {
+            var own = new HashSet<Type>();
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -107,7 +109,7 @@ namespace UnityEngine
                         && (!field.FieldType.IsAbstract || placed.Any(field.FieldType.IsAssignableFrom)))
                     {
                         Type script = placed.FirstOrDefault(field.FieldType.IsAssignableFrom) ?? field.FieldType;
-                        field.SetValue(component, shared.TryGetValue(script, out Component existing)
+                        field.SetValue(component, own.Add(script) && shared.TryGetValue(script, out Component existing)
                             ? existing
                             : Create(script, component.transform, shared, created, startsInactive));
                     }
