@@ -1,4 +1,4 @@
-// Stands in for the terminal's server's lobby and game information: the games of the lobby, in order, each game's open form, and the deck of tickets its plays draw.
+// Stands in for the terminal's server's lobby and game information: the games of the lobby, in order, each game's open forms (one a wager), and the deck of tickets its plays draw.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,13 +8,14 @@ namespace StandInServer
 {
     /// <summary>
     /// lobby_information lists Games in order (the first one marked POPULAR); game_information
-    /// answers one form of the game asked for, with no bonus games, no flares and an empty paytable. Every form
-    /// costs Wager a play and draws the next ticket of Deck (POST /standin/lobby/ticket adds one).
+    /// answers a form of the game asked for at each of Wagers ("XR-25" costs 25 a play), with no
+    /// bonus games, no flares, an empty paytable and one empty symbol group. A play draws the next ticket of Deck (POST
+    /// /standin/lobby/ticket adds one).
     /// </summary>
     public class LobbyRoutes
     {
         public List<string> Games = new List<string> { "XR", "ZR", "CT" };
-        public int Wager = 100;
+        public int[] Wagers = { 25, 50, 100, 200, 500 };
         public readonly Queue<JObject> Deck = new Queue<JObject>();
 
         public LobbyRoutes(Server server)
@@ -35,12 +36,15 @@ namespace StandInServer
                 return Reply.Json(new
                 {
                     status = "ok",
-                    pulltab_games = new[] { new { form = title + "-1", title, wager = Wager, serial = 1, rtp = "90", opened_time = DateTime.UtcNow.ToString("o"), bonusgames = new object[0], flare = new object[0], logicData = new { paytable = new { prizes = new object[0] } }, inputDef = new { } } },
+                    pulltab_games = Wagers.Select(wager => new { form = title + "-" + wager, title, wager, serial = 1, rtp = "90", opened_time = DateTime.UtcNow.ToString("o"), bonusgames = new object[0], flare = new object[0], logicData = new { paytable = new { prizes = new object[0] }, groups = new { Wild = new string[0] } }, inputDef = new { } }).ToArray(),
                     bingo_games = new object[0],
-                    forms = new[] { title + "-1" },
+                    forms = Wagers.Select(wager => title + "-" + wager).ToArray(),
                 });
             });
             server.Route("/standin/lobby/ticket", call => { lock (Deck) Deck.Enqueue(JObject.Parse(call.Body)); return Reply.Json(new { status = "ok" }); });
         }
+
+        /// <summary>What a play of the form costs: the wager its name ends with.</summary>
+        public int WagerOf(string form) => int.Parse(form.Substring(form.LastIndexOf('-') + 1));
     }
 }

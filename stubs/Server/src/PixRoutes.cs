@@ -117,27 +117,32 @@ namespace StandInServer
             }
         }
 
-        /// <summary>consume_ticket path: comm_token/pix_token/form/player_session_token/gamecod/validacao/transactionId; the next ticket of the deck is played for the form's wager, its "ticket.total_prize" is won.</summary>
+        /// <summary>consume_ticket path: comm_token/pix_token/form/player_session_token/gamecod/validacao/transactionId; the next ticket of the deck is played for the form's wager, its "ticket.total_prize" is won; the ticket is dealt with its id.</summary>
         private Reply ConsumeTicket(Call call)
         {
             string form = call.Rest.Split('/')[2];
+            int wager = lobby.WagerOf(form);
             lock (sync)
             lock (lobby.Deck)
             {
-                if (cabinet.Credit < lobby.Wager)
+                if (cabinet.Credit < wager)
                     return Reply.Json(new { status = "error", message = "not enough credits" });
                 if (lobby.Deck.Count == 0)
                     return Reply.Json(new { status = "error", message = "no tickets left" });
                 JObject ticket = lobby.Deck.Dequeue();
                 int before = cabinet.Credit;
-                cabinet.Credit = before - lobby.Wager + ((int?)ticket.SelectToken("ticket.total_prize") ?? 0);
+                cabinet.Credit = before - wager + ((int?)ticket.SelectToken("ticket.total_prize") ?? 0);
                 int id = nextTransaction++;
+                // The ticket dealt carries its id, as the cabinet reads it (ticket.id).
+                if (ticket["ticket"] == null)
+                    ticket["ticket"] = new JObject();
+                ticket["ticket"]["id"] = id;
                 return Reply.Json(new
                 {
                     status = "ok",
                     serial = 1,
                     form,
-                    balance = new[] { before, before - lobby.Wager, cabinet.Credit },
+                    balance = new[] { before, before - wager, cabinet.Credit },
                     ticket_id = id,
                     ticket,
                     pixResponse = new { status = "ok", body = JsonConvert.SerializeObject(new { error = 0, message = "", ticketid = id.ToString(), balance = cabinet.Credit }) },
