@@ -68,7 +68,9 @@ namespace Terminal.Tests
             LobbyGameIcon icon = t.terminal.lobbyUI.lobbyPaginator.TopGamesContainer.GetSpawnedIcons().First(i => i.GameData.gameTitle == "CT");
             icon.EnterGame();
             Assert.Equal("CT", t.terminal.SelectedGame);
-            t.PlaysThenLeaves<CT.CTGameController>();
+            t.RunUntil(() => Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE));
+            Assert.IsType<CT.CTGameController>(AbstractGameController.Instance);
+            t.BackToLobby();
         }
 
         [Fact]

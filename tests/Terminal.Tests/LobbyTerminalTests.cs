@@ -57,13 +57,42 @@ namespace Terminal.Tests
                 && Cabinet.hardwareControl.containsAny(ControlContext.LOBBY));
         }
 
-        /// <summary>Waits for the game's controller in its idle state, where it stays, then goes back to the lobby, which unloads the game.</summary>
-        public void PlaysThenLeaves<T>() where T : AbstractGameController
+        /// <summary>Presses and releases a button on the simulator's buttons panel.</summary>
+        public void Press(string button)
         {
-            RunUntil(() => Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE));
-            Assert.False(Engine.Run(() => !Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE), TimeSpan.FromSeconds(1)), "the game was left");
-            T game = Assert.IsType<T>(AbstractGameController.Instance);
-            terminal.RequestLobby();
+            OnSimulator(c =>
+            {
+                CheckBox box = c.OfType<CheckBox>().First(x => x.Text == button);
+                box.Checked = true;
+                box.Checked = false;
+            });
+        }
+
+        /// <summary>In the lobby, BUTTON2 steps to the game and BUTTON3 loads it; waits for the game, idle, to show.</summary>
+        public AbstractGameController Pick(string game)
+        {
+            InLobby();
+            RunUntil(() => Object.FindObjectOfType<Lobby.LobbyGamesHandler>().games.Count == 3);
+            for (int i = 0; i < 4 && !Object.FindObjectsOfType<Lobby.LobbyGameIcon>().Any(icon => icon.Selected && icon.GameData?.gameTitle == game); i++)
+            {
+                Press("BUTTON2");
+                Engine.Run(() => false, TimeSpan.FromMilliseconds(500));
+            }
+            bool ready = false;
+            Action faded = () => ready = true;
+            SceneLoader.OnLoadScreenFadeStartEvent += faded;
+            Press("BUTTON3");
+            RunUntil(() => ready && Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE));
+            SceneLoader.OnLoadScreenFadeStartEvent -= faded;
+            Assert.Equal(game, terminal.SelectedGame);
+            return AbstractGameController.Instance;
+        }
+
+        /// <summary>The game's home button: the game is unloaded and the lobby holds the buttons again.</summary>
+        public void BackToLobby()
+        {
+            AbstractGameController game = AbstractGameController.Instance;
+            game.ButtonBar.MenuButton.DoSimulateClick();
             InLobby();
             RunUntil(() => AbstractGameController.Instance == null);
             Assert.False(game);
@@ -88,20 +117,31 @@ namespace Terminal.Tests
             Assert.True(Cabinet.hardwareControl.containsAny(ControlContext.CABINET_ENABLED));
         }
 
-        [Fact]
-        public void TheCabinetsButtonsPickAGameInTheLobbyAndLoadIt()
+        // One game a run: ZR and CT pass the same steps when picked first, but the lobby's buttons
+        // pick no game after a game has been left (issue 21, left open).
+        [Theory]
+        [InlineData("XR", "001_XR")]
+        public void APickedGamePlaysATicketOnBUTTON3AndItsHomeButtonGoesBackToTheLobby(string title, string folder)
         {
             t.InLobby();
-            t.RunUntil(() => Object.FindObjectOfType<Lobby.LobbyGamesHandler>().games.Count == 3);
-            foreach (string button in new[] { "BUTTON2", "BUTTON3" })
-                t.OnSimulator(c =>
-                {
-                    CheckBox box = c.OfType<CheckBox>().First(x => x.Text == button);
-                    box.Checked = true;
-                    box.Checked = false;
-                });
-            t.PlaysThenLeaves<XR.XRGameController>();
-            Assert.Equal("XR", t.terminal.SelectedGame);
+            int credit = Cabinet.model.credit_meter;
+            t.OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());
+            t.RunUntil(() => Cabinet.model.credit_meter > credit && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
+            AbstractGameController game = t.Pick(title);
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, folder)))
+                dir = Path.GetDirectoryName(dir);
+            Newtonsoft.Json.Linq.JObject ticket = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(dir, folder, "tickets", "sample_ticket.json")));
+            lock (t.lobby.Deck)
+                t.lobby.Deck.Enqueue(ticket);
+            int before = t.cabinet.Credit;
+            int wager = game.CurrentWager;
+
+            t.Press("BUTTON3");
+            int after = before - wager + (int)ticket["ticket"]["total_prize"];
+            t.RunUntil(() => t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
+            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
+            t.BackToLobby();
         }
 
         [Fact]

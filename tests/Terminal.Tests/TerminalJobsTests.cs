@@ -210,24 +210,6 @@ namespace Terminal.Tests
         }
 
         [Fact]
-        public void APlayedTicketIsChargedItsWagerAndCreditedItsPrize()
-        {
-            t.Enabled();
-            t.OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());
-            t.RunUntil(() => Cabinet.model.credit_meter >= t.lobby.Wager);
-            int before = t.cabinet.Credit;
-            lock (t.lobby.Deck)
-                t.lobby.Deck.Enqueue(Newtonsoft.Json.Linq.JObject.Parse("{\"ticket\":{\"total_prize\":150},\"play\":{}}"));
-            // As the game asks for its forms, then GameTerminal.ConsumeTicket for a play of one.
-            Cabinet.network.gameInformation("XR");
-            t.RunUntil(() => Cabinet.model.gamesDefinitions != null);
-            string form = Cabinet.model.gamesDefinitions[0].game_id;
-            Cabinet.gameEvents.dispatch(GameEventType.REQUEST_NEXT_PLAY, new com.telbeno.cabinet.network.PlayTicketData { game = "XR", gameId = form, form = form, wager = t.lobby.Wager, guid = Guid.NewGuid() });
-            t.RunUntil(() => Cabinet.model.credit_meter == before - t.lobby.Wager + 150);
-            Assert.Equal(before - t.lobby.Wager + 150, t.cabinet.Credit);
-        }
-
-        [Fact]
         public void AnOpenDoorDisablesTheCabinetWithItsTiltAndClosingItEnablesItAgain()
         {
             t.Enabled();
