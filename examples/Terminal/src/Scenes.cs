@@ -34,9 +34,24 @@ namespace TerminalHost
         /// </summary>
         public static void RegisterGames()
         {
-            Scene.Register("XR", () => Scene.Load<XR.XRGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(XR.XR_Grid), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar)));
-            Scene.Register("ZR", () => Scene.Load<Games.ZR._Scripts.ZRGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(Games.ZR._Scripts.ZRGrid), typeof(Games.ZR._Scripts.ZRGameLayout), typeof(Games.ZR._Scripts.ZRButtonBar)));
-            Scene.Register("CT", () => Scene.Load<CT.CTGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(CT.CT_Grid), typeof(CT.CT_GameLayout), typeof(CT.CT_ButtonBar)));
+            Scene.Register("XR", LoadXR);
+            Scene.Register("ZR", LoadZR);
+            Scene.Register("CT", LoadCT);
+        }
+
+        private static Component LoadXR()
+        {
+            return Scene.Load<XR.XRGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(XR.XR_Grid), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar));
+        }
+
+        private static Component LoadZR()
+        {
+            return Scene.Load<Games.ZR._Scripts.ZRGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(Games.ZR._Scripts.ZRGrid), typeof(Games.ZR._Scripts.ZRGameLayout), typeof(Games.ZR._Scripts.ZRButtonBar));
+        }
+
+        private static Component LoadCT()
+        {
+            return Scene.Load<CT.CTGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(CT.CT_Grid), typeof(CT.CT_GameLayout), typeof(CT.CT_ButtonBar));
         }
     }
 }
