@@ -46,6 +46,15 @@ namespace UnityEngine
     {
         public static implicit operator bool(Object obj) => !ReferenceEquals(obj, null) && !obj.destroyed;
 
+        // As in the engine, a destroyed object equals null.
+        public static bool operator ==(Object x, Object y) => !x || !y ? !x && !y : ReferenceEquals(x, y);
+
+        public static bool operator !=(Object x, Object y) => !(x == y);
+
+        public override bool Equals(object other) => base.Equals(other);
+
+        public override int GetHashCode() => base.GetHashCode();
+
         public static void Destroy(Object obj, float delay)
         {
             Destroy(obj);
