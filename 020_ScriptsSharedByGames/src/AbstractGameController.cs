@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using com.telbeno.cabinet;
 using com.telbeno.cabinet.events;
 using com.telbeno.common.log;
 using UnityEngine;
@@ -187,16 +188,23 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
     /// <summary>
     /// Starts a play at the current wager. With local input the wager is taken from the cash and
-    /// the play's grid data comes from a sample ticket; with server input the ticket (ticketId
-    /// asks for one) comes through OnServerTicketArrival.
+    /// the play's grid data comes from a sample ticket; with server input the game state machine
+    /// is told of the play and the ticket (ticketId asks for one) comes through
+    /// OnServerTicketArrival.
     /// </summary>
     public virtual void PlayLocalGame(int? ticketId = null)
     {
         gameState = GameController.GameState.PLAYING;
         if (inputMode != InputMode.Local)
         {
-            if (gameTerminal.RequestTicket(CurrentWager, true, ticketId))
-                gameTerminal.ConsumeTicket(true);
+            // Without the credit for the wager no ticket is asked for and the game stays idle.
+            if (!gameTerminal.RequestTicket(CurrentWager, true, ticketId))
+            {
+                gameState = GameController.GameState.IDLE;
+                return;
+            }
+            Cabinet.gameFSM?.DispatchEventInStates(GameEventType.AUTOAPI_PLAY_REQUESTED, (inputMode, CurrentWager, CashAmount));
+            gameTerminal.ConsumeTicket(true);
             return;
         }
 
@@ -281,13 +289,17 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     }
 
     /// <summary>
-    /// The play is over: the terminal ends it, which brings the game back to idle (a game run
-    /// without the terminal goes back to idle itself).
+    /// The play is over: the game state machine hears that the reveal ended and the terminal ends
+    /// the play, which brings the game back to idle (a game run without the terminal goes back to
+    /// idle itself).
     /// </summary>
     protected virtual void EndGameplay()
     {
         if (gameTerminal != null)
+        {
+            Cabinet.gameFSM?.DispatchEventInStates(GameEventType.REVEAL_END);
             gameTerminal.EndGameplay();
+        }
         else
             InvokeOnGameIdleEvent();
     }

@@ -26,11 +26,9 @@ namespace com.telbeno.cabinet.gamefsm
 
         public override void processInternalEvents(GameStateEvent eventObj)
         {
-            if (eventObj.EventType == GameEventType.REQUEST_LOBBY_EXIT || eventObj.EventType == GameEventType.REQUEST_LOBBY)
+            if (eventObj.EventType == GameEventType.REQUEST_LOBBY_EXIT)
                 goToLobby();
-            // The cabinet hands the game's own play request back once it has started it: it goes
-            // no further (the bus would hand it to the cabinet again).
-            else if (eventObj.EventType != GameEventType.REQUEST_NEXT_PLAY)
+            else
                 base.processInternalEvents(eventObj);
         }
 
