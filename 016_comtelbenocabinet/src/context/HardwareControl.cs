@@ -123,14 +123,15 @@ namespace com.telbeno.cabinet.context
             bool enabled = containsAny(ControlContext.CABINET_ENABLED);
             bool hasCredits = Cabinet.model != null && Cabinet.model.credit_meter > 0;
             state.buttonBarBlocked = !enabled;
-            state.selectActive = enabled;
+            // A game is selected in the lobby without credit; in a game, play needs the wager's credit.
+            state.selectActive = enabled && ContextOwner == ControlContext.LOBBY_IDLE;
             state.playActive = enabled && hasCredits && (credits == null || credits() >= lastWager);
             state.cashoutActive = enabled && hasCredits;
 
             if (hardwareInitialized && Cabinet.HAL.buttons != null)
             {
                 Cabinet.HAL.buttons.buttonLight(ButtonAction.CASHOUT, state.cashoutActive);
-                Cabinet.HAL.buttons.buttonLight(ButtonAction.SELECT, state.selectActive);
+                Cabinet.HAL.buttons.buttonLight(ButtonAction.SELECT, state.selectActive || state.playActive);
                 Cabinet.HAL.buttons.buttonLight(ButtonAction.OPTION, state.selectActive);
             }
 
