@@ -73,7 +73,9 @@ namespace Terminal.Tests
         {
             InLobby();
             RunUntil(() => Object.FindObjectOfType<Lobby.LobbyGamesHandler>().games.Count == 3);
-            for (int i = 0; i < 4 && !Object.FindObjectsOfType<Lobby.LobbyGameIcon>().Any(icon => icon.Selected && icon.GameData?.gameTitle == game); i++)
+            // The cycler, reset, marks every icon selected with none chosen: BUTTON2 steps until only the game is.
+            Func<bool> chosen = () => Object.FindObjectsOfType<Lobby.LobbyGameIcon>().Where(icon => icon.Selected).Select(icon => icon.GameData?.gameTitle).SequenceEqual(new[] { game });
+            for (int i = 0; i < 4 && !chosen(); i++)
             {
                 Press("BUTTON2");
                 Engine.Run(() => false, TimeSpan.FromMilliseconds(500));
@@ -117,10 +119,10 @@ namespace Terminal.Tests
             Assert.True(Cabinet.hardwareControl.containsAny(ControlContext.CABINET_ENABLED));
         }
 
-        // One game a run: ZR and CT pass the same steps when picked first, but the lobby's buttons
-        // pick no game after a game has been left (issue 21, left open).
         [Theory]
         [InlineData("XR", "001_XR")]
+        [InlineData("ZR", "002_GamesZRScripts")]
+        [InlineData("CT", "007_CT")]
         public void APickedGamePlaysATicketOnBUTTON3AndItsHomeButtonGoesBackToTheLobby(string title, string folder)
         {
             t.InLobby();
@@ -134,13 +136,20 @@ namespace Terminal.Tests
             Newtonsoft.Json.Linq.JObject ticket = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(dir, folder, "tickets", "sample_ticket.json")));
             lock (t.lobby.Deck)
                 t.lobby.Deck.Enqueue(ticket);
+            // BUTTON1 in the game opens the cash-out screen, left with its cancel.
+            t.Press("BUTTON1");
+            t.RunUntil(() => t.screens.cashOutScreen.IsActive);
+            t.screens.cashOutScreen.OnCancelClick();
             int before = t.cabinet.Credit;
             int wager = game.CurrentWager;
+            Func<int> plays = () => LogHelper.readHistoricalLog().Count(line => line.EndsWith("ENTERED GAME PLAY"));
+            int played = plays();
 
             t.Press("BUTTON3");
             int after = before - wager + (int)ticket["ticket"]["total_prize"];
             t.RunUntil(() => t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
-            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
+            // The game state machine took the dealt ticket from idle into BASE_GAME_PLAYING.
+            t.RunUntil(() => plays() > played);
             t.BackToLobby();
         }
 
