@@ -40,7 +40,9 @@ namespace UnityEngine
             var shared = new Dictionary<Type, Component>();
             var created = new List<Component>();
             var root = (T)Create(typeof(T), null, shared, created, startsInactive);
+            adding = parent => type => Create(type, parent, shared, created, startsInactive);
             setUp?.Invoke(root);
+            adding = null;
             for (int i = 0; i < created.Count; i++)
                 Fill(created[i], shared, created, startsInactive, placed);
             foreach (Component component in created)
@@ -49,11 +51,33 @@ namespace UnityEngine
             return root;
         }
 
+        private static Func<Transform, Func<Type, Component>> adding;
+
+        /// <summary>
+        /// An object of the scene that the root's setUp places where the scene file holds it (a
+        /// grid's slots, a game's bonuses): a child of parent, filled and woken with the others.
+        /// </summary>
+        public static T Add<T>(Component parent) where T : Component
+        {
+            return (T)adding(parent.transform)(typeof(T));
+        }
+
+        /// <summary>
+        /// Gives a serialized field of a script the value the scene file holds for it (an array
+        /// of the scene's objects).
+        /// </summary>
+        public static void Set(Component script, string field, object value)
+        {
+            for (Type type = script.GetType(); type != null; type = type.BaseType)
+                type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.SetValue(script, value);
+        }
+
         /// <summary>
         /// What the engine gives a serialized field the scene leaves empty: an empty text, array or
-        /// list, a new asset, or a serializable class with its defaults.
+        /// list, a new asset, or a serializable class with its defaults, its own empty fields
+        /// given the same way (ten deep, as the engine stops).
         /// </summary>
-        private static object Empty(Type type)
+        private static object Empty(Type type, int depth = 0)
         {
             if (type == typeof(string))
                 return "";
@@ -63,7 +87,14 @@ namespace UnityEngine
                 return Activator.CreateInstance(type);
             if (!type.IsAbstract && (typeof(ScriptableObject).IsAssignableFrom(type) || (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type)))
                 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                return Activator.CreateInstance(type, true);
+            {
+                object value = Activator.CreateInstance(type, true);
+                if (depth < 10 && !typeof(Object).IsAssignableFrom(type))
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && field.GetValue(value) == null && !typeof(Object).IsAssignableFrom(field.FieldType))
+                            field.SetValue(value, Empty(field.FieldType, depth + 1));
+                return value;
+            }
             return null;
         }
 

@@ -418,7 +418,10 @@ namespace UnityEngine
 
         public bool forceRenderingOff { get; set; }
 
-        public Material sharedMaterial { get; set; }
+        /// <summary>
+        /// The material asset the renderer draws with: a blank one where the art is missing.
+        /// </summary>
+        public Material sharedMaterial { get; set; } = new Material();
 
         /// <summary>
         /// The renderer's own copy of its shared material, made on first use.
