@@ -46,6 +46,18 @@ namespace UnityEngine
     {
         public static implicit operator bool(Object obj) => !ReferenceEquals(obj, null) && !obj.destroyed;
 
+        /// <summary>
+        /// As the engine compares its objects: a destroyed object equals null (a singleton left by
+        /// a destroyed scene gives way to the next one).
+        /// </summary>
+        public static bool operator ==(Object x, Object y) => !x || !y ? !x && !y : ReferenceEquals(x, y);
+
+        public static bool operator !=(Object x, Object y) => !(x == y);
+
+        public override bool Equals(object other) => ReferenceEquals(this, other);
+
+        public override int GetHashCode() => base.GetHashCode();
+
         public static void Destroy(Object obj, float delay)
         {
             Destroy(obj);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 
 namespace UnityEngine
@@ -89,14 +90,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The end of the run: raises Application.quitting, then destroys every object left.
+        /// The end of the run: raises Application.quitting, then destroys every object left, the
+        /// last loaded first (a game before the terminal it was loaded from).
         /// </summary>
         public static void Quit()
         {
             Application.RaiseQuitting();
             lock (frameLock)
             {
-                foreach (MonoBehaviour behaviour in behaviours.ToArray())
+                foreach (MonoBehaviour behaviour in Enumerable.Reverse(behaviours.ToArray()))
                     DestroyNow(behaviour.gameObject);
             }
         }
