@@ -1,5 +1,6 @@
 // The host's part of the terminal: the scenes of the build, on the engine stand-in.
 using System.Collections.Generic;
+using System.Linq;
 using Lobby;
 using UnityEngine;
 
@@ -51,7 +52,48 @@ namespace TerminalHost
 
         private static Component LoadCT()
         {
-            return Scene.Load<CT.CTGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(CT.CT_Grid), typeof(CT.CT_GameLayout), typeof(CT.CT_ButtonBar));
+            return Scene.Load<CT.CTGameController>(g =>
+            {
+                g.SetInputMode(InputMode.Server);
+                PlaceCT(g);
+            }, null, typeof(CT.CT_Grid), typeof(CT.CT_GameLayout), typeof(CT.CT_ButtonBar));
+        }
+
+        /// <summary>
+        /// What CT's scene holds beyond its scripts' own fields: the base grid and the free-spin
+        /// grid, the wheel and free-spin bonuses, the sound manager, the characters' manager and the
+        /// winlines' module (a frame a column).
+        /// </summary>
+        private static void PlaceCT(CT.CTGameController game)
+        {
+            PlaceCTGrid<CT.CT_Grid>(game);
+            CT.CT_FreeSpinController freeSpins = Scene.Add<CT.CT_FreeSpinController>(game);
+            PlaceCTGrid<CT.CT_FreeSpinGridController>(freeSpins);
+            Scene.Set(game, "bonuses", new CT.CT_BonusBase[] { Scene.Add<CT.CT_WheelBonusController>(game), freeSpins });
+            Scene.Add<SoundManager>(game);
+            Scene.Add<CT.CT_CharacterAnimationManager>(game);
+            CT.CTWinlineController winlines = Scene.Add<CT.CTWinlineController>(game);
+            CT.CT_BaseGameWinlineModule module = Scene.Add<CT.CT_BaseGameWinlineModule>(winlines);
+            module.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            module.gameObject.AddComponent<LineRenderer>();
+            for (int i = 0; i < 5; i++)
+                module.slotFrames.Add(Scene.Add<CT.CT_FrameGridSlotBehaviour>(module));
+            Scene.Set(winlines, "winlineModulePrefab", module);
+        }
+
+        /// <summary>A CT grid: 15 slots, each with its animated symbol, and a reel a column.</summary>
+        private static void PlaceCTGrid<T>(Component parent) where T : CT.CT_Grid
+        {
+            T grid = Scene.Add<T>(parent);
+            for (int i = 0; i < 15; i++)
+            {
+                CT.CT_GridSlot slot = Scene.Add<CT.CT_GridSlot>(grid);
+                CT.CT_GridSlotSymbol symbol = Scene.Add<CT.CT_GridSlotSymbol>(slot);
+                symbol.gameObject.AddComponent<SpriteAnimationController>();
+                Scene.Set(slot, "slotSymbol", symbol);
+                grid.slotsList.Add(slot);
+            }
+            Scene.Set(grid, "CT_Reels", new[] { 0, 1, 2, 3, 4 }.Select(i => Scene.Add<CT.CT_Reel>(grid)).ToArray());
         }
     }
 }
