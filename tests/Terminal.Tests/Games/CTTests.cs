@@ -2,61 +2,44 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using com.telbeno.cabinet;
+using com.telbeno.cabinet.context;
+using com.telbeno.cabinet.fsm;
 using CT;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Terminal.Tests.Games
 {
-    /// <summary>A CT bonus of the scene that counts its starts.</summary>
-    public class CTTestBonus : CT_BonusBase
-    {
-        public int setups;
-
-        public override void Setup() => setups++;
-
-        protected override System.Collections.IEnumerator MainRoutine() { yield break; }
-
-        protected override System.Collections.IEnumerator TransitionInRoutineInternal() { yield break; }
-
-        protected override System.Collections.IEnumerator TransitionOutRoutineInternal() { yield break; }
-    }
-
-    /// <summary>The CT controller of a scene holding its grid, layout and bonuses; its canvas renders through a camera.</summary>
-    public class CTTestGame : CTGameController
-    {
-        private static FieldInfo Field(string name) => typeof(CTGameController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-
-        public void Place(AbstractGrid grid, AbstractGameLayout layout, CT_BonusBase[] bonuses)
-        {
-            this.grid = grid;
-            this.layout = layout;
-            Field("bonuses").SetValue(this, bonuses);
-        }
-
-        protected override void Awake()
-        {
-            var canvas = (Canvas)Field("mainGameUICanvas").GetValue(this);
-            canvas.worldCamera = canvas.gameObject.AddComponent<Camera>();
-            base.Awake();
-        }
-
-        public void Hand(CT_GridData data)
-        {
-            RefineGridData(data);
-            StartBonus();
-        }
-    }
-
     /// <summary>
-    /// The CT game (007): its tickets read into CT grid data, the prize of its winlines, and the
-    /// hand-over of the wheel and free-spin tickets to their bonuses, on the engine stand-in.
+    /// The CT game (007) as the lobby loads it, played with BUTTON3 on tickets dealt by the
+    /// server stand-in.
     /// </summary>
-    [Collection("Engine")]
-    public class CTTests
+    public abstract class CTPlays
     {
-        private static string Sample()
+        protected readonly LobbyFixture t;
+
+        protected CTPlays(LobbyFixture fixture)
+        {
+            t = fixture;
+        }
+
+        /// <summary>CT picked in the lobby (once a terminal), with a bill's credit.</summary>
+        protected CTGameController Game()
+        {
+            if (!(AbstractGameController.Instance is CTGameController))
+            {
+                t.InLobby();
+                int credit = Cabinet.model.credit_meter;
+                t.OnSimulator(c => c.OfType<HardwareSimulator.BillAcceptorPage>().First().button2.PerformClick());
+                t.RunUntil(() => Cabinet.model.credit_meter > credit && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
+                t.Pick("CT");
+            }
+            return (CTGameController)AbstractGameController.Instance;
+        }
+
+        protected static string Sample()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "007_CT")))
@@ -64,70 +47,101 @@ namespace Terminal.Tests.Games
             return File.ReadAllText(Path.Combine(dir, "007_CT", "tickets", "sample_ticket.json"));
         }
 
-        private const string Columns = "[[\"s3\",\"s1\",\"s9\"],[\"s4\",\"s10\",\"s1\"],[\"s2\",\"s3\",\"s1\"],[\"s9\",\"s4\",\"s11\"],[\"s0\",\"s2\",\"s20\"]]";
+        protected const string Columns = "[[\"s3\",\"s1\",\"s9\"],[\"s4\",\"s10\",\"s1\"],[\"s2\",\"s3\",\"s1\"],[\"s9\",\"s4\",\"s11\"],[\"s0\",\"s2\",\"s20\"]]";
 
-        private static string Prize(int prize, params int[] slots) =>
+        protected static string Prize(int prize, params int[] slots) =>
             "{\"prize\":" + prize + ",\"symbols\":[" + string.Join(",", Enumerable.Range(0, 5).Select(x => "[" + string.Join(",", Enumerable.Range(0, 3).Select(y => slots.Contains(x + y * 5) ? "true" : "false")) + "]")) + "]}";
 
-        private static string Ticket(string play) => "{\"play\":{\"symbols\":" + Columns + "," + play + "}}";
+        protected static string Ticket(int total, string play) => "{\"ticket\":{\"total_prize\":" + total + "},\"play\":{\"symbols\":" + Columns + "," + play + "}}";
 
-        // As CTGameController reads a server ticket (OnServerTicketArrival).
-        private static CT_GridData Read(string ticket) =>
-            new CT_GridData(ticket, new Vector2Int(1, 1), true, true, true, new List<SymbolType>(), null, null);
+        /// <summary>
+        /// Deals the ticket, presses BUTTON3 and waits for the game back to idle with the server's
+        /// credit less the wager plus the prize; gives the play's grid data.
+        /// </summary>
+        protected CT_GridData Play(string ticket)
+        {
+            CTGameController game = Game();
+            JObject dealt = JObject.Parse(ticket);
+            lock (t.lobby.Deck)
+                t.lobby.Deck.Enqueue(dealt);
+            int after = t.cabinet.Credit - game.CurrentWager + (int)dealt["ticket"]["total_prize"];
+            bool idle = false;
+            Action ended = () => idle = true;
+            game.OnGameIdleEvent += ended;
+            t.Press("BUTTON3");
+            t.RunUntil(() => idle && t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
+            game.OnGameIdleEvent -= ended;
+            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE));
+            return (CT_GridData)game.currentData;
+        }
+    }
+
+    /// <summary>
+    /// Plays of CT's base game: its tickets read into CT grid data, the grid showing them, and
+    /// the prize of their winlines.
+    /// </summary>
+    [Collection("Simulator ports")]
+    public class CTTests : CTPlays, IClassFixture<LobbyFixture>
+    {
+        public CTTests(LobbyFixture fixture) : base(fixture)
+        {
+        }
 
         [Fact]
-        public void SampleAndServerTicketsBecomeCTGridData()
+        public void BUTTON3PlaysTheSampleTicketThroughTheGridAndItsWinlineAndCreditsItsPrize()
         {
-            CT_GridData sample = Read(Sample());
+            CT_GridData sample = Play(Sample());
             Assert.Equal((new Vector2Int(5, 3), 100, 0, false), (sample.bounds, sample.totalPrize, sample.bonusIndex, sample.hasAnticipation));
             Assert.Equal(new[] { SymbolType.s3, SymbolType.s4, SymbolType.s2, SymbolType.s9, SymbolType.s0 }, sample.symbols.Take(5).ToArray());
             Assert.Equal(new[] { 5, 11, 12 }, sample.winlinesData.Single().slotIndexes);
-
-            CT_GridData server = Read(Ticket("\"bonus\":1,\"prizes\":[],\"gameplay\":{\"anticipation\":true,\"bonus\":\"collect\"}"));
-            Assert.Equal((1, true, true, true), (server.bonusIndex, server.IsBonus, server.hasAnticipation, server.HasCollectorFeature));
-            Assert.Equal(SymbolType.s11, server.symbols[13]);
+            Assert.Equal(SymbolType.s3, Game().baseGrid.slotsList[0].Symbol);
+            Assert.Equal(ControlContext.GAME_IDLE, Cabinet.hardwareControl.ContextOwner);
         }
+
+        // A ticket read as the loaded controller reads the server's (OnServerTicketArrival).
+        private CT_GridData Read(string ticket) =>
+            new CT_GridData(ticket, new Vector2Int(1, 1), true, true, true, Game().Grid.ExpectationSymbols, Game().Grid.RemovedSymbolsForScatterExpectations, Game().ServerData.GetCurrentPaytable());
 
         [Fact]
         public void WinlinesOfAWinningTicketTotalItsPrizeAndComeRowByRow()
         {
-            CT_GridData data = Read(Ticket("\"prizes\":[" + Prize(40, 10, 11, 12) + "," + Prize(25, 0, 1, 2) + "]"));
-
+            CT_GridData data = Read(Ticket(65, "\"prizes\":[" + Prize(40, 10, 11, 12) + "," + Prize(25, 0, 1, 2) + "]"));
             Assert.Equal(65, data.totalPrize);
             Assert.Equal(new[] { 25, 40 }, data.winlinesData.Select(w => w.prize).ToArray());
             Assert.Equal(new[] { 10, 11, 12 }, data.winlinesData[1].slotIndexes);
+
+            CT_GridData server = Read(Ticket(0, "\"bonus\":1,\"prizes\":[],\"gameplay\":{\"anticipation\":true,\"bonus\":\"collect\"}"));
+            Assert.Equal((1, true, true, true), (server.bonusIndex, server.IsBonus, server.hasAnticipation, server.HasCollectorFeature));
+            Assert.Equal(SymbolType.s11, server.symbols[13]);
+        }
+    }
+
+    /// <summary>
+    /// A CT bonus ticket, played in a terminal of its own: the play button plays once a loaded
+    /// game until the game state machine goes through BASE_GAME_PLAYING (issue 21, lobby side).
+    /// </summary>
+    [Collection("Simulator ports")]
+    public class CTBonusTests : CTPlays, IClassFixture<LobbyFixture>
+    {
+        public CTBonusTests(LobbyFixture fixture) : base(fixture)
+        {
         }
 
         [Fact]
-        public void WheelAndFreeSpinTicketsAreHandedToTheirBonuses()
+        public void AFreeSpinTicketGoesThroughTheFreeSpinBonusAndComesBack()
         {
-            var sound = Scene.Load<SoundManager>();
-            var wheel = Scene.Load<CTTestBonus>();
-            var freeSpins = Scene.Load<CTTestBonus>();
-            var grid = Scene.Load<CT_Grid>(null, t => t == typeof(CT_Grid));
-            var layout = Scene.Load<CT_GameLayout>();
-            var game = Scene.Load<CTTestGame>(g => g.Place(grid, layout, new CT_BonusBase[] { wheel, freeSpins }));
-            Engine.Tick(0f);
-
-            game.Hand(Read(Ticket("\"bonus\":1,\"prizes\":[]")));
-            Assert.Equal((1, 0, wheel), (wheel.setups, freeSpins.setups, (CTTestBonus)game.CurrentBonus));
-
+            CTGameController game = Game();
+            var bonuses = new List<BonusBase>();
+            Action<BonusBase> ended = bonuses.Add;
+            game.OnBonusEndEvent += ended;
             string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"gameplay\":{\"freeplays_award\":1}}}";
-            CT_GridData data = Read(Ticket("\"bonus\":2,\"prizes\":[],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}"));
-            game.Hand(data);
+            CT_GridData data = Play(Ticket(60, "\"bonus\":2,\"prizes\":[],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}"));
+            game.OnBonusEndEvent -= ended;
+
+            Assert.IsType<CT_FreeSpinController>(bonuses.Single());
             var plays = (CT_FreeplaysData)data.freeplaysData;
-            Assert.Equal((1, 1, freeSpins), (wheel.setups, freeSpins.setups, (CTTestBonus)game.CurrentBonus));
             Assert.Equal((2, 2, 30), (plays.plays.Length, plays.initialPlays, plays.plays[1].totalPrize));
             Assert.Equal(new[] { 1, 1 }, plays.awards);
-
-            foreach (Component root in new Component[] { game, grid, layout, game.ButtonBar, wheel, freeSpins, sound })
-                UnityEngine.Object.Destroy(root.gameObject);
-            Engine.Tick(0f);
-            // The bar's OnDestroy reaches the terminal, which then stands alone.
-            foreach (GameTerminal terminal in UnityEngine.Object.FindObjectsOfType<GameTerminal>())
-                UnityEngine.Object.Destroy(terminal.gameObject);
-            typeof(GameTerminal).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            Engine.Tick(0f);
         }
     }
 }
