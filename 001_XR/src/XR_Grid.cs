@@ -198,7 +198,7 @@ namespace XR
 				// at least one entry in expectationsData, or indexing an empty list throws.
 				if (expectationValidColumns[0] == revealStep)
 				{
-					OnExpectationStartEvent.Invoke(expectationValidColumns);
+					OnExpectationStartEvent?.Invoke(expectationValidColumns);
 					StartCoroutine(UpdateExpectationStatus(revealStep, activeExpectations));
 					IsExpecting = true;
 					var bonusGameFirstExpectationEndDelay = AbstractGameController.GetFloatSetting("Grid", "FirstExpectationEndDelay");

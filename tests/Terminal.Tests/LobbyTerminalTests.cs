@@ -137,9 +137,12 @@ namespace Terminal.Tests
             int before = t.cabinet.Credit;
             int wager = game.CurrentWager;
 
+            bool ended = false;
+            GameTerminal.Instance.OnGameplayEnded += () => ended = true;
             t.Press("BUTTON3");
             int after = before - wager + (int)ticket["ticket"]["total_prize"];
-            t.RunUntil(() => t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
+            // The grid's reveal and the winlines end the play, and the game is idle again.
+            t.RunUntil(() => ended && game.gameState == GameController.GameState.IDLE && t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
             Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
             t.BackToLobby();
         }

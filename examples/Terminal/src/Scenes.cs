@@ -1,5 +1,7 @@
 // The host's part of the terminal: the scenes of the build, on the engine stand-in.
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Lobby;
 using UnityEngine;
 
@@ -41,7 +43,46 @@ namespace TerminalHost
 
         private static Component LoadXR()
         {
-            return Scene.Load<XR.XRGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(XR.XR_Grid), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar));
+            SoundManager sound = Scene.Load<SoundManager>();
+            XR.XR_Grid grid = Scene.Load<XR.XR_Grid>(XRGrid);
+            XR.XRGameController game = Scene.Load<XR.XRGameController>(g =>
+            {
+                g.SetInputMode(InputMode.Server);
+                object[] placed = { grid, typeof(TMPro.TextMeshPro) };
+                g.bonuses = new XR.XR_BonusBase[] { Scene.Load<XR.XR_HnRBonus>(null, null, placed), Scene.Load<XR.XRWheelBonus>(null, null, placed), Scene.Load<XR.XR_PickPotBonus>(null, null, placed) };
+            }, null, grid, Scene.Load<XR.XR_BaseGameWinlineModule>(XRWinline, null, typeof(TMPro.TextMeshPro)), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar));
+            // One scene: unloading the game takes all of it.
+            foreach (Component part in new Component[] { sound, grid }.Concat(game.bonuses))
+                part.transform.SetParent(game.transform);
+            return game;
+        }
+
+        /// <summary>XR's grid: five reels of three slots, each showing a symbol before the first play.</summary>
+        private static void XRGrid(XR.XR_Grid grid)
+        {
+            for (int i = 0; i < 15; i++)
+            {
+                grid.slotsList.Add(Scene.Load<XR.XR_GridSlot>(slot => XRField(typeof(AbstractGridSlot), "slotSymbol", slot,
+                    Scene.Load<XR.XR_GridSlotSymbol>(symbol => symbol.gameObject.AddComponent<SpriteAnimationController>()))));
+                grid.startingSymbols.Add(SymbolType.Low);
+            }
+            XRField(typeof(XR.XR_GridBase<XR.XR_GridSlotBase>), "CT_Reels", grid, Enumerable.Range(0, 5).Select(i => Scene.Load<XR.XR_Reel>()).ToArray());
+            XRField(typeof(XR.XR_GridBase<XR.XR_GridSlotBase>), "m_reelStopCustomAudioClipSFX", grid, Enumerable.Range(0, 5).Select(i => new CustomAudioClip()).ToList());
+        }
+
+        /// <summary>XR's winline: a line drawn by its director, with a frame for each slot of the grid it may pass.</summary>
+        private static void XRWinline(XR.XR_BaseGameWinlineModule winline)
+        {
+            winline.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            winline.gameObject.AddComponent<LineRenderer>();
+            for (int i = 0; i < 15; i++)
+                winline.slotFrames.Add(Scene.Load<XR.XR_FrameGridSlotBehaviour>());
+        }
+
+        /// <summary>Sets a serialized field of XR's scene that the scene's loading leaves empty.</summary>
+        private static void XRField(System.Type owner, string name, object target, object value)
+        {
+            owner.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static Component LoadZR()

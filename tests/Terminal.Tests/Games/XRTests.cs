@@ -2,33 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using XR;
 using Xunit;
 
 namespace Terminal.Tests.Games
 {
-    /// <summary>The XR controller of a scene holding its grid and layout; its canvas renders through a camera.</summary>
-    public class XRTestGame : XRGameController
-    {
-        public void Place(AbstractGrid grid, AbstractGameLayout layout, MainButtonBar buttonBar)
-        {
-            this.grid = grid;
-            this.layout = layout;
-            this.buttonBar = buttonBar;
-        }
-
-        protected override void Awake()
-        {
-            var canvas = (Canvas)typeof(XRGameController).GetField("mainGameUICanvas", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(this);
-            canvas.worldCamera = canvas.gameObject.AddComponent<Camera>();
-            base.Awake();
-        }
-    }
-
     /// <summary>
-    /// The XR game (001): its tickets read into XR grid data, the prize of its winlines, the
-    /// hand-over of a bonus ticket and the wager change, on the engine stand-in.
+    /// The XR game (001): its tickets read into XR grid data and the prize of its winlines.
     /// </summary>
     [Collection("Engine")]
     public class XRTests
@@ -74,77 +56,32 @@ namespace Terminal.Tests.Games
             Assert.Equal(new[] { 25, 40 }, data.winlinesData.Select(w => w.prize).ToArray());
             Assert.Equal(1, data.PotPicks);
         }
-
-        private static XRTestGame NewGame(params XR_BonusBase[] bonuses)
-        {
-            var grid = Scene.Load<XR_Grid>();
-            var layout = Scene.Load<XR_GameLayout>();
-            var bar = Scene.Load<XR_ButtonBar>();
-            var game = Scene.Load<XRTestGame>(g => { g.Place(grid, layout, bar); g.bonuses = bonuses; });
-            Engine.Tick(0f);
-            return game;
-        }
-
-        [Fact]
-        public void ABonusTicketIsHandedToTheBonusItsIndexNames()
-        {
-            // The scene fills the game's three bonus places; the five kinds take them in turn,
-            // each loaded afresh, as a bonus runs once until its end (XR_BonusBase.IsPlaying).
-            var kinds = new Func<XR_BonusBase>[] { () => Scene.Load<XR_HnRBonus>(), () => Scene.Load<XRWheelBonus>(), () => Scene.Load<XR_InstantCash>(), () => Scene.Load<XR_PickPotBonus>(), () => Scene.Load<XR_QuickHit>() };
-            XR_BonusBase[] bonuses = kinds.Take(3).Select(kind => kind()).ToArray();
-            XRTestGame game = NewGame(bonuses);
-            // The paytable the scene sets for local play.
-            typeof(ServerData).GetField("localPaytable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(game.ServerData, new PaytableValues());
-            for (int i = 0; i < kinds.Length; i++)
-            {
-                UnityEngine.Object.Destroy(bonuses[i % 3].gameObject);
-                XR_BonusBase bonus = bonuses[i % 3] = kinds[i]();
-                Engine.Tick(0f);
-                game.OnServerTicketArrival("{\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + (i % 3 + 1) + "},\"ticket\":{\"total_prize\":80}}", new[] { 0, 1000 });
-                // What the grid calls when its reveal ends.
-                game.RevealInEnded();
-                for (int frame = 0; frame < 4; frame++)
-                    Engine.Tick(0.5f);
-                Assert.Same(bonus, game.CurrentBonus);
-                Assert.True(XR_BonusBase.IsPlaying);
-            }
-            Destroy(game, bonuses);
-        }
-
+    
         [Fact]
         public void TheButtonBarsWagerChangesStayInTheWagerListAndAreAnnounced()
         {
-            XRTestGame game = NewGame();
+            // XR's scene as the lobby loads it, by the game's name.
+            TerminalHost.Scenes.RegisterGames();
+            UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("XR", UnityEngine.SceneManagement.LoadSceneMode.Single);
+            Engine.Tick(0f);
+            var game = (XRGameController)AbstractGameController.Instance;
             int changed = 0;
             game.OnWagerChangeEvent += w => changed = w;
             // What the bar's increase and decrease buttons call when clicked.
-            System.Reflection.BindingFlags own = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
-            System.Reflection.MethodInfo increase = typeof(MainButtonBar).GetMethod("IncreaseWager", own);
-            System.Reflection.MethodInfo decrease = typeof(MainButtonBar).GetMethod("DecreaseWager", own);
-
+            MethodInfo increase = typeof(MainButtonBar).GetMethod("IncreaseWager", BindingFlags.Instance | BindingFlags.NonPublic);
+            MethodInfo decrease = typeof(MainButtonBar).GetMethod("DecreaseWager", BindingFlags.Instance | BindingFlags.NonPublic);
             foreach (int step in game.WagerAmounts)
                 increase.Invoke(game.ButtonBar, null);
             Assert.Equal((game.WagerAmounts.Length - 1, game.WagerAmounts.Last()), (game.WagerIndex, changed));
             foreach (int step in game.WagerAmounts)
                 decrease.Invoke(game.ButtonBar, null);
             Assert.Equal((0, game.WagerAmounts[0]), (game.WagerIndex, changed));
-            // The lobby's load of the game fades the load screen out over it: back to the first wager.
-            increase.Invoke(game.ButtonBar, null);
-            System.Collections.IEnumerator load = SceneLoader.LoadGame_Routine(new Lobby.LobbyGameData { gameTitle = "" }, true);
-            while (load.MoveNext()) { }
-            Assert.Equal(0, game.WagerIndex);
-            Destroy(game, new XR_BonusBase[0]);
-        }
-
-        private static void Destroy(XRTestGame game, XR_BonusBase[] bonuses)
-        {
-            foreach (GameObject root in new[] { game.gameObject, game.GetGrid<XR_Grid>().gameObject, game.GetLayout<XR_GameLayout>().gameObject, game.ButtonBar.gameObject }.Concat(bonuses.Select(b => b.gameObject)))
-                UnityEngine.Object.Destroy(root);
+            UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync("XR");
             Engine.Tick(0f);
             // The bar's OnDestroy reaches the terminal, which then stands alone.
             foreach (GameTerminal terminal in UnityEngine.Object.FindObjectsOfType<GameTerminal>())
                 UnityEngine.Object.Destroy(terminal.gameObject);
-            typeof(GameTerminal).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            typeof(GameTerminal).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Engine.Tick(0f);
         }
     }

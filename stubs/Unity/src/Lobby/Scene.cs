@@ -33,11 +33,13 @@ namespace UnityEngine
         /// second field of one type (a bar's buttons) are each their own. All fields are set
         /// before any Awake runs (the root's own values by setUp); the objects whose script
         /// startsInactive names are loaded inactive. A field of a type that one of placed derives
-        /// from gets that one (the scene's concrete script); a canvas renders through a camera.
+        /// from gets that one (the scene's concrete script, or a component loaded before); a canvas renders through a camera.
         /// </summary>
-        public static T Load<T>(Action<T> setUp = null, Func<Type, bool> startsInactive = null, params Type[] placed) where T : Component
+        public static T Load<T>(Action<T> setUp = null, Func<Type, bool> startsInactive = null, params object[] placedObjects) where T : Component
         {
-            var shared = new Dictionary<Type, Component>();
+            // A component already loaded may be placed too: the scene's fields of its type get it.
+            var shared = placedObjects.OfType<Component>().ToDictionary(c => c.GetType(), c => c);
+            Type[] placed = placedObjects.Select(p => p as Type ?? p.GetType()).ToArray();
             var created = new List<Component>();
             var root = (T)Create(typeof(T), null, shared, created, startsInactive);
             setUp?.Invoke(root);
@@ -63,7 +65,15 @@ namespace UnityEngine
                 return Activator.CreateInstance(type);
             if (!type.IsAbstract && (typeof(ScriptableObject).IsAssignableFrom(type) || (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type)))
                 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                return Activator.CreateInstance(type, true);
+            {
+                // A serializable class's own serialized fields are never null either (a curve, a list...).
+                object value = Activator.CreateInstance(type, true);
+                if (!typeof(ScriptableObject).IsAssignableFrom(type))
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && field.GetValue(value) == null && field.FieldType != type)
+                            field.SetValue(value, Empty(field.FieldType));
+                return value;
+            }
             return null;
         }
 

@@ -418,14 +418,21 @@ namespace UnityEngine
 
         public bool forceRenderingOff { get; set; }
 
-        public Material sharedMaterial { get; set; }
+        private Material shared;
+
+        /// <summary>The renderer's material; a blank one where the scene sets none.</summary>
+        public Material sharedMaterial
+        {
+            get => shared ?? (shared = new Material());
+            set => shared = value;
+        }
 
         /// <summary>
         /// The renderer's own copy of its shared material, made on first use.
         /// </summary>
         public Material material
         {
-            get => ownMaterial ?? (ownMaterial = sharedMaterial != null ? new Material(sharedMaterial) : new Material());
+            get => ownMaterial ?? (ownMaterial = new Material(sharedMaterial));
             set => ownMaterial = value;
         }
     }
