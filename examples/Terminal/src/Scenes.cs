@@ -48,7 +48,7 @@ namespace TerminalHost
             XR.XRGameController game = Scene.Load<XR.XRGameController>(g =>
             {
                 g.SetInputMode(InputMode.Server);
-                object[] placed = { grid, typeof(TMPro.TextMeshPro) };
+                object[] placed = { grid, typeof(XR.XR_PopupIntroStandard), typeof(TMPro.TextMeshPro) };
                 g.bonuses = new XR.XR_BonusBase[] { Scene.Load<XR.XR_HnRBonus>(null, null, placed), Scene.Load<XR.XRWheelBonus>(null, null, placed), Scene.Load<XR.XR_PickPotBonus>(null, null, placed) };
             }, null, grid, Scene.Load<XR.XR_BaseGameWinlineModule>(XRWinline, null, typeof(TMPro.TextMeshPro)), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar));
             // One scene: unloading the game takes all of it.

@@ -10,7 +10,8 @@ using Xunit;
 namespace Terminal.Tests.Games
 {
     /// <summary>
-    /// The XR game (001): its tickets read into XR grid data and the prize of its winlines.
+    /// The XR game (001): its tickets read into XR grid data, the prize of its winlines, and, on
+    /// the controller of XR's scene loaded by name, the hand-over of a bonus ticket and the wager change.
     /// </summary>
     [Collection("Engine")]
     public class XRTests
@@ -57,14 +58,36 @@ namespace Terminal.Tests.Games
             Assert.Equal(1, data.PotPicks);
         }
     
-        [Fact]
-        public void TheButtonBarsWagerChangesStayInTheWagerListAndAreAnnounced()
+        /// <summary>XR's scene as the lobby loads it, by the game's name, beside a terminal standing alone.</summary>
+        private static XRGameController Load()
         {
-            // XR's scene as the lobby loads it, by the game's name.
+            Assert.NotNull(GameTerminal.Instance);
             TerminalHost.Scenes.RegisterGames();
             UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("XR", UnityEngine.SceneManagement.LoadSceneMode.Single);
             Engine.Tick(0f);
-            var game = (XRGameController)AbstractGameController.Instance;
+            return (XRGameController)AbstractGameController.Instance;
+        }
+
+        [Fact]
+        public void ABonusTicketIsHandedToTheBonusItsIndexNames()
+        {
+            XRGameController game = Load();
+            // The paytable the scene sets for local play.
+            typeof(ServerData).GetField("localPaytable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game.ServerData, new PaytableValues());
+            game.OnServerTicketArrival("{\"play\":{\"symbols\":" + Columns + ",\"bonus\":1},\"ticket\":{\"total_prize\":80}}", new[] { 0, 1000 });
+            // What the grid calls when its reveal ends.
+            game.RevealInEnded();
+            for (int frame = 0; frame < 4; frame++)
+                Engine.Tick(0.5f);
+            Assert.Same(game.bonuses[0], game.CurrentBonus);
+            Assert.True(XR_BonusBase.IsPlaying);
+            Unload();
+        }
+
+        [Fact]
+        public void TheButtonBarsWagerChangesStayInTheWagerListAndAreAnnounced()
+        {
+            XRGameController game = Load();
             int changed = 0;
             game.OnWagerChangeEvent += w => changed = w;
             // What the bar's increase and decrease buttons call when clicked.
@@ -76,6 +99,11 @@ namespace Terminal.Tests.Games
             foreach (int step in game.WagerAmounts)
                 decrease.Invoke(game.ButtonBar, null);
             Assert.Equal((0, game.WagerAmounts[0]), (game.WagerIndex, changed));
+            Unload();
+        }
+
+        private static void Unload()
+        {
             UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync("XR");
             Engine.Tick(0f);
             // The bar's OnDestroy reaches the terminal, which then stands alone.

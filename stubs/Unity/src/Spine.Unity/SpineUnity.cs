@@ -44,7 +44,15 @@ namespace Spine.Unity
         private AnimationState state;
         private Skeleton skeleton;
 
-        public AnimationState AnimationState => state;
+        /// <summary>The animation state, made on first use (as a component woken before this one may ask).</summary>
+        public AnimationState AnimationState
+        {
+            get
+            {
+                Initialize(false);
+                return state;
+            }
+        }
 
         public Skeleton Skeleton => skeleton;
 
