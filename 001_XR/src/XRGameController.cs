@@ -303,6 +303,8 @@ namespace XR
             CurrentBonus.OnTransitionOutEndEvent += InvokeOnBonusTransitionOutEndEvent;
             
             InBonusScene = false;
+            // The buttons the bonus held since its transition in come back to the game.
+            gameTerminal.hardwareControl.contextExit(com.telbeno.cabinet.context.ControlContext.BonusGame);
             EndBonusSequence(addToWinOutputs);
         }
         /// <summary>
