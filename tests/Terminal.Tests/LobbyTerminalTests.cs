@@ -145,11 +145,16 @@ namespace Terminal.Tests
             Func<int> plays = () => LogHelper.readHistoricalLog().Count(line => line.EndsWith("ENTERED GAME PLAY"));
             int played = plays();
 
+            bool ended = false;
+            GameTerminal.Instance.OnGameplayEnded += () => ended = true;
             t.Press("BUTTON3");
             int after = before - wager + (int)ticket["ticket"]["total_prize"];
             t.RunUntil(() => t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
             // The game state machine took the dealt ticket from idle into BASE_GAME_PLAYING.
             t.RunUntil(() => plays() > played);
+            // The grid's reveal and the winlines end the play, and the game is idle again.
+            t.RunUntil(() => ended && game.gameState == GameController.GameState.IDLE);
+            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
             t.BackToLobby();
         }
 

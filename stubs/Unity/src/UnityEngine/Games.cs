@@ -428,7 +428,7 @@ namespace UnityEngine
         /// </summary>
         public Material material
         {
-            get => ownMaterial ?? (ownMaterial = sharedMaterial != null ? new Material(sharedMaterial) : new Material());
+            get => ownMaterial ?? (ownMaterial = new Material(sharedMaterial));
             set => ownMaterial = value;
         }
     }
