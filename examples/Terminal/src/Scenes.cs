@@ -1,7 +1,6 @@
 // The host's part of the terminal: the scenes of the build, on the engine stand-in.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Lobby;
 using UnityEngine;
 
@@ -62,12 +61,12 @@ namespace TerminalHost
         {
             for (int i = 0; i < 15; i++)
             {
-                grid.slotsList.Add(Scene.Load<XR.XR_GridSlot>(slot => XRField(typeof(AbstractGridSlot), "slotSymbol", slot,
+                grid.slotsList.Add(Scene.Load<XR.XR_GridSlot>(slot => Scene.Set(slot, "slotSymbol",
                     Scene.Load<XR.XR_GridSlotSymbol>(symbol => symbol.gameObject.AddComponent<SpriteAnimationController>()))));
                 grid.startingSymbols.Add(SymbolType.Low);
             }
-            XRField(typeof(XR.XR_GridBase<XR.XR_GridSlotBase>), "CT_Reels", grid, Enumerable.Range(0, 5).Select(i => Scene.Load<XR.XR_Reel>()).ToArray());
-            XRField(typeof(XR.XR_GridBase<XR.XR_GridSlotBase>), "m_reelStopCustomAudioClipSFX", grid, Enumerable.Range(0, 5).Select(i => new CustomAudioClip()).ToList());
+            Scene.Set(grid, "CT_Reels", Enumerable.Range(0, 5).Select(i => Scene.Load<XR.XR_Reel>()).ToArray());
+            Scene.Set(grid, "m_reelStopCustomAudioClipSFX", Enumerable.Range(0, 5).Select(i => new CustomAudioClip()).ToList());
         }
 
         /// <summary>XR's winline: a line drawn by its director, with a frame for each slot of the grid it may pass.</summary>
@@ -77,12 +76,6 @@ namespace TerminalHost
             winline.gameObject.AddComponent<LineRenderer>();
             for (int i = 0; i < 15; i++)
                 winline.slotFrames.Add(Scene.Load<XR.XR_FrameGridSlotBehaviour>());
-        }
-
-        /// <summary>Sets a serialized field of XR's scene that the scene's loading leaves empty.</summary>
-        private static void XRField(System.Type owner, string name, object target, object value)
-        {
-            owner.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static Component LoadZR()
