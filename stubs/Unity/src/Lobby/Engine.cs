@@ -197,7 +197,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public partial class RequireComponent : Attribute
     {
-        public RequireComponent(Type type) { }
+        public Type m_Type0, m_Type1;
+
+        public RequireComponent(Type type) { m_Type0 = type; }
     }
 
     public class ExecuteInEditMode : Attribute { }

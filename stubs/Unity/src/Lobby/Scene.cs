@@ -1,5 +1,6 @@
 // Stands in for the engine's scene files: the terminal's scene is built from its root script, as the engine would load it with every reference set.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -29,8 +30,9 @@ namespace UnityEngine
         /// [SerializeField]) of a script in it that is left empty and holds a component or a game
         /// object gets one of its own, a child of the field's object, filled the same way; a script
         /// type met again in another script gets the one made first, as scene objects point at one
-        /// another, while texts, images, buttons, canvas groups, bare game objects and a script's
-        /// second field of one type (a bar's buttons) are each their own. All fields are set
+        /// another (but a type placed more than once), while texts, images, buttons, canvas groups,
+        /// bare game objects and a script's second field of one type (a bar's buttons) are each
+        /// their own; a script's required components come with it. All fields are set
         /// before any Awake runs (the root's own values by setUp); the objects whose script
         /// startsInactive names are loaded inactive. A field of a type that one of placed derives
         /// from gets that one (the scene's concrete script); a canvas renders through a camera.
@@ -51,9 +53,10 @@ namespace UnityEngine
 
         /// <summary>
         /// What the engine gives a serialized field the scene leaves empty: an empty text, array or
-        /// list, a new asset, or a serializable class with its defaults.
+        /// list, a new asset, or a serializable class with its defaults, its own empty fields
+        /// given the same way (ten deep, as the engine stops).
         /// </summary>
-        private static object Empty(Type type)
+        private static object Empty(Type type, int depth = 0)
         {
             if (type == typeof(string))
                 return "";
@@ -63,7 +66,14 @@ namespace UnityEngine
                 return Activator.CreateInstance(type);
             if (!type.IsAbstract && (typeof(ScriptableObject).IsAssignableFrom(type) || (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type)))
                 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                return Activator.CreateInstance(type, true);
+            {
+                object value = Activator.CreateInstance(type, true);
+                if (depth < 10 && !typeof(Object).IsAssignableFrom(type))
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)) && field.GetValue(value) == null && !typeof(Object).IsAssignableFrom(field.FieldType))
+                            field.SetValue(value, Empty(field.FieldType, depth + 1));
+                return value;
+            }
             return null;
         }
 
@@ -82,12 +92,33 @@ namespace UnityEngine
             component.gameObject = gameObject;
             component.name = gameObject.name;
             gameObject.components.Add(component);
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type other in new[] { required.m_Type0, required.m_Type1 })
+                    if (other != null && gameObject.GetComponent(other) == null)
+                        gameObject.AddComponent(other);
             if (component is Canvas canvas)
                 canvas.worldCamera = gameObject.AddComponent<Camera>();
             if (!IsWidget(type) && !shared.ContainsKey(type))
                 shared[type] = component;
             created.Add(component);
             return component;
+        }
+
+        /// <summary>
+        /// A list or array of a game's scripts that the scene leaves empty (or with empty places)
+        /// holds the placed types that derive from its element type, one each, in placed's order
+        /// (a type placed once is the scene's one; one placed more often is a part the scene holds
+        /// many of, each field and place getting its own); null for any other field.
+        /// </summary>
+        private static Type[] Parts(FieldInfo field, Component component, Type[] placed)
+        {
+            Type type = field.FieldType;
+            Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (element == null || element.Assembly == typeof(Object).Assembly || !typeof(Component).IsAssignableFrom(element)
+                || (field.GetValue(component) is IList value && value.Cast<object>().Any(x => x != null)))
+                return null;
+            Type[] parts = placed.Where(element.IsAssignableFrom).ToArray();
+            return parts.Length > 0 ? parts : null;
         }
 
         private static void Fill(Component component, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive, Type[] placed)
@@ -97,9 +128,26 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.GetValue(component) != null)
+                    if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
                         continue;
-                    if (field.FieldType == typeof(GameObject))
+                    if (Parts(field, component, placed) is Type[] parts)
+                    {
+                        IList list = field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), parts.Length) : (IList)Activator.CreateInstance(field.FieldType);
+                        for (int i = 0; i < parts.Length; i++)
+                        {
+                            Component part = placed.Count(t => t == parts[i]) < 2 && shared.TryGetValue(parts[i], out Component existing)
+                                ? existing
+                                : Create(parts[i], component.transform, shared, created, startsInactive);
+                            if (list.IsFixedSize)
+                                list[i] = part;
+                            else
+                                list.Add(part);
+                        }
+                        field.SetValue(component, list);
+                    }
+                    else if (field.GetValue(component) != null)
+                        continue;
+                    else if (field.FieldType == typeof(GameObject))
                     {
                         var child = new GameObject(field.Name);
                         child.transform.SetParent(component.transform);
@@ -109,7 +157,7 @@ namespace UnityEngine
                         && (!field.FieldType.IsAbstract || placed.Any(field.FieldType.IsAssignableFrom)))
                     {
                         Type script = placed.FirstOrDefault(field.FieldType.IsAssignableFrom) ?? field.FieldType;
-                        field.SetValue(component, own.Add(script) && shared.TryGetValue(script, out Component existing)
+                        field.SetValue(component, own.Add(script) && placed.Count(t => t == script) < 2 && shared.TryGetValue(script, out Component existing)
                             ? existing
                             : Create(script, component.transform, shared, created, startsInactive));
                     }

@@ -93,7 +93,8 @@ namespace Spine.Unity
 
         public WaitForSpineAnimationComplete(TrackEntry trackEntry, bool includeEndEvent = false)
         {
-            if (trackEntry == null)
+            // An entry that has already completed (the stand-in's animations take no time) waits no more.
+            if (trackEntry == null || trackEntry.completed)
             {
                 wasFired = true;
                 return;

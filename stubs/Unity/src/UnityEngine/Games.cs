@@ -301,6 +301,8 @@ namespace UnityEngine
     {
         public RequireComponent(Type type, Type type2)
         {
+            m_Type0 = type;
+            m_Type1 = type2;
         }
     }
 
@@ -418,7 +420,10 @@ namespace UnityEngine
 
         public bool forceRenderingOff { get; set; }
 
-        public Material sharedMaterial { get; set; }
+        /// <summary>
+        /// The material asset the renderer draws with: a blank one where the art is missing.
+        /// </summary>
+        public Material sharedMaterial { get; set; } = new Material();
 
         /// <summary>
         /// The renderer's own copy of its shared material, made on first use.
