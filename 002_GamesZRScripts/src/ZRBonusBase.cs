@@ -93,6 +93,8 @@ namespace Games.ZR._Scripts
             
             OnTransitionInStartEvent += PauseBaseGameBG;
             OnTransitionOutEndEvent += PlayBaseGameBG;
+            // The buttons the bonus took as its transition in ended go back to the base game.
+            OnTransitionOutEndEvent += () => GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BONUS_MINOR);
 
             if(SkipButton != null) SkipButton.onClick.AddListener(Skip);
 

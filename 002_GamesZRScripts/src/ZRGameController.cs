@@ -64,6 +64,8 @@ namespace Games.ZR._Scripts
 
         public int TotalBonus => bonuses.Length;
 
+        public override int BonusCount => TotalBonus;
+
         public event Action OnTicketFailed;
         public event Action OnSymbolWin;
         public event Action OnFeatureWin;

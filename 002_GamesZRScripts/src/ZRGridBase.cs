@@ -74,8 +74,9 @@ namespace Games.ZR._Scripts
         [SerializeField] private CustomAudioClip m_LightningLandSFX;
         [SerializeField] private CustomAudioClip m_BonusSymbolLandSFX;
 
-        private readonly int[] firstColumnIndices;
-        private List<SymbolType> substituteSymbols;
+        // The first column's slots (slot index is row * 5 + column), which substitution keeps.
+        private readonly int[] firstColumnIndices = { 0, 5, 10 };
+        private List<SymbolType> substituteSymbols = new List<SymbolType>();
         private readonly List<Vector2> skipValues;
         
         protected virtual void Start()
