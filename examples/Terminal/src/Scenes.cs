@@ -44,9 +44,28 @@ namespace TerminalHost
             return Scene.Load<XR.XRGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(XR.XR_Grid), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar));
         }
 
+        /// <summary>
+        /// ZR's scene: the controller, its grid of 15 slots (as each bonus's grid), the bonuses in
+        /// their order, the winline module with a frame for each slot of a line, the locked-row
+        /// bonus's clouds, the extended-plays bonus's columns, the sound manager and the Zeus
+        /// character that follows the wins.
+        /// </summary>
         private static Component LoadZR()
         {
-            return Scene.Load<Games.ZR._Scripts.ZRGameController>(g => g.SetInputMode(InputMode.Server), null, typeof(Games.ZR._Scripts.ZRGrid), typeof(Games.ZR._Scripts.ZRGameLayout), typeof(Games.ZR._Scripts.ZRButtonBar));
+            var parts = new List<System.Type> { typeof(Games.ZR._Scripts.ZRGrid), typeof(Games.ZR._Scripts.ZRGameLayout), typeof(Games.ZR._Scripts.ZRButtonBar),
+                typeof(Games.ZR._Scripts.ZRExtendedPlaysBonus), typeof(Games.ZR._Scripts.ZRMultiplierHnRPlaysBonus), typeof(Games.ZR._Scripts.ZRLockedRowHnRBonus), typeof(Games.ZR._Scripts.ZRBaseGameWinlineModule) };
+            for (int i = 0; i < 15; i++)
+                parts.AddRange(new[] { typeof(Games.ZR._Scripts.ZRGridSlot), typeof(Games.ZR._Scripts.ZRGridSlotSymbol) });
+            for (int i = 0; i < 5; i++)
+                parts.AddRange(new[] { typeof(Games.ZR._Scripts.ZRFrameGridSlotBehaviour), typeof(Games.ZR._Scripts.ZRLockedRowCloudHandler), typeof(Games.ZR._Scripts.ZRExtendingColumn) });
+            Games.ZR._Scripts.ZRGameController game = Scene.Load<Games.ZR._Scripts.ZRGameController>(g => g.SetInputMode(InputMode.Server), null, parts.ToArray());
+            // Each grid starts with a blank coin in every slot.
+            foreach (Games.ZR._Scripts.ZRGrid grid in Object.FindObjectsOfType<Games.ZR._Scripts.ZRGrid>())
+                for (int i = 0; i < 15; i++)
+                    grid.startingSymbols.Add(SymbolType.CHR_WHITE);
+            foreach (Component part in new Component[] { Scene.Load<SoundManager>(), Scene.Load<Games.ZR._Scripts.BaseGameZeusCharacterController>() })
+                part.transform.SetParent(game.transform);
+            return game;
         }
 
         private static Component LoadCT()
