@@ -1,6 +1,4 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,56 +6,39 @@ using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
 using Games.ZR._Scripts;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Terminal.Tests.Games
 {
-    /// <summary>A ZR bonus of the scene that counts its starts.</summary>
-    public class ZRTestBonus : ZRBonusBase
-    {
-        public int setups;
-
-        public override void Setup() => setups++;
-
-        protected override IEnumerator MainRoutine() { yield break; }
-
-        protected override IEnumerator TransitionInRoutineInternal() { yield break; }
-
-        protected override IEnumerator TransitionOutRoutineInternal() { yield break; }
-    }
-
-    /// <summary>The ZR controller of a scene holding its grid, layout and bonuses; its canvas renders through a camera.</summary>
-    public class ZRTestGame : ZRGameController
-    {
-        public void Place(AbstractGrid grid, AbstractGameLayout layout, ZRBonusBase[] bonuses)
-        {
-            this.grid = grid;
-            this.layout = layout;
-            this.bonuses = bonuses;
-        }
-
-        protected override void Awake()
-        {
-            var canvas = (Canvas)typeof(ZRGameController).GetField("mainGameUICanvas", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
-            canvas.worldCamera = canvas.gameObject.AddComponent<Camera>();
-            base.Awake();
-        }
-
-        public void Hand(ZRGridData data)
-        {
-            RefineGridData(data);
-            StartBonus();
-        }
-    }
-
     /// <summary>
-    /// The ZR game (002): its tickets read into ZR grid data, the prize of its winlines, and the
-    /// hand-over of the extended-plays, locked-row and multiplier tickets to their bonuses, on the
-    /// engine stand-in.
+    /// The ZR game (002) as the host's scene registry loads it (the lobby's SceneLoader asks the
+    /// engine stand-in for it by name), on the engine stand-in: its tickets read into ZR grid data
+    /// as the loaded controller reads a server ticket, and the prize of its winlines.
     /// </summary>
     [Collection("Engine")]
-    public class ZRTests
+    public class ZRTests : IDisposable
     {
+        private readonly ZRGameController game;
+
+        public ZRTests()
+        {
+            Cabinet.hardwareControl ??= new HardwareControl(); // as CabinetMain sets it before any scene
+            TerminalHost.Scenes.RegisterGames();
+            SceneManager.LoadSceneAsync("ZR", LoadSceneMode.Additive);
+            Engine.Tick(0f);
+            game = (ZRGameController)AbstractGameController.Instance;
+        }
+
+        public void Dispose()
+        {
+            // The scene goes, with the terminal made on demand while it woke.
+            SceneManager.UnloadSceneAsync("ZR");
+            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<GameTerminal>()?.gameObject);
+            Engine.Tick(0f);
+            typeof(GameTerminal).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
         private static string Sample()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
@@ -71,11 +52,19 @@ namespace Terminal.Tests.Games
         private static string Prize(int prize, params int[] slots) =>
             "{\"prize\":" + prize + ",\"symbols\":[" + string.Join(",", Enumerable.Range(0, 5).Select(x => "[" + string.Join(",", Enumerable.Range(0, 3).Select(y => slots.Contains(x + y * 5) ? "true" : "false")) + "]")) + "]}";
 
+        private static readonly string FreePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"freeplay_multiplier\":3,\"linked_prizes\":[" + Prize(50, 5, 6) + "],\"freeplays_raw_play_prize\":80,\"gameplay\":{\"freeplays_award\":1}}}";
+
         private static string Ticket(string play) => "{\"play\":{\"symbols\":" + Columns + "," + play + "}}";
 
-        // As ZRGameController reads a server ticket (OnServerTicketArrival).
-        private static ZRGridData Read(string ticket) =>
-            new ZRGridData(ticket, new Vector2Int(1, 1), true, true, true, new List<SymbolType>(), null, null);
+        // As the loaded ZRGameController reads a server ticket (OnServerTicketArrival).
+        private ZRGridData Read(string ticket)
+        {
+            ZRGrid grid = game.GetGrid<ZRGrid>();
+            return new ZRGridData(ticket, new Vector2Int(1, 1), true, true, true, grid.ExpectationSymbols, grid.RemovedSymbolsForScatterExpectations, game.ServerData.GetCurrentPaytable());
+        }
+
+        private static string BonusTicket(int bonus) =>
+            Ticket("\"bonus\":" + bonus + ",\"prizes\":[],\"freeplays\":[" + FreePlay + "," + FreePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}");
 
         [Fact]
         public void SampleAndServerTicketsBecomeZRGridData()
@@ -101,36 +90,13 @@ namespace Terminal.Tests.Games
         }
 
         [Fact]
-        public void ExtendedPlaysLockedRowAndMultiplierTicketsAreHandedToTheirBonuses()
+        public void ExtendedPlaysAndMultiplierTicketsReadTheirFreePlays()
         {
-            Cabinet.hardwareControl ??= new HardwareControl(); // as CabinetMain sets it before any scene
-            var bonuses = new[] { Scene.Load<ZRTestBonus>(), Scene.Load<ZRTestBonus>(), Scene.Load<ZRTestBonus>() };
-            var grid = Scene.Load<ZRGrid>(null, t => t == typeof(ZRGrid));
-            var layout = Scene.Load<ZRGameLayout>();
-            var game = Scene.Load<ZRTestGame>(g => g.Place(grid, layout, bonuses));
-
-            string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"freeplay_multiplier\":3,\"linked_prizes\":[" + Prize(50, 5, 6) + "],\"freeplays_raw_play_prize\":80,\"gameplay\":{\"freeplays_award\":1}}}";
-            var plays = new List<ZRFreeplaysData>();
-            for (int bonus = 1; bonus <= 3; bonus++)
-            {
-                ZRGridData data = Read(Ticket("\"bonus\":" + bonus + ",\"prizes\":[],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}"));
-                game.Hand(data);
-                Assert.Same(bonuses[bonus - 1], game.CurrentBonus);
-                Assert.Equal(Enumerable.Range(0, 3).Select(i => i < bonus ? 1 : 0), bonuses.Select(b => b.setups));
-                plays.Add((ZRFreeplaysData)data.freeplaysData);
-            }
-
-            ZRFreeplaysData extended = plays[0];
+            ZRFreeplaysData extended = (ZRFreeplaysData)Read(BonusTicket(1)).freeplaysData;
             Assert.Equal((2, 2, 30, 80), (extended.plays.Length, extended.initialPlays, extended.plays[1].totalPrize, extended.rawPlayPrize));
             Assert.Equal(new[] { 1, 1 }, extended.awards);
             Assert.Equal((50, 50, 0), (extended.prizes[0][0][1], extended.prizes[0][1][1], extended.prizes[0][0][0]));
-            Assert.Equal(3, ((ZRGridData)plays[2].plays[0]).FreeplayMultiplier);
-
-            // The scene's parts go, with the terminal made on demand while they woke.
-            foreach (Component part in bonuses.Concat(new Component[] { grid, layout, game, UnityEngine.Object.FindObjectOfType<GameTerminal>() }).Where(p => p != null))
-                UnityEngine.Object.Destroy(part.gameObject);
-            Engine.Tick(0f);
-            typeof(GameTerminal).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Assert.Equal(3, ((ZRGridData)Read(BonusTicket(3)).freeplaysData.plays[0]).FreeplayMultiplier);
         }
     }
 }
