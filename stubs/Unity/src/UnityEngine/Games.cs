@@ -301,6 +301,8 @@ namespace UnityEngine
     {
         public RequireComponent(Type type, Type type2)
         {
+            m_Type0 = type;
+            m_Type1 = type2;
         }
     }
 
