@@ -204,6 +204,9 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
                 return;
             }
             Cabinet.gameFSM?.DispatchEventInStates(GameEventType.AUTOAPI_PLAY_REQUESTED, (inputMode, CurrentWager, CashAmount));
+            // The play holds the buttons until the game is idle again (the idle state's end of play
+            // leaves this context): the game hears that it lost them, and its play button resets.
+            gameTerminal.hardwareControl.contextEnter(com.telbeno.cabinet.context.ControlContext.CTX_GAME_PLAYING, OnHardwareControl);
             gameTerminal.ConsumeTicket(true);
             return;
         }
