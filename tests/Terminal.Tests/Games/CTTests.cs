@@ -71,7 +71,8 @@ namespace Terminal.Tests.Games
             t.Press("BUTTON3");
             t.RunUntil(() => idle && t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
             game.OnGameIdleEvent -= ended;
-            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE));
+            // Idle again, the game holds the buttons (after a bonus too).
+            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
             return (CT_GridData)game.currentData;
         }
     }
@@ -95,7 +96,6 @@ namespace Terminal.Tests.Games
             Assert.Equal(new[] { SymbolType.s3, SymbolType.s4, SymbolType.s2, SymbolType.s9, SymbolType.s0 }, sample.symbols.Take(5).ToArray());
             Assert.Equal(new[] { 5, 11, 12 }, sample.winlinesData.Single().slotIndexes);
             Assert.Equal(SymbolType.s3, Game().baseGrid.slotsList[0].Symbol);
-            Assert.Equal(ControlContext.GAME_IDLE, Cabinet.hardwareControl.ContextOwner);
         }
 
         // A ticket read as the loaded controller reads the server's (OnServerTicketArrival).
