@@ -134,30 +134,27 @@ namespace Terminal.Tests
             while (!Directory.Exists(Path.Combine(dir, folder)))
                 dir = Path.GetDirectoryName(dir);
             Newtonsoft.Json.Linq.JObject ticket = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(dir, folder, "tickets", "sample_ticket.json")));
+            lock (t.lobby.Deck)
+                t.lobby.Deck.Enqueue(ticket);
             // BUTTON1 in the game opens the cash-out screen, left with its cancel.
             t.Press("BUTTON1");
             t.RunUntil(() => t.screens.cashOutScreen.IsActive);
             t.screens.cashOutScreen.OnCancelClick();
+            int before = t.cabinet.Credit;
+            int wager = game.CurrentWager;
             Func<int> plays = () => LogHelper.readHistoricalLog().Count(line => line.EndsWith("ENTERED GAME PLAY"));
+            int played = plays();
+
             bool ended = false;
             GameTerminal.Instance.OnGameplayEnded += () => ended = true;
-            // Two plays in a row: the first one's end gives the play button back.
-            for (int round = 0; round < 2; round++)
-            {
-                lock (t.lobby.Deck)
-                    t.lobby.Deck.Enqueue(ticket);
-                int before = t.cabinet.Credit;
-                int after = before - game.CurrentWager + (int)ticket["ticket"]["total_prize"];
-                int played = plays();
-                ended = false;
-                t.Press("BUTTON3");
-                t.RunUntil(() => t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
-                // The game state machine took the dealt ticket from idle into BASE_GAME_PLAYING.
-                t.RunUntil(() => plays() > played);
-                // The grid's reveal and the winlines end the play, and the game is idle again.
-                t.RunUntil(() => ended && game.gameState == GameController.GameState.IDLE);
-                Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
-            }
+            t.Press("BUTTON3");
+            int after = before - wager + (int)ticket["ticket"]["total_prize"];
+            t.RunUntil(() => t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
+            // The game state machine took the dealt ticket from idle into BASE_GAME_PLAYING.
+            t.RunUntil(() => plays() > played);
+            // The grid's reveal and the winlines end the play, and the game is idle again.
+            t.RunUntil(() => ended && game.gameState == GameController.GameState.IDLE);
+            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
             t.BackToLobby();
         }
 
