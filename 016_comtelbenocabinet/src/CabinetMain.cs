@@ -65,14 +65,15 @@ namespace com.telbeno.cabinet
         }
 
         /// <summary>
-        /// The cabinet's per-frame calls: network replies, hardware and game events, then the state
-        /// machine's events and transition.
+        /// The cabinet's per-frame calls: network replies, the game events of the last frame (a
+        /// play's end before the next press), hardware events, then the state machine's events and
+        /// transition.
         /// </summary>
         void Update()
         {
             Cabinet.network.processRequests();
-            Cabinet.ioEvents.ProcessEvents();
             Cabinet.gameEvents.ProcessEvents();
+            Cabinet.ioEvents.ProcessEvents();
             Cabinet.FSM.processEvents();
             Cabinet.FSM.transition();
         }

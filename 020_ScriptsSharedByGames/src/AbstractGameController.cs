@@ -64,6 +64,12 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
     public bool InBonusScene { get; protected set; }
 
+    /// <summary>
+    /// From a bonus's start until its transition out ends the bonus is on screen; a play that
+    /// ends meanwhile ends when it has gone (its bonus takes no new play until then).
+    /// </summary>
+    private bool bonusOnScreen, playEndHeld;
+
     public bool InBonus => CurrentBonus != null && gameState == GameController.GameState.BONUS;
 
     public int WagerIndex { get; private set; }
@@ -298,6 +304,9 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
     /// </summary>
     protected virtual void EndGameplay()
     {
+        playEndHeld = bonusOnScreen;
+        if (playEndHeld)
+            return;
         if (gameTerminal != null)
         {
             Cabinet.gameFSM?.DispatchEventInStates(GameEventType.REVEAL_END);
@@ -347,6 +356,7 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
         CurrentBonus = GetBonus(currentData.bonusIndex - 1);
         gameState = GameController.GameState.BONUS;
         InBonusScene = true;
+        bonusOnScreen = true;
         CurrentBonus.OnTransitionInStartEvent += InvokeOnBonusTransitionInStartEvent;
         CurrentBonus.OnTransitionOutStartEvent += InvokeOnBonusTransitionOutStartEvent;
         CurrentBonus.OnTransitionOutEndEvent += InvokeOnBonusTransitionOutEndEvent;
@@ -412,7 +422,13 @@ public abstract class AbstractGameController : Singleton<AbstractGameController>
 
     protected void InvokeOnBonusTransitionOutStartEvent() => OnBonusTransitionOutStart?.Invoke(CurrentBonus);
 
-    protected void InvokeOnBonusTransitionOutEndEvent() => OnBonusTransitionOutEnd?.Invoke(CurrentBonus);
+    protected void InvokeOnBonusTransitionOutEndEvent()
+    {
+        OnBonusTransitionOutEnd?.Invoke(CurrentBonus);
+        bonusOnScreen = false;
+        if (playEndHeld)
+            EndGameplay();
+    }
 
     #endregion
 }

@@ -39,15 +39,16 @@ public class SpriteAnimationController : MonoBehaviour
     /// length), backwards with reverse, and loops more times after the first (-1: until stopped). onStart and onEnd come
     /// at the ends, onLoop at each repeat, onUpdate each frame with (normalised time, seconds
     /// into this run, run number). It runs on host when given, else on this controller.
-    /// Nothing plays when the library has no such animation.
+    /// An animation the library lacks (blank art) plays as an empty one, which ends at once; one
+    /// that loops until stopped doesn't play.
     /// </summary>
     public void Play(int animationHash, int objectHash, float percentNormalizedDuration = 1f, bool reverse = false, int loops = 0, Action onStart = null, Action onLoop = null, Action onEnd = null, MonoBehaviour host = null, Action<(float, float, int)> onUpdate = null)
     {
         Stop();
         current = Find(animationHash, objectHash);
-        if (current == null) return;
+        if (current == null && loops < 0) return;
         playingHost = host != null ? host : this;
-        playing = playingHost.StartCoroutine(PlayRoutine(current.Duration * percentNormalizedDuration, reverse, loops, onStart, onLoop, onEnd, onUpdate));
+        playing = playingHost.StartCoroutine(PlayRoutine((current?.Duration ?? 0f) * percentNormalizedDuration, reverse, loops, onStart, onLoop, onEnd, onUpdate));
     }
 
     /// <summary>

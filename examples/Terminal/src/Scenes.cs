@@ -42,64 +42,107 @@ namespace TerminalHost
 
         private static Component LoadXR()
         {
-            SoundManager sound = Scene.Load<SoundManager>();
-            XR.XR_Grid grid = Scene.Load<XR.XR_Grid>(XRGrid);
-            XR.XRGameController game = Scene.Load<XR.XRGameController>(g =>
+            return Scene.Load<XR.XRGameController>(g =>
             {
                 g.SetInputMode(InputMode.Server);
-                object[] placed = { grid, typeof(XR.XR_PopupIntroStandard), typeof(TMPro.TextMeshPro) };
-                g.bonuses = new XR.XR_BonusBase[] { Scene.Load<XR.XR_HnRBonus>(null, null, placed), Scene.Load<XR.XRWheelBonus>(null, null, placed), Scene.Load<XR.XR_PickPotBonus>(null, null, placed) };
-            }, null, grid, Scene.Load<XR.XR_BaseGameWinlineModule>(XRWinline, null, typeof(TMPro.TextMeshPro)), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar));
-            // One scene: unloading the game takes all of it.
-            foreach (Component part in new Component[] { sound, grid }.Concat(game.bonuses))
-                part.transform.SetParent(game.transform);
-            return game;
-        }
-
-        /// <summary>XR's grid: five reels of three slots, each showing a symbol before the first play.</summary>
-        private static void XRGrid(XR.XR_Grid grid)
-        {
-            for (int i = 0; i < 15; i++)
-            {
-                grid.slotsList.Add(Scene.Load<XR.XR_GridSlot>(slot => Scene.Set(slot, "slotSymbol",
-                    Scene.Load<XR.XR_GridSlotSymbol>(symbol => symbol.gameObject.AddComponent<SpriteAnimationController>()))));
-                grid.startingSymbols.Add(SymbolType.Low);
-            }
-            Scene.Set(grid, "CT_Reels", Enumerable.Range(0, 5).Select(i => Scene.Load<XR.XR_Reel>()).ToArray());
-            Scene.Set(grid, "m_reelStopCustomAudioClipSFX", Enumerable.Range(0, 5).Select(i => new CustomAudioClip()).ToList());
-        }
-
-        /// <summary>XR's winline: a line drawn by its director, with a frame for each slot of the grid it may pass.</summary>
-        private static void XRWinline(XR.XR_BaseGameWinlineModule winline)
-        {
-            winline.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
-            winline.gameObject.AddComponent<LineRenderer>();
-            for (int i = 0; i < 15; i++)
-                winline.slotFrames.Add(Scene.Load<XR.XR_FrameGridSlotBehaviour>());
+                PlaceXR(g);
+            }, null, typeof(XR.XR_Grid), typeof(XR.XR_GameLayout), typeof(XR.XR_ButtonBar), typeof(XR.XR_PopupIntroStandard), typeof(TMPro.TextMeshPro));
         }
 
         /// <summary>
-        /// ZR's scene: the controller, its grid of 15 slots (as each bonus's grid), the bonuses in
-        /// their order, the winline module with a frame for each slot of a line, the locked-row
-        /// bonus's clouds, the extended-plays bonus's columns, the sound manager and the Zeus
-        /// character that follows the wins.
+        /// What XR's scene holds beyond its scripts' own fields: the grid (five reels of three
+        /// slots, each showing a symbol before the first play), the three bonus places, the sound
+        /// manager and the winlines' module (a frame a slot of the grid that a line may pass).
         /// </summary>
+        private static void PlaceXR(XR.XRGameController game)
+        {
+            XR.XR_Grid grid = Scene.Add<XR.XR_Grid>(game);
+            for (int i = 0; i < 15; i++)
+            {
+                XR.XR_GridSlot slot = Scene.Add<XR.XR_GridSlot>(grid);
+                XR.XR_GridSlotSymbol symbol = Scene.Add<XR.XR_GridSlotSymbol>(slot);
+                symbol.gameObject.AddComponent<SpriteAnimationController>();
+                Scene.Set(slot, "slotSymbol", symbol);
+                grid.slotsList.Add(slot);
+                grid.startingSymbols.Add(SymbolType.Low);
+            }
+            Scene.Set(grid, "CT_Reels", Enumerable.Range(0, 5).Select(i => Scene.Add<XR.XR_Reel>(grid)).ToArray());
+            Scene.Set(grid, "m_reelStopCustomAudioClipSFX", Enumerable.Range(0, 5).Select(i => new CustomAudioClip()).ToList());
+            game.bonuses = new XR.XR_BonusBase[] { Scene.Add<XR.XR_HnRBonus>(game), Scene.Add<XR.XRWheelBonus>(game), Scene.Add<XR.XR_PickPotBonus>(game) };
+            Scene.Add<SoundManager>(game);
+            XR.XRWinlineController winlines = Scene.Add<XR.XRWinlineController>(game);
+            XR.XR_BaseGameWinlineModule module = Scene.Add<XR.XR_BaseGameWinlineModule>(winlines);
+            module.gameObject.AddComponent<UnityEngine.Playables.PlayableDirector>();
+            module.gameObject.AddComponent<LineRenderer>();
+            for (int i = 0; i < 15; i++)
+                module.slotFrames.Add(Scene.Add<XR.XR_FrameGridSlotBehaviour>(module));
+            Scene.Set(winlines, "winlineModulePrefab", module);
+        }
+
         private static Component LoadZR()
         {
-            var parts = new List<System.Type> { typeof(Games.ZR._Scripts.ZRGrid), typeof(Games.ZR._Scripts.ZRGameLayout), typeof(Games.ZR._Scripts.ZRButtonBar),
-                typeof(Games.ZR._Scripts.ZRExtendedPlaysBonus), typeof(Games.ZR._Scripts.ZRMultiplierHnRPlaysBonus), typeof(Games.ZR._Scripts.ZRLockedRowHnRBonus), typeof(Games.ZR._Scripts.ZRBaseGameWinlineModule) };
-            for (int i = 0; i < 15; i++)
-                parts.AddRange(new[] { typeof(Games.ZR._Scripts.ZRGridSlot), typeof(Games.ZR._Scripts.ZRGridSlotSymbol) });
+            return Scene.Load<Games.ZR._Scripts.ZRGameController>(g =>
+            {
+                g.SetInputMode(InputMode.Server);
+                PlaceZR(g);
+            }, null, typeof(Games.ZR._Scripts.ZRGrid), typeof(Games.ZR._Scripts.ZRGameLayout), typeof(Games.ZR._Scripts.ZRButtonBar));
+        }
+
+        /// <summary>
+        /// What ZR's scene holds beyond its scripts' own fields: the base grid, the bonuses in their
+        /// order, each with its grid (the extended plays' grows to eight rows, with a column for each
+        /// of the grid's inner columns; the locked rows' has a cloud a column), the winlines' module
+        /// (a frame a column), the sound manager, the Zeus character that follows the wins and the
+        /// feeder collector.
+        /// </summary>
+        private static void PlaceZR(Games.ZR._Scripts.ZRGameController game)
+        {
+            PlaceZRGrid<Games.ZR._Scripts.ZRGrid>(game, 15);
+            var extended = Scene.Add<Games.ZR._Scripts.ZRExtendedPlaysBonus>(game);
+            var extendingGrid = PlaceZRGrid<Games.ZR._Scripts.ZRExtendingHnRGrid>(extended, 40);
+            Scene.Set(extended, "allHnRSlots", extendingGrid.slotsList.Cast<Games.ZR._Scripts.ZRGridSlot>().ToList());
+            Scene.Set(extended, "extendingColumns", new[] { 1, 2, 3 }.Select(column =>
+            {
+                var extending = Scene.Add<Games.ZR._Scripts.ZRExtendingColumn>(extended);
+                Scene.Set(extending, "m_ColumnIndex", column);
+                Scene.Set(extending, "m_Grid", extendingGrid);
+                // Its three levels: blank animations, no delay.
+                foreach (string levels in new[] { "m_reelStaticAnimation", "m_reelLevelUpAnimation", "m_reelLevelDownAnimation" })
+                    Scene.Set(extending, levels, Enumerable.Range(0, 3).Select(level => ScriptableObject.CreateInstance<Spine.Unity.AnimationReferenceAsset>()).ToArray());
+                Scene.Set(extending, "m_TimingConfigDelay", new float[3]);
+                return extending;
+            }).ToList());
+            var multiplier = Scene.Add<Games.ZR._Scripts.ZRMultiplierHnRPlaysBonus>(game);
+            PlaceZRGrid<Games.ZR._Scripts.ZRMultiplierHnRGrid>(multiplier, 15);
+            var locked = Scene.Add<Games.ZR._Scripts.ZRLockedRowHnRBonus>(game);
+            PlaceZRGrid<Games.ZR._Scripts.ZRLockedHnRGrid>(locked, 15);
+            Scene.Set(locked, "clouds", Enumerable.Range(0, 5).Select(i => Scene.Add<Games.ZR._Scripts.ZRLockedRowCloudHandler>(locked)).ToArray());
+            game.bonuses = new Games.ZR._Scripts.ZRBonusBase[] { extended, multiplier, locked };
+            var winlines = Scene.Add<Games.ZR._Scripts.ZRWinlineController>(game);
+            var module = Scene.Add<Games.ZR._Scripts.ZRBaseGameWinlineModule>(winlines);
             for (int i = 0; i < 5; i++)
-                parts.AddRange(new[] { typeof(Games.ZR._Scripts.ZRFrameGridSlotBehaviour), typeof(Games.ZR._Scripts.ZRLockedRowCloudHandler), typeof(Games.ZR._Scripts.ZRExtendingColumn) });
-            Games.ZR._Scripts.ZRGameController game = Scene.Load<Games.ZR._Scripts.ZRGameController>(g => g.SetInputMode(InputMode.Server), null, parts.ToArray());
-            // Each grid starts with a blank coin in every slot.
-            foreach (Games.ZR._Scripts.ZRGrid grid in Object.FindObjectsOfType<Games.ZR._Scripts.ZRGrid>())
-                for (int i = 0; i < 15; i++)
-                    grid.startingSymbols.Add(SymbolType.CHR_WHITE);
-            foreach (Component part in new Component[] { Scene.Load<SoundManager>(), Scene.Load<Games.ZR._Scripts.BaseGameZeusCharacterController>() })
-                part.transform.SetParent(game.transform);
-            return game;
+                module.slotFrames.Add(Scene.Add<Games.ZR._Scripts.ZRFrameGridSlotBehaviour>(module));
+            Scene.Set(winlines, "winlineModulePrefab", module);
+            Scene.Add<SoundManager>(game);
+            Scene.Add<Games.ZR._Scripts.BaseGameZeusCharacterController>(game);
+            // The feeder collector's backgrounds in the order its callers read them (rain, sun,
+            // snow), each keeping the count of its bonus's symbol (the symbols after value 10, as it collects them).
+            Scene.Set(Scene.Add<Games.ZR._Scripts.ZRFeederCollector>(game), "m_FeederData", new[] { 2, 3, 1 }
+                .Select(bonus => new Games.ZR._Scripts.ZRFeederCollector.FeederData { SlotSymbol = (SymbolType)(10 + bonus) }).ToList());
+        }
+
+        /// <summary>A ZR grid: its slots, each with its symbol, starting on a blank coin.</summary>
+        private static T PlaceZRGrid<T>(Component parent, int count) where T : Games.ZR._Scripts.ZRGrid
+        {
+            T grid = Scene.Add<T>(parent);
+            Scene.Set(grid, "slotsList", Enumerable.Range(0, count).Select(i =>
+            {
+                var slot = Scene.Add<Games.ZR._Scripts.ZRGridSlot>(grid);
+                Scene.Set(slot, "slotSymbol", Scene.Add<Games.ZR._Scripts.ZRGridSlotSymbol>(slot));
+                return (Games.ZR._Scripts.ZRGridSlotBase)slot;
+            }).ToList());
+            Scene.Set(grid, "startingSymbols", Enumerable.Repeat(SymbolType.CHR_WHITE, count).ToList());
+            return grid;
         }
 
         private static Component LoadCT()

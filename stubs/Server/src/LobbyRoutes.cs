@@ -8,8 +8,8 @@ namespace StandInServer
 {
     /// <summary>
     /// lobby_information lists Games in order (the first one marked POPULAR); game_information
-    /// answers a form of the game asked for at each of Wagers ("XR-25" costs 25 a play), with no
-    /// bonus games, no flares, an empty paytable and one empty symbol group. A play draws the next ticket of Deck (POST
+    /// answers a form of the game asked for at each of Wagers ("XR-25" costs 25 a play), with one
+    /// bonus game, no flares, an empty paytable and one empty symbol group. A play draws the next ticket of Deck (POST
     /// /standin/lobby/ticket adds one).
     /// </summary>
     public class LobbyRoutes
@@ -36,7 +36,7 @@ namespace StandInServer
                 return Reply.Json(new
                 {
                     status = "ok",
-                    pulltab_games = Wagers.Select(wager => new { form = title + "-" + wager, title, wager, serial = 1, rtp = "90", opened_time = DateTime.UtcNow.ToString("o"), bonusgames = new object[0], flare = new object[0], logicData = new { paytable = new { prizes = new object[0] }, groups = new { Wild = new string[0] } }, inputDef = new { } }).ToArray(),
+                    pulltab_games = Wagers.Select(wager => new { form = title + "-" + wager, title, wager, serial = 1, rtp = "90", opened_time = DateTime.UtcNow.ToString("o"), bonusgames = new[] { new { name = title + " bonus" } }, flare = new object[0], logicData = new { paytable = new { prizes = new object[0] }, groups = new { Wild = new string[0] } }, inputDef = new { } }).ToArray(),
                     bingo_games = new object[0],
                     forms = Wagers.Select(wager => title + "-" + wager).ToArray(),
                 });

@@ -89,6 +89,8 @@ namespace Terminal.Tests.Framework
         public override void Setup() => setups++;
 
         public void End() => InvokeOnBonusEndedEvent(true);
+
+        public void Leave() => InvokeOnTransitionOutEndEvent();
     }
 
     public class TestController : AbstractGameController
@@ -309,7 +311,7 @@ namespace Terminal.Tests.Framework
         }
 
         [Fact]
-        public void BonusTicketIsHandedToItsBonusAndItsPrizeIsPaidWhenTheBonusEnds()
+        public void BonusTicketIsHandedToItsBonusItsPrizeIsPaidWhenTheBonusEndsAndThePlayEndsWhenItHasLeft()
         {
             var (controller, grid, layout, root) = NewGame(Ticket("{\"symbols\":" + Columns + ",\"bonus\":1}", 300));
             controller.bonus = root.AddComponent<TestBonus>();
@@ -321,7 +323,13 @@ namespace Terminal.Tests.Framework
             RunUntil(() => controller.bonus.setups == 1);
 
             Assert.Equal((GameController.GameState.BONUS, true, 75, 0), (controller.gameState, controller.InBonus, controller.CashAmount, idle));
+            // The prize is paid when the bonus ends; the play ends once the bonus has left the screen.
+            bool shown = false;
+            layout.OnWinOutputRollupEndedEvent += () => shown = true;
             controller.bonus.End();
+            RunUntil(() => shown);
+            Assert.Equal((375, 0), (controller.CashAmount, idle));
+            controller.bonus.Leave();
             RunUntil(() => idle > 0);
             Assert.Equal((GameController.GameState.IDLE, 375, 300), (controller.gameState, controller.CashAmount, layout.WinOutput));
             UnityEngine.Object.Destroy(root);

@@ -16,28 +16,14 @@ namespace Terminal.Tests.Games
     /// The CT game (007) as the lobby loads it, played with BUTTON3 on tickets dealt by the
     /// server stand-in.
     /// </summary>
-    public abstract class CTPlays
+    public abstract class CTPlays : GamePlays
     {
-        protected readonly LobbyFixture t;
-
-        protected CTPlays(LobbyFixture fixture)
+        protected CTPlays(LobbyFixture fixture) : base(fixture)
         {
-            t = fixture;
         }
 
-        /// <summary>CT picked in the lobby (once a terminal), with a bill's credit.</summary>
-        protected CTGameController Game()
-        {
-            if (!(AbstractGameController.Instance is CTGameController))
-            {
-                t.InLobby();
-                int credit = Cabinet.model.credit_meter;
-                t.OnSimulator(c => c.OfType<HardwareSimulator.BillAcceptorPage>().First().button2.PerformClick());
-                t.RunUntil(() => Cabinet.model.credit_meter > credit && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
-                t.Pick("CT");
-            }
-            return (CTGameController)AbstractGameController.Instance;
-        }
+        /// <summary>CT picked in the lobby, with a bill's credit.</summary>
+        protected CTGameController Game() => Game<CTGameController>("CT");
 
         protected static string Sample()
         {
@@ -49,32 +35,9 @@ namespace Terminal.Tests.Games
 
         protected const string Columns = "[[\"s3\",\"s1\",\"s9\"],[\"s4\",\"s10\",\"s1\"],[\"s2\",\"s3\",\"s1\"],[\"s9\",\"s4\",\"s11\"],[\"s0\",\"s2\",\"s20\"]]";
 
-        protected static string Prize(int prize, params int[] slots) =>
-            "{\"prize\":" + prize + ",\"symbols\":[" + string.Join(",", Enumerable.Range(0, 5).Select(x => "[" + string.Join(",", Enumerable.Range(0, 3).Select(y => slots.Contains(x + y * 5) ? "true" : "false")) + "]")) + "]}";
-
         protected static string Ticket(int total, string play) => "{\"ticket\":{\"total_prize\":" + total + "},\"play\":{\"symbols\":" + Columns + "," + play + "}}";
 
-        /// <summary>
-        /// Deals the ticket, presses BUTTON3 and waits for the game back to idle with the server's
-        /// credit less the wager plus the prize; gives the play's grid data.
-        /// </summary>
-        protected CT_GridData Play(string ticket)
-        {
-            CTGameController game = Game();
-            JObject dealt = JObject.Parse(ticket);
-            lock (t.lobby.Deck)
-                t.lobby.Deck.Enqueue(dealt);
-            int after = t.cabinet.Credit - game.CurrentWager + (int)dealt["ticket"]["total_prize"];
-            bool idle = false;
-            Action ended = () => idle = true;
-            game.OnGameIdleEvent += ended;
-            t.Press("BUTTON3");
-            t.RunUntil(() => idle && t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
-            game.OnGameIdleEvent -= ended;
-            // Idle again, the game holds the buttons (after a bonus too).
-            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
-            return (CT_GridData)game.currentData;
-        }
+        protected CT_GridData Play(string ticket) => (CT_GridData)Play(Game(), ticket);
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace Terminal.Tests.Games
 {
     /// <summary>
     /// The XR game (001): its tickets read into XR grid data, the prize of its winlines, and, on
-    /// the controller of XR's scene loaded by name, the hand-over of a bonus ticket and the wager change.
+    /// the controller of XR's scene loaded by name, the wager change.
     /// </summary>
     [Collection("Engine")]
     public class XRTests
@@ -69,22 +69,6 @@ namespace Terminal.Tests.Games
         }
 
         [Fact]
-        public void ABonusTicketIsHandedToTheBonusItsIndexNames()
-        {
-            XRGameController game = Load();
-            // The paytable the scene sets for local play.
-            typeof(ServerData).GetField("localPaytable", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(game.ServerData, new PaytableValues());
-            game.OnServerTicketArrival("{\"play\":{\"symbols\":" + Columns + ",\"bonus\":1},\"ticket\":{\"total_prize\":80}}", new[] { 0, 1000 });
-            // What the grid calls when its reveal ends.
-            game.RevealInEnded();
-            for (int frame = 0; frame < 4; frame++)
-                Engine.Tick(0.5f);
-            Assert.Same(game.bonuses[0], game.CurrentBonus);
-            Assert.True(XR_BonusBase.IsPlaying);
-            Unload();
-        }
-
-        [Fact]
         public void TheButtonBarsWagerChangesStayInTheWagerListAndAreAnnounced()
         {
             XRGameController game = Load();
@@ -111,6 +95,34 @@ namespace Terminal.Tests.Games
                 UnityEngine.Object.Destroy(terminal.gameObject);
             typeof(GameTerminal).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Engine.Tick(0f);
+        }
+    }
+}
+
+namespace Terminal.Tests.Games
+{
+    /// <summary>XR's hold-and-respin bonus ticket, played with BUTTON3 in XR as the lobby loads it.</summary>
+    [Collection("Simulator ports")]
+    public class XRBonusTests : GamePlays, IClassFixture<LobbyFixture>
+    {
+        public XRBonusTests(LobbyFixture fixture) : base(fixture)
+        {
+        }
+
+        private const string Columns = "[[\"M1\",\"BonusSymbol1\",\"M2\"],[\"M1\",\"M3\",\"BonusSymbol1\"],[\"M1\",\"M2\",\"M4\"],[\"M3\",\"BonusSymbol1\",\"M3\"],[\"M3\",\"M4\",\"M2\"]]";
+
+        [Fact]
+        public void AHoldAndRespinTicketGoesThroughItsBonusAndComesBack()
+        {
+            XRGameController game = Game<XRGameController>("XR");
+            var bonuses = new List<BonusBase>();
+            Action<BonusBase> ended = bonuses.Add;
+            game.OnBonusEndEvent += ended;
+            string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "]}}";
+            // The ticket's winline shows before the bonus starts.
+            Play(game, "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":1,\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
+            game.OnBonusEndEvent -= ended;
+            Assert.IsType<XR_HnRBonus>(bonuses.Single());
         }
     }
 }

@@ -100,3 +100,34 @@ namespace Terminal.Tests.Games
         }
     }
 }
+
+namespace Terminal.Tests.Games
+{
+    /// <summary>ZR's bonus tickets, played with BUTTON3 in ZR as the lobby loads it.</summary>
+    [Collection("Simulator ports")]
+    public class ZRBonusTests : GamePlays, IClassFixture<LobbyFixture>
+    {
+        public ZRBonusTests(LobbyFixture fixture) : base(fixture)
+        {
+        }
+
+        private const string Columns = "[[\"BUF_VIN_RED\",\"CHR_WHITE\",\"BUF_VIN_BLUE\"],[\"BUF_VIN_RED\",\"CHR_GREEN\",\"BUF_VIN_ORANGE\"],[\"CHR_GREEN\",\"BUF_VIN_YELLOW\",\"CHR_WHITE\"],[\"CHR_ORANGE\",\"CHR_GREEN\",\"BUF_VIN_BLUE\"],[\"CHR_YELLOW\",\"BUF_VIN_ORANGE\",\"CHR_GREEN\"]]";
+
+        [Theory]
+        [InlineData(1, typeof(ZRExtendedPlaysBonus))]
+        [InlineData(2, typeof(ZRMultiplierHnRPlaysBonus))]
+        [InlineData(3, typeof(ZRLockedRowHnRBonus))]
+        public void ABonusTicketGoesThroughItsBonusAndComesBack(int bonus, Type kind)
+        {
+            ZRGameController game = Game<ZRGameController>("ZR");
+            var bonuses = new System.Collections.Generic.List<BonusBase>();
+            Action<BonusBase> ended = bonuses.Add;
+            game.OnBonusEndEvent += ended;
+            string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"gameplay\":{\"freeplays_award\":1}}}";
+            // The ticket's winline shows before the bonus starts.
+            Play(game, "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + bonus + ",\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
+            game.OnBonusEndEvent -= ended;
+            Assert.IsType(kind, bonuses.Single());
+        }
+    }
+}

@@ -1,6 +1,5 @@
 // Stands in for the engine's scene files: the terminal's scene is built from its root script, as the engine would load it with every reference set.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -30,18 +29,16 @@ namespace UnityEngine
         /// [SerializeField]) of a script in it that is left empty and holds a component or a game
         /// object gets one of its own, a child of the field's object, filled the same way; a script
         /// type met again in another script gets the one made first, as scene objects point at one
-        /// another (but a type placed more than once), while texts, images, buttons, canvas groups,
-        /// bare game objects and a script's second field of one type (a bar's buttons) are each
-        /// their own; a script's required components come with it. All fields are set
-        /// before any Awake runs (the root's own values by setUp); the objects whose script
-        /// startsInactive names are loaded inactive. A field of a type that one of placed derives
-        /// from gets that one (the scene's concrete script, or a component loaded before); a canvas renders through a camera.
+        /// another, while texts, images, buttons, canvas groups, bare game objects and a script's
+        /// second field of one type (a bar's buttons) are each their own; a script's required
+        /// components come with it. All fields are set before any Awake runs (the root's own values
+        /// and the objects it places by setUp); the objects whose script startsInactive names are
+        /// loaded inactive. A field of a type that one of placed derives from gets that one (the
+        /// scene's concrete script); a canvas renders through a camera.
         /// </summary>
-        public static T Load<T>(Action<T> setUp = null, Func<Type, bool> startsInactive = null, params object[] placedObjects) where T : Component
+        public static T Load<T>(Action<T> setUp = null, Func<Type, bool> startsInactive = null, params Type[] placed) where T : Component
         {
-            // A component already loaded may be placed too: the scene's fields of its type get it.
-            var shared = placedObjects.OfType<Component>().ToDictionary(c => c.GetType(), c => c);
-            Type[] placed = placedObjects.Select(p => p as Type ?? p.GetType()).ToArray();
+            var shared = new Dictionary<Type, Component>();
             var created = new List<Component>();
             var root = (T)Create(typeof(T), null, shared, created, startsInactive);
             adding = parent => type => Create(type, parent, shared, created, startsInactive);
@@ -67,13 +64,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Gives a serialized field of a script the value the scene file holds for it (an array
-        /// of the scene's objects).
+        /// Gives a serialized field (or a serialized property's field) of a script the value the
+        /// scene file holds for it (an array of the scene's objects).
         /// </summary>
         public static void Set(Component script, string field, object value)
         {
+            const BindingFlags declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type type = script.GetType(); type != null; type = type.BaseType)
-                type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)?.SetValue(script, value);
+                (type.GetField(field, declared) ?? type.GetField("<" + field + ">k__BackingField", declared))?.SetValue(script, value);
         }
 
         /// <summary>
@@ -129,23 +127,6 @@ namespace UnityEngine
             return component;
         }
 
-        /// <summary>
-        /// A list or array of a game's scripts that the scene leaves empty (or with empty places)
-        /// holds the placed types that derive from its element type, one each, in placed's order
-        /// (a type placed once is the scene's one; one placed more often is a part the scene holds
-        /// many of, each field and place getting its own); null for any other field.
-        /// </summary>
-        private static Type[] Parts(FieldInfo field, Component component, Type[] placed)
-        {
-            Type type = field.FieldType;
-            Type element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-            if (element == null || element.Assembly == typeof(Object).Assembly || !typeof(Component).IsAssignableFrom(element)
-                || (field.GetValue(component) is IList value && value.Cast<object>().Any(x => x != null)))
-                return null;
-            Type[] parts = placed.Where(element.IsAssignableFrom).ToArray();
-            return parts.Length > 0 ? parts : null;
-        }
-
         private static void Fill(Component component, Dictionary<Type, Component> shared, List<Component> created, Func<Type, bool> startsInactive, Type[] placed)
         {
             var own = new HashSet<Type>();
@@ -155,24 +136,9 @@ namespace UnityEngine
                 {
                     if (field.IsInitOnly || field.IsNotSerialized || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
                         continue;
-                    if (Parts(field, component, placed) is Type[] parts)
-                    {
-                        IList list = field.FieldType.IsArray ? Array.CreateInstance(field.FieldType.GetElementType(), parts.Length) : (IList)Activator.CreateInstance(field.FieldType);
-                        for (int i = 0; i < parts.Length; i++)
-                        {
-                            Component part = placed.Count(t => t == parts[i]) < 2 && shared.TryGetValue(parts[i], out Component existing)
-                                ? existing
-                                : Create(parts[i], component.transform, shared, created, startsInactive);
-                            if (list.IsFixedSize)
-                                list[i] = part;
-                            else
-                                list.Add(part);
-                        }
-                        field.SetValue(component, list);
-                    }
-                    else if (field.GetValue(component) != null)
+                    if (field.GetValue(component) != null)
                         continue;
-                    else if (field.FieldType == typeof(GameObject))
+                    if (field.FieldType == typeof(GameObject))
                     {
                         var child = new GameObject(field.Name);
                         child.transform.SetParent(component.transform);
@@ -182,7 +148,7 @@ namespace UnityEngine
                         && (!field.FieldType.IsAbstract || placed.Any(field.FieldType.IsAssignableFrom)))
                     {
                         Type script = placed.FirstOrDefault(field.FieldType.IsAssignableFrom) ?? field.FieldType;
-                        field.SetValue(component, own.Add(script) && placed.Count(t => t == script) < 2 && shared.TryGetValue(script, out Component existing)
+                        field.SetValue(component, own.Add(script) && shared.TryGetValue(script, out Component existing)
                             ? existing
                             : Create(script, component.transform, shared, created, startsInactive));
                     }
