@@ -214,6 +214,7 @@ namespace XR
             jackpotAnimController.ShowOutroAnim();
             potVisualController.ResetChest();
             yield return StartCoroutine(EndRoutine());
+            InvokeOnBonusEndedEvent(true);
         }
 
         private IEnumerator CollectionRoutine()

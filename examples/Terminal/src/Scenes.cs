@@ -51,8 +51,9 @@ namespace TerminalHost
 
         /// <summary>
         /// What XR's scene holds beyond its scripts' own fields: the grid (five reels of three
-        /// slots, each showing a symbol before the first play), the three bonus places, the sound
-        /// manager and the winlines' module (a frame a slot of the grid that a line may pass).
+        /// slots, each showing a symbol before the first play), the three bonus places with the
+        /// wheel's segments and the pot's chest, the sound manager and the winlines' module (a
+        /// frame a slot of the grid that a line may pass).
         /// </summary>
         private static void PlaceXR(XR.XRGameController game)
         {
@@ -69,6 +70,20 @@ namespace TerminalHost
             Scene.Set(grid, "CT_Reels", Enumerable.Range(0, 5).Select(i => Scene.Add<XR.XR_Reel>(grid)).ToArray());
             Scene.Set(grid, "m_reelStopCustomAudioClipSFX", Enumerable.Range(0, 5).Select(i => new CustomAudioClip()).ToList());
             game.bonuses = new XR.XR_BonusBase[] { Scene.Add<XR.XR_HnRBonus>(game), Scene.Add<XR.XRWheelBonus>(game), Scene.Add<XR.XR_PickPotBonus>(game) };
+            // Their transition videos play at their own speed; the wheel has twelve segments and a
+            // spin sound for each of its three levels.
+            foreach (XR.XR_BonusBase bonus in game.bonuses)
+                Scene.Set(bonus, "videoSpeed", 1f);
+            Scene.Set(game.bonuses[1], "wheelSegements", Enumerable.Range(0, 12).Select(i => Scene.Add<XR.XR_WheelSegment>(game.bonuses[1])).ToList());
+            Scene.Set(game.bonuses[1], "WheelUpgradedSpinsCustomAudioClips", Enumerable.Range(0, 3).Select(level => new CustomAudioClip()).ToList());
+            // The pot's chest: its skeletons, and its three levels of blank animations and sounds.
+            XR_CollectorVisualController pot = Scene.Add<XR_CollectorVisualController>(game);
+            var chest = new XR_CollectorVisualController.ChestLevelData { chestSkeleton = Scene.Add<Spine.Unity.SkeletonAnimation>(pot), zapSkeleton = Scene.Add<Spine.Unity.SkeletonAnimation>(pot) };
+            foreach (string animations in new[] { "LevelTransitionAnimations", "WinAnimations", "IdleAnimations", "triggerAnimation" })
+                Scene.Set(chest, animations, Enumerable.Range(0, 3).Select(level => ScriptableObject.CreateInstance<Spine.Unity.AnimationReferenceAsset>()).ToList());
+            foreach (string sounds in new[] { "CollectorLevelUpCustomAudioClips", "fillUpCustomAudioClip" })
+                Scene.Set(chest, sounds, Enumerable.Range(0, 3).Select(level => new CustomAudioClip()).ToList());
+            Scene.Set(pot, "chestLevelData", chest);
             Scene.Add<SoundManager>(game);
             XR.XRWinlineController winlines = Scene.Add<XR.XRWinlineController>(game);
             XR.XR_BaseGameWinlineModule module = Scene.Add<XR.XR_BaseGameWinlineModule>(winlines);

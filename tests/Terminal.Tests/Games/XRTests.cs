@@ -101,7 +101,7 @@ namespace Terminal.Tests.Games
 
 namespace Terminal.Tests.Games
 {
-    /// <summary>XR's hold-and-respin bonus ticket, played with BUTTON3 in XR as the lobby loads it.</summary>
+    /// <summary>XR's hold-and-respin and wheel bonus tickets, played with BUTTON3 in XR as the lobby loads it.</summary>
     [Collection("Simulator ports")]
     public class XRBonusTests : GamePlays, IClassFixture<LobbyFixture>
     {
@@ -111,18 +111,21 @@ namespace Terminal.Tests.Games
 
         private const string Columns = "[[\"M1\",\"BonusSymbol1\",\"M2\"],[\"M1\",\"M3\",\"BonusSymbol1\"],[\"M1\",\"M2\",\"M4\"],[\"M3\",\"BonusSymbol1\",\"M3\"],[\"M3\",\"M4\",\"M2\"]]";
 
-        [Fact]
-        public void AHoldAndRespinTicketGoesThroughItsBonusAndComesBack()
+        [Theory]
+        [InlineData(1, typeof(XR_HnRBonus))]
+        [InlineData(2, typeof(XRWheelBonus))]
+        public void ABonusTicketGoesThroughItsBonusAndComesBack(int bonus, Type kind)
         {
             XRGameController game = Game<XRGameController>("XR");
             var bonuses = new List<BonusBase>();
             Action<BonusBase> ended = bonuses.Add;
             game.OnBonusEndEvent += ended;
-            string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "]}}";
+            // A free play of the wheel wins what its prize's kind names.
+            string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[{\"kind\":\"CASH_WIN\"," + Prize(30, 0, 1, 2).Substring(1) + "]}}";
             // The ticket's winline shows before the bonus starts.
-            Play(game, "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":1,\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
+            Play(game, "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + bonus + ",\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
             game.OnBonusEndEvent -= ended;
-            Assert.IsType<XR_HnRBonus>(bonuses.Single());
+            Assert.IsType(kind, bonuses.Single());
         }
     }
 }

@@ -64,10 +64,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Gives a serialized field (or a serialized property's field) of a script the value the
-        /// scene file holds for it (an array of the scene's objects).
+        /// Gives a serialized field (or a serialized property's field) of a script, or of a
+        /// serializable class a script holds, the value the scene file holds for it (an array of
+        /// the scene's objects).
         /// </summary>
-        public static void Set(Component script, string field, object value)
+        public static void Set(object script, string field, object value)
         {
             const BindingFlags declared = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type type = script.GetType(); type != null; type = type.BaseType)
