@@ -1,12 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using com.telbeno.cabinet;
-using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.fsm;
 using CT;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -94,15 +89,9 @@ namespace Terminal.Tests.Games
         public void AFreeSpinTicketGoesThroughTheFreeSpinBonusAndComesBack()
         {
             CTGameController game = Game();
-            var bonuses = new List<BonusBase>();
-            Action<BonusBase> ended = bonuses.Add;
-            game.OnBonusEndEvent += ended;
             string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"gameplay\":{\"freeplays_award\":1}}}";
-            CT_GridData data = Play(Ticket(60, "\"bonus\":2,\"prizes\":[],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}"));
-            game.OnBonusEndEvent -= ended;
-
-            Assert.IsType<CT_FreeSpinController>(bonuses.Single());
-            var plays = (CT_FreeplaysData)data.freeplaysData;
+            Assert.IsType<CT_FreeSpinController>(PlayBonus(game, Ticket(60, "\"bonus\":2,\"prizes\":[],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}")));
+            var plays = (CT_FreeplaysData)game.currentData.freeplaysData;
             Assert.Equal((2, 2, 30), (plays.plays.Length, plays.initialPlays, plays.plays[1].totalPrize));
             Assert.Equal(new[] { 1, 1 }, plays.awards);
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
@@ -58,6 +59,17 @@ namespace Terminal.Tests.Games
             // Idle again, the game holds the buttons (after a bonus too).
             Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
             return game.currentData;
+        }
+
+        /// <summary>Plays a bonus ticket as Play does; gives the bonus that handed the play back.</summary>
+        protected BonusBase PlayBonus(AbstractGameController game, string ticket)
+        {
+            var bonuses = new List<BonusBase>();
+            Action<BonusBase> ended = bonuses.Add;
+            game.OnBonusEndEvent += ended;
+            Play(game, ticket);
+            game.OnBonusEndEvent -= ended;
+            return bonuses.Single();
         }
     }
 }

@@ -116,16 +116,11 @@ namespace Terminal.Tests.Games
         [InlineData(2, typeof(XRWheelBonus))]
         public void ABonusTicketGoesThroughItsBonusAndComesBack(int bonus, Type kind)
         {
-            XRGameController game = Game<XRGameController>("XR");
-            var bonuses = new List<BonusBase>();
-            Action<BonusBase> ended = bonuses.Add;
-            game.OnBonusEndEvent += ended;
             // A free play of the wheel wins what its prize's kind names.
             string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[{\"kind\":\"CASH_WIN\"," + Prize(30, 0, 1, 2).Substring(1) + "]}}";
             // The ticket's winline shows before the bonus starts.
-            Play(game, "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + bonus + ",\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
-            game.OnBonusEndEvent -= ended;
-            Assert.IsType(kind, bonuses.Single());
+            BonusBase played = PlayBonus(Game<XRGameController>("XR"), "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + bonus + ",\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
+            Assert.IsType(kind, played);
         }
     }
 }

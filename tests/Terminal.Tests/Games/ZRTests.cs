@@ -119,15 +119,10 @@ namespace Terminal.Tests.Games
         [InlineData(3, typeof(ZRLockedRowHnRBonus))]
         public void ABonusTicketGoesThroughItsBonusAndComesBack(int bonus, Type kind)
         {
-            ZRGameController game = Game<ZRGameController>("ZR");
-            var bonuses = new System.Collections.Generic.List<BonusBase>();
-            Action<BonusBase> ended = bonuses.Add;
-            game.OnBonusEndEvent += ended;
             string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"gameplay\":{\"freeplays_award\":1}}}";
             // The ticket's winline shows before the bonus starts.
-            Play(game, "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + bonus + ",\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
-            game.OnBonusEndEvent -= ended;
-            Assert.IsType(kind, bonuses.Single());
+            BonusBase played = PlayBonus(Game<ZRGameController>("ZR"), "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + bonus + ",\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
+            Assert.IsType(kind, played);
         }
     }
 }
