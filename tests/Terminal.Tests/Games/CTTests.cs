@@ -75,8 +75,7 @@ namespace Terminal.Tests.Games
     }
 
     /// <summary>
-    /// A CT bonus ticket, played in a terminal of its own: the play button plays once a loaded
-    /// game until the game state machine goes through BASE_GAME_PLAYING (issue 21, lobby side).
+    /// CT's bonus tickets (free spins, wheel), played one after another in a terminal of its own.
     /// </summary>
     [Collection("Simulator ports")]
     public class CTBonusTests : CTPlays, IClassFixture<LobbyFixture>
@@ -85,15 +84,24 @@ namespace Terminal.Tests.Games
         {
         }
 
+        private static readonly string FreePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"gameplay\":{\"freeplays_award\":1}}}";
+
+        private static readonly string FreePlays = "\"freeplays\":[" + FreePlay + "," + FreePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}";
+
         [Fact]
         public void AFreeSpinTicketGoesThroughTheFreeSpinBonusAndComesBack()
         {
             CTGameController game = Game();
-            string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"gameplay\":{\"freeplays_award\":1}}}";
-            Assert.IsType<CT_FreeSpinController>(PlayBonus(game, Ticket(60, "\"bonus\":2,\"prizes\":[],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}")));
+            Assert.IsType<CT_FreeSpinController>(PlayBonus(game, Ticket(60, "\"bonus\":2,\"prizes\":[]," + FreePlays)));
             var plays = (CT_FreeplaysData)game.currentData.freeplaysData;
             Assert.Equal((2, 2, 30), (plays.plays.Length, plays.initialPlays, plays.plays[1].totalPrize));
             Assert.Equal(new[] { 1, 1 }, plays.awards);
+        }
+
+        [Fact]
+        public void AWheelTicketWithAWinlineGoesThroughTheWheelBonusAndComesBack()
+        {
+            Assert.IsType<CT_WheelBonusController>(PlayBonus(Game(), Ticket(60, "\"bonus\":1,\"prizes\":[" + Prize(20, 5, 6, 7) + "]," + FreePlays)));
         }
     }
 }
