@@ -57,6 +57,14 @@ namespace Terminal.Tests
                 && Cabinet.hardwareControl.containsAny(ControlContext.LOBBY));
         }
 
+        /// <summary>Clicks a bill on the simulator's bill acceptor and waits for its credit, the cash-in over.</summary>
+        public void InsertBill()
+        {
+            int credit = Cabinet.model.credit_meter;
+            OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());
+            RunUntil(() => Cabinet.model.credit_meter > credit && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
+        }
+
         /// <summary>Presses and releases a button on the simulator's buttons panel.</summary>
         public void Press(string button)
         {
@@ -126,9 +134,7 @@ namespace Terminal.Tests
         public void APickedGamePlaysATicketOnBUTTON3AndItsHomeButtonGoesBackToTheLobby(string title, string folder)
         {
             t.InLobby();
-            int credit = Cabinet.model.credit_meter;
-            t.OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());
-            t.RunUntil(() => Cabinet.model.credit_meter > credit && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
+            t.InsertBill();
             AbstractGameController game = t.Pick(title);
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, folder)))
@@ -195,9 +201,7 @@ namespace Terminal.Tests
         {
             t.InLobby();
             t.RunUntil(() => Cabinet.HAL.billacceptor.status() == com.telbeno.common.io.BillAcceptorStatus.ENABLED);
-            int before = Cabinet.model.credit_meter;
-            t.OnSimulator(c => c.OfType<BillAcceptorPage>().First().button2.PerformClick());
-            t.RunUntil(() => Cabinet.model.credit_meter > before && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
+            t.InsertBill();
             int credit = Cabinet.model.credit_meter;
             // The lobby's cash-out button opens the confirmation once the cash-in is over.
             t.RunUntil(() =>

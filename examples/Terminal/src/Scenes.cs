@@ -60,11 +60,7 @@ namespace TerminalHost
             XR.XR_Grid grid = Scene.Add<XR.XR_Grid>(game);
             for (int i = 0; i < 15; i++)
             {
-                XR.XR_GridSlot slot = Scene.Add<XR.XR_GridSlot>(grid);
-                XR.XR_GridSlotSymbol symbol = Scene.Add<XR.XR_GridSlotSymbol>(slot);
-                symbol.gameObject.AddComponent<SpriteAnimationController>();
-                Scene.Set(slot, "slotSymbol", symbol);
-                grid.slotsList.Add(slot);
+                grid.slotsList.Add(PlaceSlot<XR.XR_GridSlot, XR.XR_GridSlotSymbol>(grid));
                 grid.startingSymbols.Add(SymbolType.Low);
             }
             Scene.Set(grid, "CT_Reels", Enumerable.Range(0, 5).Select(i => Scene.Add<XR.XR_Reel>(grid)).ToArray());
@@ -196,14 +192,18 @@ namespace TerminalHost
         {
             T grid = Scene.Add<T>(parent);
             for (int i = 0; i < 15; i++)
-            {
-                CT.CT_GridSlot slot = Scene.Add<CT.CT_GridSlot>(grid);
-                CT.CT_GridSlotSymbol symbol = Scene.Add<CT.CT_GridSlotSymbol>(slot);
-                symbol.gameObject.AddComponent<SpriteAnimationController>();
-                Scene.Set(slot, "slotSymbol", symbol);
-                grid.slotsList.Add(slot);
-            }
+                grid.slotsList.Add(PlaceSlot<CT.CT_GridSlot, CT.CT_GridSlotSymbol>(grid));
             Scene.Set(grid, "CT_Reels", new[] { 0, 1, 2, 3, 4 }.Select(i => Scene.Add<CT.CT_Reel>(grid)).ToArray());
+        }
+
+        /// <summary>A grid's slot with its symbol, which its sprite animations play on.</summary>
+        private static TSlot PlaceSlot<TSlot, TSymbol>(Component grid) where TSlot : AbstractGridSlot where TSymbol : SlotSymbolBase
+        {
+            TSlot slot = Scene.Add<TSlot>(grid);
+            TSymbol symbol = Scene.Add<TSymbol>(slot);
+            symbol.gameObject.AddComponent<SpriteAnimationController>();
+            Scene.Set(slot, "slotSymbol", symbol);
+            return slot;
         }
     }
 }

@@ -29,9 +29,7 @@ namespace Terminal.Tests.Games
                 if (AbstractGameController.Instance != null)
                     t.BackToLobby();
                 t.InLobby();
-                int credit = Cabinet.model.credit_meter;
-                t.OnSimulator(c => c.OfType<HardwareSimulator.BillAcceptorPage>().First().button2.PerformClick());
-                t.RunUntil(() => Cabinet.model.credit_meter > credit && !Cabinet.hardwareControl.containsAny(ControlContext.CASHIN));
+                t.InsertBill();
                 t.Pick(title);
             }
             return (T)AbstractGameController.Instance;
