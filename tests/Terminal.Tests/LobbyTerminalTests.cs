@@ -164,6 +164,45 @@ namespace Terminal.Tests
             t.BackToLobby();
         }
 
+        /// <summary>key1 on the simulator opens the operator menu, in the cabinet and the game state machine.</summary>
+        private void OperatorKey()
+        {
+            // The lobby, entered again as the cabinet is enabled, is given a moment, as a person would.
+            Engine.Run(() => false, TimeSpan.FromMilliseconds(500));
+            t.Press("key1");
+            t.RunUntil(() => Cabinet.FSM.isInState(CabinetState.OPERATOR) && Cabinet.gameFSM.isInState(GameState.OPERATOR) && t.screens.operatorMenuScreen.IsActive);
+        }
+
+        [Fact]
+        public void TheOperatorKeyOpensTheOperatorMenuInTheLobbyAndItsExitOrTheServerLeavesIt()
+        {
+            t.InLobby();
+            OperatorKey();
+            t.screens.operatorMenuScreen.OnExitClick();
+            t.InLobby();
+            Assert.Equal(ControlContext.LOBBY, Cabinet.hardwareControl.ContextOwner);
+            // The server enabling the terminal asks the open menu to close.
+            OperatorKey();
+            t.cabinet.SetEnabled(true);
+            t.InLobby();
+            Assert.False(t.screens.operatorMenuScreen.IsActive);
+        }
+
+        [Theory]
+        [InlineData("XR")]
+        [InlineData("CT")]
+        public void TheOperatorKeyInAGameOpensTheOperatorMenuAndItsExitGoesBackToTheGame(string title)
+        {
+            t.InLobby();
+            AbstractGameController game = t.Pick(title);
+            OperatorKey();
+            t.screens.operatorMenuScreen.OnExitClick();
+            t.RunUntil(() => Cabinet.FSM.isInState(CabinetState.CABINET_ENABLED) && Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE)
+                && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
+            Assert.Same(game, AbstractGameController.Instance);
+            t.BackToLobby();
+        }
+
         [Fact]
         public void AnOpenDoorShowsTheDisabledScreenWithItsTiltAndTheLobbyComesBackWhenItCloses()
         {

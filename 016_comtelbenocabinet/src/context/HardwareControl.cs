@@ -112,6 +112,10 @@ namespace com.telbeno.cabinet.context
                 ? (pressed ? ControlEventType.BUTTON_DOWN : ControlEventType.BUTTON_UP)
                 : (pressed ? ControlEventType.KEY_ON : ControlEventType.KEY_OFF);
             sendToOwner(new ControlEvent(type, button.action, state));
+            // The operator key also reaches the screens that read it as a button: held while it is on,
+            // released when it is turned off.
+            if (button.action == ButtonAction.OPERATOR_MENU)
+                sendToOwner(new ControlEvent(pressed ? ControlEventType.ButtonHeld : ControlEventType.BUTTON_UP, button.action, state));
         }
 
         /// <summary>
