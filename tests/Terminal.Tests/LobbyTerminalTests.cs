@@ -136,10 +136,7 @@ namespace Terminal.Tests
             t.InLobby();
             t.InsertBill();
             AbstractGameController game = t.Pick(title);
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, folder)))
-                dir = Path.GetDirectoryName(dir);
-            Newtonsoft.Json.Linq.JObject ticket = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(dir, folder, "tickets", "sample_ticket.json")));
+            Newtonsoft.Json.Linq.JObject ticket = Sample(folder);
             lock (t.lobby.Deck)
                 t.lobby.Deck.Enqueue(ticket);
             // BUTTON1 in the game opens the cash-out screen, left with its cancel.
@@ -184,6 +181,35 @@ namespace Terminal.Tests
         public void StartDropFromTheLongPollShowsTheDropScreenUntilTheCashboxDoorIsOpenedAndClosed()
         {
             t.InLobby();
+            Drop();
+            Assert.Contains(LogHelper.readHistoricalLog(), line => line.EndsWith("DROP FINISHED"));
+            Assert.False(t.screens.dropScreen.IsActive);
+        }
+
+        [Fact]
+        public void AGameLeftByADropIsUnloadedAndTheNextGamePlaysItsTicketAlone()
+        {
+            t.InLobby();
+            t.InsertBill();
+            t.Pick("CT");
+            Drop();
+            AbstractGameController game = t.Pick("XR");
+            Newtonsoft.Json.Linq.JObject ticket = Sample("001_XR");
+            lock (t.lobby.Deck)
+                t.lobby.Deck.Enqueue(ticket);
+            int after = t.cabinet.Credit - game.CurrentWager + (int)ticket["ticket"]["total_prize"];
+            bool idle = false;
+            game.OnGameIdleEvent += () => idle = true;
+            t.Press("BUTTON3");
+            t.RunUntil(() => idle && t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
+            Assert.IsType<XR.XRGameController>(AbstractGameController.Instance);
+            Assert.Empty(Object.FindObjectsOfType<CT.CTGameController>());
+            t.BackToLobby();
+        }
+
+        /// <summary>A cash box drop from the long poll: the drop screen until the CASHBOX door is opened and closed, then the lobby.</summary>
+        private void Drop()
+        {
             Func<IEnumerable<Control>, CheckBox> cashbox = c => c.OfType<GroupBox>().First(g => g.Text.StartsWith("CASHBOX")).Controls.OfType<CheckBox>().First();
             t.cabinet.QueueNotification("START_DROP");
             t.RunUntil(() => Cabinet.FSM.isInState(CabinetState.DROP) && Cabinet.gameFSM.isInState(GameState.DROP)
@@ -192,8 +218,14 @@ namespace Terminal.Tests
             t.RunUntil(() => t.screens.dropScreen.status.text == "WAIT_DROP_END");
             t.OnSimulator(c => cashbox(c).Checked = false);
             t.InLobby();
-            Assert.Contains(LogHelper.readHistoricalLog(), line => line.EndsWith("DROP FINISHED"));
-            Assert.False(t.screens.dropScreen.IsActive);
+        }
+
+        private static Newtonsoft.Json.Linq.JObject Sample(string folder)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, folder)))
+                dir = Path.GetDirectoryName(dir);
+            return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(dir, folder, "tickets", "sample_ticket.json")));
         }
 
         [Fact]

@@ -15,6 +15,7 @@ using com.telbeno.cabinet.network;
 
 
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 using server;
 
@@ -184,6 +185,18 @@ namespace com.telbeno.cabinet.gamefsm
                     Cabinet.model.executeEnrollment = true;
                 }
             }
+        }
+
+        /// <summary>
+        /// A game left for the lobby: its scene, if one is loaded, is unloaded and the terminal's
+        /// game controller cleared.
+        /// </summary>
+        protected void unloadGame()
+        {
+            if (GameTerminal.Instance.GameController == null)
+                return;
+            SceneManager.UnloadSceneAsync(GameTerminal.Instance.SelectedGame);
+            GameTerminal.Instance.GameController = null;
         }
 
         /// <summary>

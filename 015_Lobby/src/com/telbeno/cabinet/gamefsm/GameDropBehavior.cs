@@ -45,9 +45,11 @@ namespace com.telbeno.cabinet.gamefsm
                 case server.events.GameEventType.INSTALLTICKET_REQUEST_SUCCESS:
                     // A plain install goes to LOBBY. A bonus install shows the lobby screen and
                     // then goes to MENU.
+                    unloadGame();
                     Cabinet.gameFSM.transition(fsm.GameState.LOBBY);
                     break;                  
                 case server.events.GameEventType.INSTALLTICKET_RESPONSE_BONUS_SUCCESS:
+                    unloadGame();
                     screenController.lobbyScreen.gameObject.SetActive(true);
                     Cabinet.gameFSM.transition(fsm.GameState.MENU);
                     break;

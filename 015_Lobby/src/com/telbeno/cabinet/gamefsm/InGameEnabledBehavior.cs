@@ -1,7 +1,6 @@
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
-using UnityEngine.SceneManagement;
 
 namespace com.telbeno.cabinet.gamefsm
 {
@@ -59,8 +58,7 @@ namespace com.telbeno.cabinet.gamefsm
             handleCommonGameEvents(gameEvent);
             if (gameEvent.EventType == GameEventType.EXIT_GAME_REQUEST)
             {
-                SceneManager.UnloadSceneAsync(gameTerminal.SelectedGame);
-                gameTerminal.GameController = null;
+                unloadGame();
                 Cabinet.gameFSM.transition(GameState.LOBBY);
             }
         }
