@@ -161,6 +161,9 @@ namespace Terminal.Tests
             // The grid's reveal and the winlines end the play, and the game is idle again.
             t.RunUntil(() => ended && game.gameState == GameController.GameState.IDLE);
             Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
+            // The winline's line, in the paytable the server gave the game, lies over its winning slots.
+            WinlineData win = game.currentData.winlinesData.Single();
+            Assert.Equal(win.slotIndexes, game.CurrentPaytable.MainLogic.lineMatchPatterns[win.line].coordsList.Select(game.currentData.GetIndex).Take(win.slotIndexes.Count));
             t.BackToLobby();
         }
 
