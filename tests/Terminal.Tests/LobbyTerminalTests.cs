@@ -98,6 +98,36 @@ namespace Terminal.Tests
             return AbstractGameController.Instance;
         }
 
+        /// <summary>
+        /// Deals the ticket, presses BUTTON3 and waits for the game back to idle with the server's
+        /// credit less the wager plus the prize; gives the play's grid data.
+        /// </summary>
+        public AbstractGridData Play(AbstractGameController game, string ticket)
+        {
+            Newtonsoft.Json.Linq.JObject dealt = Newtonsoft.Json.Linq.JObject.Parse(ticket);
+            lock (lobby.Deck)
+                lobby.Deck.Enqueue(dealt);
+            int after = cabinet.Credit - game.CurrentWager + (int)dealt["ticket"]["total_prize"];
+            bool idle = false;
+            Action ended = () => idle = true;
+            game.OnGameIdleEvent += ended;
+            Press("BUTTON3");
+            RunUntil(() => idle && cabinet.Credit == after && Cabinet.model.credit_meter == after);
+            game.OnGameIdleEvent -= ended;
+            // Idle again, the game holds the buttons (after a bonus too).
+            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
+            return game.currentData;
+        }
+
+        /// <summary>A game's sample ticket, from its folder's tickets.</summary>
+        public static string Sample(string folder)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(dir, folder)))
+                dir = Path.GetDirectoryName(dir);
+            return File.ReadAllText(Path.Combine(dir, folder, "tickets", "sample_ticket.json"));
+        }
+
         /// <summary>The game's home button: the game is unloaded and the lobby holds the buttons again.</summary>
         public void BackToLobby()
         {
@@ -136,7 +166,7 @@ namespace Terminal.Tests
             t.InLobby();
             t.InsertBill();
             AbstractGameController game = t.Pick(title);
-            Newtonsoft.Json.Linq.JObject ticket = Sample(folder);
+            Newtonsoft.Json.Linq.JObject ticket = Newtonsoft.Json.Linq.JObject.Parse(LobbyFixture.Sample(folder));
             lock (t.lobby.Deck)
                 t.lobby.Deck.Enqueue(ticket);
             // BUTTON1 in the game opens the cash-out screen, left with its cancel.
@@ -235,15 +265,8 @@ namespace Terminal.Tests
             t.InsertBill();
             t.Pick("CT");
             Drop();
-            AbstractGameController game = t.Pick("XR");
-            Newtonsoft.Json.Linq.JObject ticket = Sample("001_XR");
-            lock (t.lobby.Deck)
-                t.lobby.Deck.Enqueue(ticket);
-            int after = t.cabinet.Credit - game.CurrentWager + (int)ticket["ticket"]["total_prize"];
-            bool idle = false;
-            game.OnGameIdleEvent += () => idle = true;
-            t.Press("BUTTON3");
-            t.RunUntil(() => idle && t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
+            // XR's play credits XR's ticket alone.
+            t.Play(t.Pick("XR"), LobbyFixture.Sample("001_XR"));
             Assert.IsType<XR.XRGameController>(AbstractGameController.Instance);
             Assert.Empty(Object.FindObjectsOfType<CT.CTGameController>());
             t.BackToLobby();
@@ -260,14 +283,6 @@ namespace Terminal.Tests
             t.RunUntil(() => t.screens.dropScreen.status.text == "WAIT_DROP_END");
             t.OnSimulator(c => cashbox(c).Checked = false);
             t.InLobby();
-        }
-
-        private static Newtonsoft.Json.Linq.JObject Sample(string folder)
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, folder)))
-                dir = Path.GetDirectoryName(dir);
-            return Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(dir, folder, "tickets", "sample_ticket.json")));
         }
 
         [Fact]

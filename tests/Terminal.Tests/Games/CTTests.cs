@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using CT;
 using UnityEngine;
@@ -20,19 +19,13 @@ namespace Terminal.Tests.Games
         /// <summary>CT picked in the lobby, with a bill's credit.</summary>
         protected CTGameController Game() => Game<CTGameController>("CT");
 
-        protected static string Sample()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "007_CT")))
-                dir = Path.GetDirectoryName(dir);
-            return File.ReadAllText(Path.Combine(dir, "007_CT", "tickets", "sample_ticket.json"));
-        }
+        protected static string Sample() => LobbyFixture.Sample("007_CT");
 
         protected const string Columns = "[[\"s3\",\"s1\",\"s9\"],[\"s4\",\"s10\",\"s1\"],[\"s2\",\"s3\",\"s1\"],[\"s9\",\"s4\",\"s11\"],[\"s0\",\"s2\",\"s20\"]]";
 
         protected static string Ticket(int total, string play) => "{\"ticket\":{\"total_prize\":" + total + "},\"play\":{\"symbols\":" + Columns + "," + play + "}}";
 
-        protected CT_GridData Play(string ticket) => (CT_GridData)Play(Game(), ticket);
+        protected CT_GridData Play(string ticket) => (CT_GridData)t.Play(Game(), ticket);
     }
 
     /// <summary>

@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.telbeno.cabinet;
-using com.telbeno.cabinet.context;
-using com.telbeno.cabinet.fsm;
-using Newtonsoft.Json.Linq;
-using Xunit;
 
 namespace Terminal.Tests.Games
 {
@@ -38,34 +33,13 @@ namespace Terminal.Tests.Games
         protected static string Prize(int prize, params int[] slots) =>
             "{\"prize\":" + prize + ",\"symbols\":[" + string.Join(",", Enumerable.Range(0, 5).Select(x => "[" + string.Join(",", Enumerable.Range(0, 3).Select(y => slots.Contains(x + y * 5) ? "true" : "false")) + "]")) + "]}";
 
-        /// <summary>
-        /// Deals the ticket, presses BUTTON3 and waits for the game back to idle with the server's
-        /// credit less the wager plus the prize; gives the play's grid data.
-        /// </summary>
-        protected AbstractGridData Play(AbstractGameController game, string ticket)
-        {
-            JObject dealt = JObject.Parse(ticket);
-            lock (t.lobby.Deck)
-                t.lobby.Deck.Enqueue(dealt);
-            int after = t.cabinet.Credit - game.CurrentWager + (int)dealt["ticket"]["total_prize"];
-            bool idle = false;
-            Action ended = () => idle = true;
-            game.OnGameIdleEvent += ended;
-            t.Press("BUTTON3");
-            t.RunUntil(() => idle && t.cabinet.Credit == after && Cabinet.model.credit_meter == after);
-            game.OnGameIdleEvent -= ended;
-            // Idle again, the game holds the buttons (after a bonus too).
-            Assert.True(Cabinet.gameFSM.isInState(GameState.BASE_GAME_IDLE) && Cabinet.hardwareControl.ContextOwner == ControlContext.GAME_IDLE);
-            return game.currentData;
-        }
-
-        /// <summary>Plays a bonus ticket as Play does; gives the bonus that handed the play back.</summary>
+        /// <summary>Plays a bonus ticket as the fixture's Play does; gives the bonus that handed the play back.</summary>
         protected BonusBase PlayBonus(AbstractGameController game, string ticket)
         {
             var bonuses = new List<BonusBase>();
             Action<BonusBase> ended = bonuses.Add;
             game.OnBonusEndEvent += ended;
-            Play(game, ticket);
+            t.Play(game, ticket);
             game.OnBonusEndEvent -= ended;
             return bonuses.Single();
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -16,13 +15,7 @@ namespace Terminal.Tests.Games
     [Collection("Engine")]
     public class XRTests
     {
-        private static string Sample()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "001_XR")))
-                dir = Path.GetDirectoryName(dir);
-            return File.ReadAllText(Path.Combine(dir, "001_XR", "tickets", "sample_ticket.json"));
-        }
+        private static string Sample() => LobbyFixture.Sample("001_XR");
 
         private const string Columns = "[[\"M1\",\"BonusSymbol1\",\"M2\"],[\"M1\",\"M3\",\"BonusSymbol1\"],[\"M1\",\"M2\",\"M4\"],[\"M3\",\"BonusSymbol1\",\"M3\"],[\"M3\",\"M4\",\"M2\"]]";
 

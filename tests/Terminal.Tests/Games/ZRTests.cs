@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using com.telbeno.cabinet;
@@ -39,13 +38,7 @@ namespace Terminal.Tests.Games
             typeof(GameTerminal).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
-        private static string Sample()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "002_GamesZRScripts")))
-                dir = Path.GetDirectoryName(dir);
-            return File.ReadAllText(Path.Combine(dir, "002_GamesZRScripts", "tickets", "sample_ticket.json"));
-        }
+        private static string Sample() => LobbyFixture.Sample("002_GamesZRScripts");
 
         private const string Columns = "[[\"BUF_VIN_RED\",\"CHR_WHITE\",\"BUF_VIN_BLUE\"],[\"BUF_VIN_RED\",\"CHR_GREEN\",\"BUF_VIN_ORANGE\"],[\"CHR_GREEN\",\"BUF_VIN_YELLOW\",\"CHR_WHITE\"],[\"CHR_ORANGE\",\"CHR_GREEN\",\"BUF_VIN_BLUE\"],[\"CHR_YELLOW\",\"BUF_VIN_ORANGE\",\"CHR_GREEN\"]]";
 
