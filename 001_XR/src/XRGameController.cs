@@ -86,7 +86,7 @@ namespace XR
 
             this.OnBonusTransitionOutEnd += this.InvokeOnBonusTransitionInEndEvent;
 
-            for(int i=0; i<this.bonuses.Length-1; i++) {
+            for(int i=0; i<this.bonuses.Length; i++) {
                 this.bonuses[i].OnBonusTransitionInPointReachEvent+=this.OnBonusTransitionInPointReachEvent;
                 this.bonuses[i].OnBonusTransitionOutPointReachEvent += this.OnBonusTransitionOutPointReachEvent;
             }
