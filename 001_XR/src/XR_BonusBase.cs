@@ -262,8 +262,8 @@ namespace XR
 			// bonus through Setup.
 			isPlaying = false;
 
-			InvokeOnTransitionOutEndEvent();
 			bonusParentScene.gameObject.SetActive(false);
+			InvokeOnTransitionOutEndEvent();
 		}
 
 		protected abstract IEnumerator TransitionOutRoutineInternal();
@@ -336,7 +336,7 @@ namespace XR
 		protected void OnTapToContinueBtnClick()
 		{
 			StartMainRoutine();
-			GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BonusGame_Introduction);
+			GameTerminal.Instance.hardwareControl.contextExit(ControlContext.BonusGame);
 		}
 		#endregion
 		#endregion

@@ -215,8 +215,8 @@ namespace Games.ZR._Scripts
             // another bonus through Setup.
             isPlaying = false;
 
-            InvokeOnTransitionOutEndEvent();
             bonusParentScene.SetActive(false);
+            InvokeOnTransitionOutEndEvent();
         }
 
         protected abstract IEnumerator TransitionOutRoutineInternal();

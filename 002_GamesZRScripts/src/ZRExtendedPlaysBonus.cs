@@ -472,9 +472,9 @@ namespace Games.ZR._Scripts
             bangUpText.gameObject.SetActive(false);
             
             isPlaying = false;
+            bonusParentScene.SetActive(false);
             InvokeOnTransitionOutEndEvent();
             
-            bonusParentScene.SetActive(false);
             yield return endPopupController.HidePopup();
         }
 

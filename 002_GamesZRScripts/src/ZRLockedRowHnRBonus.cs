@@ -793,8 +793,8 @@ namespace Games.ZR._Scripts
                 (m_Grid.slotsList[i] as ZRGridSlot).ShowPrize(0);
             }
             isPlaying = false;
-            InvokeOnTransitionOutEndEvent();
             bonusParentScene.SetActive(false);
+            InvokeOnTransitionOutEndEvent();
             disableStateButtonBar.gameObject.SetActive(false);
             growingWinParent_RectT.anchoredPosition = defaultGrowingWinPos;
         }

@@ -979,8 +979,8 @@ namespace Games.ZR._Scripts
             // finished.
             ZRBonusBase.isPlaying = false;
 
-            InvokeOnTransitionOutEndEvent();
             bonusParentScene.SetActive(false);
+            InvokeOnTransitionOutEndEvent();
             growingWinParent_RectT.anchoredPosition = defaultGrowingWinPos;
         }
 

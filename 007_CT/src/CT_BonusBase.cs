@@ -240,8 +240,8 @@ namespace CT
             InvokeOnTransitionOutStartEvent();
             yield return TransitionOutRoutineInternal();
             isPlaying = false;
-            InvokeOnTransitionOutEndEvent();
             bonusParentScene.SetActive(false);
+            InvokeOnTransitionOutEndEvent();
         }
 
         protected void SetFeaturePopupEnableState(bool enable)
