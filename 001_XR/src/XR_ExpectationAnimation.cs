@@ -66,7 +66,7 @@ namespace XR
                 slotsymbol.InvokeOnExpectationEndEvent();
             }
             expectationCoroutine = null;
-            slotsymbol.scale = Vector3.one;
+            slotsymbol.scale = slotsymbol.defaultRenderScale;
         }
 
         public override void Release()

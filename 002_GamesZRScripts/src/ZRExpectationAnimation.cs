@@ -55,7 +55,7 @@ namespace Games.ZR._Scripts
 
             expectationCoroutine = null;
 
-            slotsymbol.scale = Vector3.one;
+            slotsymbol.scale = slotsymbol.defaultRenderScale;
         }
 
         public override void Release() => ObjectPoolManager<ZRExpectationAnimation>.Despawn(this);

@@ -68,7 +68,7 @@ namespace CT
             }
             expectationCoroutine = null;
 
-            slotsymbol.scale = Vector3.one;
+            slotsymbol.scale = slotsymbol.defaultRenderScale;
         }
 
         public override void Release()
