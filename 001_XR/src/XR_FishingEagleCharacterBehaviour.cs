@@ -32,6 +32,8 @@ namespace XR
         
         [SerializeField] private PlayableDirector          fishingTimeline;
 
+        private Coroutine idleBreakerRoutine;
+
         #endregion
 
         #region HelperFunctions
@@ -59,7 +61,9 @@ namespace XR
             {
                 treeEagleAnimation.Play(idleAnimationId,0);
                 ResizeEagle();
-                StartCoroutine(RandomIdleBreaker());
+                if (idleBreakerRoutine != null)
+                    StopCoroutine(idleBreakerRoutine);
+                idleBreakerRoutine = StartCoroutine(RandomIdleBreaker());
             }
         }
 
@@ -85,9 +89,9 @@ namespace XR
             // Reads the first clip on layer 0. This throws if no clip is playing at this moment.
             yield return WaitForSecondsCustom.Get(treeEagleAnimation.GetCurrentAnimatorClipInfo(0)[0].clip.length);
             
-            // Reschedules itself, so the loop only ends through StopAllCoroutines or when the
-            // object is disabled.
-            StartCoroutine(RandomIdleBreaker());
+            // Reschedules itself, so the loop only ends through StopAllCoroutines, a new
+            // ResetState(true) or when the object is disabled.
+            idleBreakerRoutine = StartCoroutine(RandomIdleBreaker());
         }
         
         private IEnumerator TriggerAndWaitAnimation(Animator animator, int animationTrigger)

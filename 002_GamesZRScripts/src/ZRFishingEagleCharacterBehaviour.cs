@@ -15,6 +15,8 @@ namespace Games.ZR._Scripts
 
         [SerializeField] private PlayableDirector fishingTimeline;
 
+        private Coroutine idleBreakerRoutine;
+
         public IEnumerator FishingRoutine()
         {
             yield return TriggerAndWaitAnimation(treeEagleAnimation, standToFlyTriggerID);
@@ -48,7 +50,9 @@ namespace Games.ZR._Scripts
                 treeEagleAnimation.Play(idleAnimationId);
                 ResizeEagle();
 
-                StartCoroutine(RandomIdleBreaker());
+                if (idleBreakerRoutine != null)
+                    StopCoroutine(idleBreakerRoutine);
+                idleBreakerRoutine = StartCoroutine(RandomIdleBreaker());
             }
         }
 
@@ -72,7 +76,7 @@ namespace Games.ZR._Scripts
             yield return WaitForSecondsCustom.Get(length);
 
             // Repeats every 3 to 8 s plus clip length until coroutines are stopped.
-            StartCoroutine(RandomIdleBreaker());
+            idleBreakerRoutine = StartCoroutine(RandomIdleBreaker());
         }
 
         private IEnumerator TriggerAndWaitAnimation(Animator animator, int animationTrigger)
