@@ -274,8 +274,8 @@ namespace XR
 				XR_GridSlotBase currentSlot = slots[slotIndex] as XR_GridSlotBase;
 				currentSlot.AppearRaw();
 				currentSlot.SetFocused(false, false);
-				OnRevealInStep(i, columnSteps);
 			}
+			OnRevealInStep(columnStepIndex, columnSteps);
 			
 			for (int i = 0; i < activeExpectations.Count; i++)
 			{
