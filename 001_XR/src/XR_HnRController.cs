@@ -1826,6 +1826,8 @@ namespace XR
                 else if (preBoostType == PreBoostType.Coin)
                     return bonusData.Value / 2;
             }
+            if (jackpotValues.TryGetValue(bonusData.Type, out int jackpotValue))
+                return jackpotValue;
             return bonusData.Value;
         }
 
