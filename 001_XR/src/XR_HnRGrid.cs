@@ -241,6 +241,8 @@ namespace XR
                     slotsList[index].AppearRaw();
                 }
             }
+
+            onEndReveal?.Invoke();
         }
 
         public void StopReel()

@@ -211,6 +211,8 @@ public class XR_QuickHitHnRGrid : XR_Grid
                 slotsList[idx].AppearRaw();
             }
         }
+
+        onEndReveal?.Invoke();
     }
     /// <summary>
     /// Seeds the grid from the first play. startingSymbols is recorded for StopReel, and every slot
