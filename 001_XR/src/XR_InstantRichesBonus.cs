@@ -128,9 +128,9 @@ namespace XR
 
 
             winAmountText.gameObject.SetActive(true);
-            // Queues the loop after the intro with a 0.1s delay, so it plays once the intro
+            // Queues the loop after the intro, so it plays once the intro
             // finishes.
-            m_InstantRichesSkeleton.state.AddAnimation(0, m_LoopIdleInstantRiches, true, 0.1f);
+            m_InstantRichesSkeleton.state.AddAnimation(0, m_LoopIdleInstantRiches, true, 0f);
 
             // prize is also passed to the info panel below as the total win, for one play out of
             // one.
