@@ -34,7 +34,7 @@ namespace XR
         /// </summary>
         public void ShowTotalWin(int wayscount, string totalWin)
         {
-            lineInfoText.text = WAYS_WIN + totalWin;
+            lineInfoText.text = TOTAL_WIN + totalWin;
         }
 
         public void ShowWayWin(int totalWayWin)

@@ -32,7 +32,7 @@ namespace Games.ZR._Scripts
         /// </summary>
         public void ShowTotalWin(int wayscount, string totalWin)
         {
-            lineInfoText.text = WAYS_WIN+ totalWin;
+            lineInfoText.text = TOTAL_WIN+ totalWin;
         }
         
         public void ShowWayWin(int totalWayWin)
