@@ -110,7 +110,7 @@ namespace XR
 			m_TransitionOutSfx.Play();
 			// Base game and soundtrack come back once the clip passes the frame threshold, before
 			// the clip ends.
-			while (m_VideoPlayer.VideoPlayer.frame <= TRANSITION_IN_FEATURE_SCREEN_FRAME_NUMBER)
+			while (m_VideoPlayer.VideoPlayer.frame <= TRANSITION_OUT_FEATURE_SCREEN_FRAME_NUMBER)
 				yield return null;
 			SetBaseGameActiveState(true);
 			SetBonusRendering(false);
@@ -517,8 +517,8 @@ namespace XR
 
 			for (int i = 0; i < reelData.GlobalBonusIndices.Count; i++)
 			{
-				print("Symbol : " + currentSpin.Symbols[i]);
-				currentSpin.Symbols[i] = SymbolType.QuickHit;
+				print("Symbol : " + currentSpin.Symbols[reelData.GlobalBonusIndices[i]]);
+				currentSpin.Symbols[reelData.GlobalBonusIndices[i]] = SymbolType.QuickHit;
 			}
 
 			m_Grid.SetRevealToEndState(currentSpin.Symbols, null);
