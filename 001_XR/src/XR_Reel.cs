@@ -47,6 +47,7 @@ namespace XR
             reelSpinCoroutine = StartCoroutine(SpinCO(speed, delay, () =>
             {
                 transform.localPosition = new Vector3(defaultPosition.x, maxY);
+                onComplete?.Invoke();
             }));
         }
 
@@ -89,6 +90,7 @@ namespace XR
             }
 
             transform.localPosition = new Vector2(transform.localPosition.x, maxY);
+            onComplete?.Invoke();
         }
 
         void ChangeSymbolSprites()
