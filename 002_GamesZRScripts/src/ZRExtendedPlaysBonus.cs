@@ -102,6 +102,8 @@ namespace Games.ZR._Scripts
 
         private int currentPlayCount;
 
+        private Coroutine m_SpinsCoroutine;
+
         private static readonly WaitForSeconds m_WaitForUserRegisterSkip = new WaitForSeconds(2f);
         private static readonly WaitForSeconds m_WaitForShrinkReels = new WaitForSeconds(0.5f);
 
@@ -249,7 +251,8 @@ namespace Games.ZR._Scripts
             ZRFeederCollector.ResetSnowBGVideoLevel();
 
             SkipButton.Disabled = false;
-            yield return StartCoroutine(StartSpins());
+            m_SpinsCoroutine = StartCoroutine(StartSpins());
+            yield return m_SpinsCoroutine;
 
             int winPrize = 0;
             // Skip is turned off during prize collection, so the collected total is always built
@@ -406,7 +409,10 @@ namespace Games.ZR._Scripts
                 StopCoroutine(bonusMainCoroutine);
             }
 
-            StopCoroutine(StartSpins());
+            if (m_SpinsCoroutine != null)
+            {
+                StopCoroutine(m_SpinsCoroutine);
+            }
 
             // On skip, the grid shows the final play's symbols directly instead of replaying each
             // reveal.
