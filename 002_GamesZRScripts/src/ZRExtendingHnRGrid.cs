@@ -192,6 +192,8 @@ namespace Games.ZR._Scripts
                     slotsList[j].AppearRaw();
                 }
             }
+
+            onEndReveal?.Invoke();
         }
 
         /// <summary>
