@@ -127,9 +127,12 @@ namespace XR
         public float PlayAnticipation()
         {
             animator.SetTrigger(spotShimmerTriggerID);
-            // Triggers take effect on the next animator update, so this returns the length of the
-            // state current before the shimmer.
-            return animator.GetCurrentAnimatorStateInfo(0).length;
+            // Step the animator by zero time so the trigger is taken, then read the length of the
+            // state it leads to.
+            animator.Update(0f);
+            return animator.IsInTransition(0)
+                ? animator.GetNextAnimatorStateInfo(0).length
+                : animator.GetCurrentAnimatorStateInfo(0).length;
         }
 
         #region ActivationFunctions

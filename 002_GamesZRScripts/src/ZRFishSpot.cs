@@ -125,9 +125,12 @@ namespace Games.ZR._Scripts
         public float PlayAnticipation()
         {
             animator.SetTrigger(spotAnticipationTriggerID);
-            // Length of the state current at call time; the trigger is only taken on the
-            // animator's next update.
-            return animator.GetCurrentAnimatorStateInfo(0).length;
+            // Step the animator by zero time so the trigger is taken, then read the length of the
+            // state it leads to.
+            animator.Update(0f);
+            return animator.IsInTransition(0)
+                ? animator.GetNextAnimatorStateInfo(0).length
+                : animator.GetCurrentAnimatorStateInfo(0).length;
         }
 
         private void EnableText(bool isEnabled, string winValue)

@@ -230,6 +230,15 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo(new AnimationClip()) };
 
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) => new AnimatorTransitionInfo();
+
+        /// <summary>No controller runs, so an update takes no transition.</summary>
+        public void Update(float deltaTime)
+        {
+        }
+
+        public bool IsInTransition(int layerIndex) => false;
+
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(0);
     }
 
     public struct AnimatorStateInfo
