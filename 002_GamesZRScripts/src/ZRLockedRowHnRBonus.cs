@@ -390,10 +390,15 @@ namespace Games.ZR._Scripts
                         newMultiplier = validDivisors[s_random.Next(validDivisors.Count)];
                     }
                     
-                    // If no divisor fits or no zero slot exists, the result becomes NoBoost. Any
-                    // cash reduction already made stays in the values.
+                    // If no divisor fits or no zero slot exists, the result becomes CashBoost when a
+                    // cash reduction was already made, and NoBoost otherwise.
                     if (newMultiplier == 1 || multiplierIndex == -1)
                     {
+                        if (CashBoostIndexes.Count > 0)
+                        {
+                            boostResult = BoostType.CashBoost;
+                            break;
+                        }
                         boostResult = BoostType.NoBoost;
                         SetCashBoostRandomPrize();
                         break;
@@ -763,6 +768,8 @@ namespace Games.ZR._Scripts
             
             // 5) Bang up the collected prizes and wait for it to finish
             yield return StartCoroutine(BangUpRoutine());
+            if (isSkipped)
+                yield break;
             // 6) Finish up via EndRoutine
             StartCoroutine(EndRoutine());
         }
@@ -979,7 +986,7 @@ namespace Games.ZR._Scripts
                 yield break;
 
             
-            var goldCoinSymbol = SymbolType.G_20;
+            var goldCoinSymbol = SymbolType.Gold_Coin;
             var JackpotSymbols = gameController.JackpotSymbols;
             var multiplierSymbol = SymbolType.Multiplier;
             
