@@ -568,7 +568,7 @@ namespace Games.ZR._Scripts
                     // On slots that are not yet sticky, jackpot symbols in the play data are
                     // overwritten in place with Wild4. They land as Wild4 and are revealed as the
                     // final-play symbol only at the end.
-                    if (!StickyCoins.Contains(slot) && playData.symbols[i].In(gameController.JackpotSymbols))
+                    if (playIndex < m_FreeplaysData.PlaysCount - 1 && !StickyCoins.Contains(slot) && playData.symbols[i].In(gameController.JackpotSymbols))
                     {
                         playData.symbols[i] = SymbolType.Wild4;
                     }
@@ -899,7 +899,7 @@ namespace Games.ZR._Scripts
                 this.m_MultiplierMergeAnimator.gameObject.SetActive(true);
                 this.m_MultiplierMergeAnimator.Play(this.m_MultiplierLoopHash);
                 this.m_MultiplierValueSprite.sprite =
-                    this.m_MultiplierValueSprites[this.Multipliers.Sum() - 1]; // set multiplierSprite
+                    this.m_MultiplierValueSprites[gridData.FreeplayMultiplier - 1]; // set multiplierSprite
             }
             else
             {
