@@ -371,7 +371,7 @@ namespace com.telbeno.common.log {
         /// </summary>
         private static void sendToFlusher(byte[] currentState, byte[] type, byte[] classname, Enum category, Exception e, bool isPlayerLog, object[] data) {
             if(!isConfigured) return;
-            while (!tryToSendToFlusher(currentState, type, classname, category, e, isPlayerLog, data)) {
+            while (HydraLogger.running && !tryToSendToFlusher(currentState, type, classname, category, e, isPlayerLog, data)) {
                 Thread.Sleep(100);
             }
         }
