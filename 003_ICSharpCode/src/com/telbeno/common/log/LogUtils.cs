@@ -265,8 +265,7 @@ namespace com.telbeno.common.log
                     break;
                 case TypeCode.SByte:
                 case TypeCode.Byte:
-                    buffer[0] = unchecked((byte) Convert.ToInt32(obj));
-                    size = 1;
+                    size = BufferUtils.numberToBuffer(Convert.ToInt32(obj), buffer, 0);
                     break;
                 case TypeCode.Double:
                 case TypeCode.Decimal:
@@ -290,7 +289,7 @@ namespace com.telbeno.common.log
         }
         
         /// <summary>
-        /// Writes one byte per character and stops at the first zero byte. When fixedSize is given,
+        /// Writes the string's UTF-8 bytes and stops at the first zero byte. When fixedSize is given,
         /// output is cut to that many bytes and padded with spaces up to it.
         /// </summary>
         public static void stringToStream(FileStream stream, string stringvalue, int fixedSize = Int32.MaxValue)
@@ -300,10 +299,11 @@ namespace com.telbeno.common.log
 			if (stringvalue == null)
 				stringvalue = "NULL";
 			
-            int length = UTF8Encoding.UTF8.GetByteCount(stringvalue);
-            // Pinned so the string's memory cannot move while it is read through the raw pointer.
+            byte[] bytes = UTF8Encoding.UTF8.GetBytes(stringvalue);
+            int length = bytes.Length;
+            // Pinned so the encoded bytes cannot move while they are read through the raw pointer.
             // The handle is released in finally even if a write throws.
-            GCHandle handle = GCHandle.Alloc(stringvalue, GCHandleType.Pinned);
+            GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
             IntPtr ptr = handle.AddrOfPinnedObject();
             length = length > fixedSize ? fixedSize : length;
 
@@ -317,9 +317,8 @@ namespace com.telbeno.common.log
                         break;
                     }
                     stream.WriteByte(val);
-                    // Each UTF-16 character takes two bytes, so the pointer steps by 2 and only
-                    // the first byte of each character is read.
-                    ptr = IntPtr.Add(ptr, 2);
+                    // The buffer holds UTF-8 bytes, so the pointer steps by 1.
+                    ptr = IntPtr.Add(ptr, 1);
                 }
             }
             finally
