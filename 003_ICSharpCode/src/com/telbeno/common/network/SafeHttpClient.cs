@@ -56,6 +56,7 @@ namespace com.telbeno.common.network
 					// A new message is built on every attempt because HttpClient refuses to send
 					// the same HttpRequestMessage twice.
 					using var request = new HttpRequestMessage(method, url);
+					using var sharedContentGuard = new SharedContentGuard(request, multiPartContent);
 
 					if (body != null)
 					{
@@ -139,6 +140,26 @@ namespace com.telbeno.common.network
 				$"REQUEST FAILED AFTER ALL RETRIES id:{requestId} (attempt {attempt}/{maxRetries}) {method} {url} - {requestData}");
 			
 			throw new Exception("Failed after all retries.");
+		}
+
+		// Detaches caller-owned content from the message before the message is disposed,
+		// so the same content can be sent again on the next attempt.
+		private sealed class SharedContentGuard : IDisposable
+		{
+			private readonly HttpRequestMessage _request;
+			private readonly HttpContent _content;
+
+			public SharedContentGuard(HttpRequestMessage request, HttpContent content)
+			{
+				_request = request;
+				_content = content;
+			}
+
+			public void Dispose()
+			{
+				if (_content != null && ReferenceEquals(_request.Content, _content))
+					_request.Content = null;
+			}
 		}
 
 	}
