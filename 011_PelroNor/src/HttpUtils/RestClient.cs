@@ -61,6 +61,7 @@ namespace HttpUtils
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 return ex.Message;
             }
         }
@@ -108,6 +109,7 @@ namespace HttpUtils
             }
             catch (WebException ex)
             {
+                ex.Response?.Close();
                 return ex.Message;
             }
         }

@@ -88,6 +88,8 @@ namespace com.telbeno.common.network {
                 if (failureResponse != null)
                     result.httpStatus = failureResponse.StatusCode;
                 result.networkStatus = webException.Status;
+                if (failureResponse != null)
+                    failureResponse.Close();
             }
             catch (Exception ) {
                 result.networkStatus = WebExceptionStatus.UnknownError;
@@ -135,6 +137,8 @@ namespace com.telbeno.common.network {
                 if (failureResponse != null)
                     result.httpStatus = failureResponse.StatusCode;                
                 result.networkStatus = webException.Status;
+                if (failureResponse != null)
+                    failureResponse.Close();
             } catch (Exception) {
                 result.networkStatus = WebExceptionStatus.UnknownError;
             } finally {
@@ -215,6 +219,8 @@ namespace com.telbeno.common.network {
                 if (failureResponse != null)
                     result.httpStatus = failureResponse.StatusCode;
                 result.networkStatus = webException.Status;
+                if (failureResponse != null)
+                    failureResponse.Close();
             } catch (Exception) {
                 result.networkStatus = WebExceptionStatus.UnknownError;
             } finally {
