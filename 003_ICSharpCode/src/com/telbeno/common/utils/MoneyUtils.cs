@@ -72,7 +72,8 @@ namespace com.telbeno.common.utils
 				inputPart = GetWord(partAmount);
 
 				// add word for positional value
-				inputPart += PowersOfTen[powerOfTenSelector];
+				if (partAmount > 0)
+					inputPart += PowersOfTen[powerOfTenSelector];
 
 				// add to the result
 				result = inputPart + result;
