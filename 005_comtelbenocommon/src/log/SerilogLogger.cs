@@ -29,37 +29,37 @@ namespace com.telbeno.common.log
         {
             // Pushed before each write because the file template reads ClassName and CurrentState
             // from the log context.
-            LogContext.PushProperty("ClassName", className);
-            LogContext.PushProperty("CurrentState", _internaCurrentState);
-            Serilog.Log.Logger.Debug(log, args);
+            using (LogContext.PushProperty("ClassName", className))
+            using (LogContext.PushProperty("CurrentState", _internaCurrentState))
+                Serilog.Log.Logger.Debug(log, args);
         }
 
         public void error(string log, params object[] args)
         {
-            LogContext.PushProperty("ClassName", className);
-            LogContext.PushProperty("CurrentState", _internaCurrentState);
-            Serilog.Log.Logger.Error(log, args);
+            using (LogContext.PushProperty("ClassName", className))
+            using (LogContext.PushProperty("CurrentState", _internaCurrentState))
+                Serilog.Log.Logger.Error(log, args);
         }
 
         public void fatal(string log, params object[] args)
         {
-            LogContext.PushProperty("ClassName", className);
-            LogContext.PushProperty("CurrentState", _internaCurrentState);
-            Serilog.Log.Logger.Fatal(log, args);
+            using (LogContext.PushProperty("ClassName", className))
+            using (LogContext.PushProperty("CurrentState", _internaCurrentState))
+                Serilog.Log.Logger.Fatal(log, args);
         }
 
         public void info(string log, params object[] args)
         {
-            LogContext.PushProperty("ClassName", className);
-            LogContext.PushProperty("CurrentState", _internaCurrentState);
-            Serilog.Log.Logger.Information(log, args);
+            using (LogContext.PushProperty("ClassName", className))
+            using (LogContext.PushProperty("CurrentState", _internaCurrentState))
+                Serilog.Log.Logger.Information(log, args);
         }
 
         public void warn(string log, params object[] args)
         {
-            LogContext.PushProperty("ClassName", className);
-            LogContext.PushProperty("CurrentState", _internaCurrentState);
-            Serilog.Log.Logger.Warning(log, args);
+            using (LogContext.PushProperty("ClassName", className))
+            using (LogContext.PushProperty("CurrentState", _internaCurrentState))
+                Serilog.Log.Logger.Warning(log, args);
         }
 
         /// <summary>
