@@ -103,6 +103,7 @@ namespace com.telbeno.common.network
                 if (tempResponse != null)
                 {
                     result.httpStatus = tempResponse.StatusCode;
+                    tempResponse.Close();
                 }
 
                 result.networkStatus = e.Status;
@@ -178,6 +179,7 @@ namespace com.telbeno.common.network
                 if (tempResponse != null)
                 {
                     result.httpStatus = tempResponse.StatusCode;
+                    tempResponse.Close();
                 }
 
                 result.networkStatus = e.Status;
@@ -298,6 +300,7 @@ namespace com.telbeno.common.network
                 if (tempResponse != null)
                 {
                     result.httpStatus = tempResponse.StatusCode;
+                    tempResponse.Close();
                 }
 
                 result.networkStatus = e.Status;
