@@ -336,6 +336,8 @@ namespace CT
 
                 yield return waitSymbolsAppearing;
                 
+                Singleton<SoundManager>.Instance.StopSource(m_AudioPool);
+                
                 yield return new WaitForSeconds(waitForGridToRevealOnReSpin);
                 
                 // Anticipation is hidden and the BGM restored only after symbols appear and
