@@ -56,6 +56,7 @@ namespace CT
             reelSpinCoroutine = StartCoroutine(SpinCO(speed, delay, () =>
             {
                 transform.localPosition = new Vector3(defaultPosition.x, maxY);
+                onComplete?.Invoke();
             }));
         }
 
@@ -101,6 +102,7 @@ namespace CT
 
             // Removes any overshoot past maxY.
             transform.localPosition = new Vector2(transform.localPosition.x, maxY);
+            onComplete?.Invoke();
         }
 
 
