@@ -52,7 +52,7 @@ namespace CT {
         /// </summary>
         public int SegmentValue { get; private set; }
 
-        private float defaultPrizeTextPosY;
+        private Vector3 defaultPrizeTextPos;
         private int spineDefaultSortingOrder;
         private int textDefaultSortingOrder;
         private int spriteDefaultSortingOrder;
@@ -68,7 +68,7 @@ namespace CT {
 
             if (prizeText != null) {
                 textDefaultSortingOrder = prizeText.sortingOrder;
-                defaultPrizeTextPosY = prizeText.rectTransform.localPosition.y;
+                defaultPrizeTextPos = prizeText.rectTransform.localPosition;
             }
 
             if (spriteRenderer != null) {
@@ -143,8 +143,7 @@ namespace CT {
             // Re-enabled and repositioned in the same frame, so the text never renders at the
             // target again.
             SetChildActiveState(true);
-            prizeText.rectTransform.localPosition = 
-                new Vector3(prizeText.rectTransform.localPosition.x, defaultPrizeTextPosY);
+            prizeText.rectTransform.localPosition = defaultPrizeTextPos;
         }
 
         public void SetChildActiveState(bool enable) {
