@@ -96,7 +96,7 @@ namespace FG2 {
         #endregion
 
         protected virtual bool PlayingCheck() {
-            return pDirector.state == PlayState.Playing;
+            return pDirector.state == PlayState.Playing && pDirector.time < pDirector.duration;
         }
 
         public override void Build(List<GRIDSLOT> allSlots, WinlineData winlineData, Action onBeforeBuild = null, FG2_WinlineControllerData data = default) {
