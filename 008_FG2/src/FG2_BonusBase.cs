@@ -227,12 +227,14 @@ namespace FG2 {
         protected virtual System.Collections.IEnumerator PlayPrizePopup(int totalWin) {
             // The growing win display moves to the feature position and returns there after the
             // outro.
-            growingWinParent_RectT.anchoredPosition = featureGrowingWinPos;
-
             if(endPopupSpine == null || m_PopupIntro == null || m_PopupLoop == null || m_PopupOutro == null) 
                 yield break;
 
-            m_SkipButton.Disabled = true;
+            growingWinParent_RectT.anchoredPosition = featureGrowingWinPos;
+
+            if (m_SkipButton != null) {
+                m_SkipButton.Disabled = true;
+            }
             endPopupSpine.AnimationState.ClearTracks();
             endPopupSpine.AnimationState.SetAnimation(0, m_PopupIntro, false);
 
