@@ -145,6 +145,7 @@ namespace FG2
 					slotsList[slot].AppearRaw();
 				}
 			}
+			onEndReveal?.Invoke();
 		}
 
 		/// <summary>

@@ -230,6 +230,7 @@ namespace Games.BF._Scripts
                     slotsList[step].AppearRaw();
                 }
             }
+            onEndReveal?.Invoke();
         }
 
         /// <summary>
