@@ -537,7 +537,7 @@ namespace XR {
             if (m_GridData.freeplaysData!=null) {
                 // The number of pots revealed is the number of picks left out of 3.
                 for (var i = 0; i < 3-currentPick; i++) {
-                    var aSpot = availablePots[i];
+                    var aSpot = availablePots[0];
                     aSpot.ShowImage = true;
                     aSpot.Splash();
                     availablePots.Remove(aSpot);

@@ -918,7 +918,7 @@ namespace FG2
             {
                 for (int remainingPlay = 0; remainingPlay < (TOTAL_PICKS - currentPick); remainingPlay++)
                 {
-                    FG2_PickPot fishSpot = availablePots[remainingPlay];
+                    FG2_PickPot fishSpot = availablePots[0];
                     fishSpot.ShowImage = true;
                     fishSpot.Splash();
                     availablePots.Remove(fishSpot);
