@@ -54,6 +54,7 @@ namespace FG2
 			reelSpinCoroutine = StartCoroutine(SpinCO(speed, delay, delegate
 			{
 				base.transform.localPosition = new Vector3(defaultPosition.x, maxY);
+				onComplete?.Invoke();
 			}));
 		}
 
@@ -93,6 +94,7 @@ namespace FG2
 				yield return waitForEndOfFrame;
 			}
 			base.transform.localPosition = new Vector2(base.transform.localPosition.x, maxY);
+			onComplete?.Invoke();
 		}
 
 		private void ChangeSymbolSprites()
