@@ -113,6 +113,7 @@ namespace HardwareSimulator
 
         private void OnStackedClick(object sender, EventArgs e)
         {
+            waitAckTimer.Stop();
             if (isAcceptingBarcode)
                 sendBarcodeStackedEvent();
             else
