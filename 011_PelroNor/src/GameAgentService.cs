@@ -165,7 +165,7 @@ namespace PelroNor
 						Utilities.setRegistryEntry("SOFTWARE\\Pilot Games", Program.app_ram_cleared, "false");
 
 					}
-					string serialPropVal = Program.cfgResp.config.getProperty("app.ram.clear");
+					string serialPropVal = Program.cfgResp.config.getProperty("app.serialnumber.reset");
 					if (serialPropVal == null || serialPropVal.IsEmpty() || serialPropVal == "false")
                         Utilities.setRegistryEntry("SOFTWARE\\Pilot Games", Program.serial_reset, "false");
 					Utilities.setRegistryEntry("SOFTWARE\\Pilot Games", Program.app_clear_ram, ram_clear);
@@ -457,7 +457,7 @@ namespace PelroNor
 						reset_app = true;
 					}
                     // ************************************ RAM Clear ************************************
-                    if (Program.cfgResp.config.getProperty("app.ram.clear") == "true" && Utilities.getRegistryEntry("SOFTWARE\\Pilot Games", Program.app_ram_cleared, "false") == "false")
+                    if (Program.cfgResp != null && Program.cfgResp.config.getProperty("app.ram.clear") == "true" && Utilities.getRegistryEntry("SOFTWARE\\Pilot Games", Program.app_ram_cleared, "false") == "false")
                     {
 						Console.WriteLine("RAM Clearing Cabinet");
 
