@@ -156,7 +156,7 @@ namespace PelroNor
                                                 }
                                                 else if (responseType == "data-update")
                                                 {
-                                                    if (response.type != null && response.type == "SOFTWARE_UPGRADE")
+                                                    if (r.data.type != null && r.data.type == "SOFTWARE_UPGRADE")
                                                     {
                                                         Program.wuMFR.activateResp = null;
                                                     }
