@@ -360,6 +360,7 @@ namespace PelroNor
                 sb.AppendFormat("move {0} {0}.bak\r\n", appdir);
                 sb.AppendFormat("copy downloads\\{0} .\r\n", urlfile);
                 sb.AppendFormat("PowerShell Expand-Archive -Path \"{0}\" -DestinationPath \".\"\r\n", urlfile);
+                sb.AppendLine("if errorlevel 1 (popd & exit /b 1)");
                 sb.AppendLine("popd"); //no pause as script can be called from another script that would not exepect the merge of the scripts
                 System.IO.File.WriteAllText(fileName, sb.ToString());
             }
@@ -936,9 +937,22 @@ namespace PelroNor
             Thread.Sleep(60000); //wait to download and kill
 
             var script = Utilities.getRegistryEntry(Program.baseRegistryKey, "upgrade_game_script", @"c:\calsanors\deployCabinet.bat");
+            if (File.Exists(script)) File.Delete(script);
             Utilities.writeDeployCabinetBat(script, version);
+            if (!File.Exists(script))
+            {
+                msg = string.Format("[{0}]Deploy script not written, Game Software Upgrade {1} aborted. ", Process.GetCurrentProcess().MainModule.ModuleName, version);
+                LogUtility.LogEntry(Process.GetCurrentProcess().MainModule.ModuleName, msg, "Error");
+                return;
+            }
             Process ps = System.Diagnostics.Process.Start(script);
             ps.WaitForExit();
+            if (ps.ExitCode != 0)
+            {
+                msg = string.Format("[{0}]Deploy script failed ({1}), Game Software Upgrade {2} not recorded. ", Process.GetCurrentProcess().MainModule.ModuleName, ps.ExitCode, version);
+                LogUtility.LogEntry(Process.GetCurrentProcess().MainModule.ModuleName, msg, "Error");
+                return;
+            }
 
             //set last version upgraded
             Utilities.setRegistryEntry(Program.baseRegistryKey, Program.versionname, version);
