@@ -31,6 +31,7 @@ namespace Games.ZR._Scripts
 
         private Tweener     tweener;
         private int     extendIdx;
+        private int     extendGeneration;
 
         private const    int   MAX_EXTEND_COUNT = 3;
         private const    float c_RelevantDelay  = 1f;
@@ -47,6 +48,7 @@ namespace Games.ZR._Scripts
 
         public IEnumerator Extend()
         {
+            var generation = this.extendGeneration;
             m_BuffaloSkeleton.transform.localPosition = this.m_BuffaloSkeletonPosition;
             m_BuffaloSkeleton.ClearState();
             m_BuffaloRunSfx.Play();
@@ -60,6 +62,11 @@ namespace Games.ZR._Scripts
             this.Invoke(nameof(this.ExtendMask), this.m_BuffaloRun.Animation.Duration - m_TimingConfigDelay[extendIdx]);
 
             yield return WaitForSecondsCustom.Get(this.m_reelLevelUpAnimation[extendIdx].Animation.Duration);
+
+            if (generation != this.extendGeneration)
+            {
+                yield break;
+            }
 
             m_reelSkeleton.state.AddEmptyAnimation(0, 0, 0);
             m_reelSkeleton.state.SetAnimation(0, this.m_reelStaticAnimation[extendIdx], true);
@@ -89,6 +96,8 @@ namespace Games.ZR._Scripts
         public IEnumerator ResetColumn()
         {
             this.StopCoroutine(this.Extend());
+            this.extendGeneration++;
+            this.CancelInvoke(nameof(this.ExtendMask));
             tweener?.Kill();
             this.m_BuffaloSkeleton.ClearState();
 

@@ -112,8 +112,10 @@ namespace UnityEngine
         /// </summary>
         public void Invoke(string methodName, float time)
         {
-            StartCoroutine(InvokeLater(methodName, time));
+            invokedMethods[StartCoroutine(InvokeLater(methodName, time))] = methodName;
         }
+
+        private readonly Dictionary<Coroutine, string> invokedMethods = new Dictionary<Coroutine, string>();
 
         private IEnumerator InvokeLater(string methodName, float time)
         {
@@ -127,6 +129,13 @@ namespace UnityEngine
                 foreach (Coroutine coroutine in coroutines.ToArray())
                     if (coroutine.routine is IEnumerator routine && routine.GetType().Name.Contains(nameof(InvokeLater)))
                         StopCoroutine(coroutine);
+        }
+
+        public void CancelInvoke(string methodName)
+        {
+            foreach (KeyValuePair<Coroutine, string> invoked in invokedMethods.ToArray())
+                if (invoked.Value == methodName)
+                    StopCoroutine(invoked.Key);
         }
     }
 
