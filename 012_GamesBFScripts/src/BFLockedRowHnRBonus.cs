@@ -327,7 +327,7 @@ namespace Games.BF._Scripts
             var slotSymbols = new SymbolType[m_Grid.Bounds.x];
             for (int i = 0; i < m_Grid.Bounds.x; i++)
             {
-                slotSymbols[i] = gridData.symbols[i * m_Grid.Bounds.x + m_Grid.Bounds.x - 1];
+                slotSymbols[i] = gridData.symbols[m_Grid.Bounds.x * (m_Grid.Bounds.y - 1) + i];
             }
             m_BFSlotsHorizontalSpin.Setup(slotSymbols);
             m_Grid.Setup(m_Grid.startingSymbols);
@@ -749,7 +749,7 @@ namespace Games.BF._Scripts
 
             for (var i = 0; i < m_ColumnCollectorAnimators.Length; i++)
             {
-                var unlocked = slotSymbols[i] ==  this.gameController.BuffaloUnlockColumnSymbol;
+                var unlocked = data.symbols[data.symbols.Length - m_Grid.Bounds.x + i] ==  this.gameController.BuffaloUnlockColumnSymbol;
                 m_ColumnCollectorAnimators[i]
                     .SetTrigger(unlocked ? m_CollectorUnlockedAnimHash : m_CollectorIdleAnimHash);
                 total += unlocked ? values[i] : 0;
