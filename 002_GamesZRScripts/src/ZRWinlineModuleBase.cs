@@ -77,7 +77,7 @@ namespace Games.ZR._Scripts
 
         protected virtual bool PlayingCheck()
         {
-            return pDirector.state == PlayState.Playing;
+            return pDirector.state == PlayState.Playing && pDirector.time < pDirector.duration;
         }
         public override void Build(List<GRIDSLOT> allSlots, WinlineData winlineData, Action onBeforeBuild = null,
                                    ZRWinlineControllerData data = default)

@@ -79,7 +79,7 @@ namespace Games.BF._Scripts
 
         protected virtual bool PlayingCheck()
         {
-            return pDirector.state == PlayState.Playing;
+            return pDirector.state == PlayState.Playing && pDirector.time < pDirector.duration;
         }
         public override void Build(List<GRIDSLOT> allSlots, WinlineData winlineData, Action onBeforeBuild = null,
                                    BFWinlineControllerData data = default)
