@@ -39,9 +39,9 @@ namespace com.telbeno.common.fsm
         {
             toremove.Clear();
 
-            foreach (Schedule schedule in schedules)
+            foreach (Schedule schedule in schedules.ToArray())
             {
-                if (DateTime.Now >= schedule.time)
+                if (DateTime.Now >= schedule.time && schedules.Contains(schedule))
                 {
                     try
                     {
