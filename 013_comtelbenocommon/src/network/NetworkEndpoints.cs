@@ -315,8 +315,15 @@ namespace com.telbeno.common.network
             {
                 foreach (var request in requests)
                 {
-                    scheduleRequestToExecuteNow(request);
                     requestsToRemove.Add(request);
+                    try
+                    {
+                        scheduleRequestToExecuteNow(request);
+                    }
+                    catch (Exception e)
+                    {
+                        logger.EXCEPTION(LogCategory.NETWORKING, e);
+                    }
                 }
 
                 lock (requests)
