@@ -82,10 +82,12 @@ public class CustomGridLayoutGroup : GridLayoutGroup
 
             if(startAxis == Axis.Vertical)
             {
-                column_i = rectTransformIndex / columns;
-                row_i = i;
+                // Vertical fill places children down each column, so they keep their own grid cell.
+                int rows = (totalItems + columns - 1) / columns;
+                column_i = rectTransformIndex / rows;
+                row_i = rectTransformIndex % rows;
                 
-                xPos = (padding.left + (cellSize_x + spacing_x) * column_i) + startXOffset;
+                xPos = (padding.left + (cellSize_x + spacing_x) * column_i);
                 yPos = (padding.top + (cellSize.y + spacing.y) * row_i);
             }
 
