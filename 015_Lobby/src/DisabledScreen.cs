@@ -147,6 +147,11 @@ public class DisabledScreen : GameTerminalScreen<DisabledScreen>
 
     private void OnDisable()
     {
+        if (checkOperatorMenuRoutine != null)
+        {
+            StopCoroutine(checkOperatorMenuRoutine);
+            checkOperatorMenuRoutine = null;
+        }
 
         tiltController.OnTiltsUpdated -= DoWhenTiltsUpdated;
         jackpotScreen.onJackpotScreenClose -= DoWhenTiltsUpdated;
