@@ -268,6 +268,8 @@ public class EventsPanel : OperatorPanel {
     {
         var logs = selectedType == (EventLog.LogType)0x10000 ?
             Cabinet.eventLogs.getEventLogs(historicalLogs, LINES_PER_PAGE, currentPage * LINES_PER_PAGE, false) :
+            selectedType == EventLog.LogType.BAH ?
+            Cabinet.eventLogs.listVoucherAuditLogs() :
             Cabinet.eventLogs.getEventLogs(selectedType, LINES_PER_PAGE, currentPage * LINES_PER_PAGE, false);
         InnerDisplayCurrentPage(logs);
     }
