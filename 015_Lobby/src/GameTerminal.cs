@@ -704,7 +704,7 @@ public class GameTerminal
                                     int cwIdx = selectedGameDefinition.wager;
                                     int cwInGC = GameController.CurrentWager;
                                     if (cwIdx != cwInGC) {
-                                        GameController.SetWagerIndex(cwInGC);
+                                        GameController.SetWagerIndex(Array.IndexOf(GameController.WagerAmounts, cwIdx));
                                     }
                                 }
                             }
