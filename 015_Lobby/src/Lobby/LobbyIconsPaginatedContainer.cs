@@ -405,9 +405,13 @@ namespace Lobby
         {
             var allIcons = new List<LobbyGameIcon>();
             // Skips the edge buffers. A group hidden by alpha stays active, so its icons still
-            // pass the isActiveAndEnabled filter.
+            // pass the isActiveAndEnabled filter; inner groups with no game on this page are skipped.
             for ( int i = 1 ; i < lobbyIconGroups.Count - 1 ; i++ )
             {
+                int gameIndex = currentPage * gamesPerPage + ( i - 1 );
+                if ( gameIndex >= allGameData.Count )
+                    continue;
+
                 allIcons.AddRange( lobbyIconGroups[ i ].IconsList );
             }
             return allIcons.Where( i => i.isActiveAndEnabled ).ToList();
