@@ -95,7 +95,7 @@ public class LobbyIconsButtonCycler : MonoBehaviour
         
         foreach (LobbyGameIcon icon in icons)
         {
-            icon.SetSelected();
+            icon.SetUnselected();
         }
 
         cycleIndex = -1;

@@ -81,7 +81,7 @@ namespace Terminal.Tests
         {
             InLobby();
             RunUntil(() => Object.FindObjectOfType<Lobby.LobbyGamesHandler>().games.Count == 3);
-            // The cycler, reset, marks every icon selected with none chosen: BUTTON2 steps until only the game is.
+            // The cycler, reset, leaves every icon unselected with none chosen: BUTTON2 steps until only the game is.
             Func<bool> chosen = () => Object.FindObjectsOfType<Lobby.LobbyGameIcon>().Where(icon => icon.Selected).Select(icon => icon.GameData?.gameTitle).SequenceEqual(new[] { game });
             for (int i = 0; i < 4 && !chosen(); i++)
             {
