@@ -19,16 +19,23 @@ public class PilotBanner : MonoBehaviour
     void Start()
     {        
         // The banner only appears if ExecuteAutoCarrousel is set at the moment of activation.
-        Cabinet.model.onCarrousellActivated += () => 
-        {
-            if (Cabinet.model.ExecuteAutoCarrousel)
-            {
-                currentState = true;
-                banner.gameObject.SetActive(currentState);
-            }
-        };
+        Cabinet.model.onCarrousellActivated += OnCarrousellActivated;
 
         banner.gameObject.SetActive(currentState);
+    }
+
+    private void OnCarrousellActivated()
+    {
+        if (Cabinet.model.ExecuteAutoCarrousel)
+        {
+            currentState = true;
+            banner.gameObject.SetActive(currentState);
+        }
+    }
+
+    void OnDestroy()
+    {
+        Cabinet.model.onCarrousellActivated -= OnCarrousellActivated;
     }
     
     void Update()
