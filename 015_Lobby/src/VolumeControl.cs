@@ -110,7 +110,7 @@ public class VolumeControl : MonoBehaviour
     }
     private void OnBonusEnd(BonusBase bonus)
     {
-        FadeOutVolumeControl();
+        FadeInVolumeControl();
     }
     private void FadeInVolumeControl()
     {
