@@ -125,7 +125,7 @@ namespace com.telbeno.cabinet.gamefsm
 
                     if (Cabinet.status.playStarted)
                     {
-                        if (eventObj.EventType == GameEventType.RANDOM_TICKET)
+                        if (eventObj.Data is Response)
                         {
                             // Random response doesn't return an error code, so we need to detect the error in the message
                             Response response = (Response)eventObj.Data;
