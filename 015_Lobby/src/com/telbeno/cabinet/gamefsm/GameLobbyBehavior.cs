@@ -39,6 +39,7 @@ namespace com.telbeno.cabinet.gamefsm {
     private const int PENDING_GAME_CHECK_INTERVAL_IN_SECONDS = 60;
     
     private Guid _lobbyInformationCallId;
+    private bool resetGraphicsInProgress;
     /// <summary>
     /// Holds an absolute time, not a count: the moment onStateUpdate next forces bundle
     /// preparation.
@@ -175,7 +176,9 @@ namespace com.telbeno.cabinet.gamefsm {
           logger.PLAYER_DEBUG(LogCategory.NULL, "Processing postponed RESET_BUNDLE_GRAPHICS command.");
           // A postponed graphics reset runs only once the lobby holds the controls. Returning
           // skips the idle timers for this frame.
-          Cabinet.gameEvents.dispatch(GameEventType.RESET_BUNDLE_GRAPHICS, null);
+          if (!resetGraphicsInProgress) {
+            Cabinet.gameEvents.dispatch(GameEventType.RESET_BUNDLE_GRAPHICS, null);
+          }
           return;
         }
         
@@ -333,6 +336,7 @@ namespace com.telbeno.cabinet.gamefsm {
           // Save log before processing
           LogHelper.saveHistoricalLog("RESET BUNDLE GRAPHICS COMMAND RECEIVED");
           
+          resetGraphicsInProgress = true;
           gameTerminal.StartCoroutine(ResetBundleGraphics());
           break;
         }
@@ -437,6 +441,7 @@ namespace com.telbeno.cabinet.gamefsm {
       
       // Reset flags and clear cache completely to force re-download
       Cabinet.model.resetGraphicsRequested = false;
+      resetGraphicsInProgress = false;
       if (Cabinet.model.currentCachedBundles != null) {
         Cabinet.model.currentCachedBundles = null;
       }
