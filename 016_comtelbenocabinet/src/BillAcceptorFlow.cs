@@ -234,7 +234,9 @@ namespace com.telbeno.cabinet
                         // Only bills have a returned confirmation. A returned voucher is left as
                         // it is.
                         case BillState.BillStateStatus.RETURNED:
-                            if (billState.type == BillState.BillStateType.BILL)
+                            if (billState.type == BillState.BillStateType.BILL
+                                && (!Cabinet.model.timestampFirstAttempConfirmBillVoucherStackedInServer.HasValue
+                                    || (DateTime.Now - billState.timestamp).TotalMilliseconds > STACK_CONFIRMATION_TIMEOUT))
                             {
                                 sendBillReturnedConfirmation(billState);
                             }
