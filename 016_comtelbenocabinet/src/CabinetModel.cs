@@ -373,7 +373,6 @@ namespace com.telbeno.cabinet
         {
             get
             {
-                pixHardwareID.Value = string.Empty;
                 if (string.IsNullOrEmpty(pixHardwareID.Value))
                 {
                     var mac = IPManager.GetMacAddress();
