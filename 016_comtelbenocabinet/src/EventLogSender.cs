@@ -108,6 +108,7 @@ namespace com.telbeno.cabinet
                     {
                         logger.ERROR(LogCategory.NETWORK_SEND, "Failed to send ", sendlogs.Count, " eventlogs, will retry in 5 seconds");
                         logger.EXCEPTION(LogCategory.NETWORK_SEND, ex);
+                        logsToSend.Enqueue(log);
 
                         // After an exception, wait 5 seconds before trying the next queued entry.
                         Thread.Sleep(5000);
