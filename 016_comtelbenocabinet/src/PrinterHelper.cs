@@ -119,7 +119,7 @@ public class PrinterHelper
             return false;
         }
 
-        if(Cabinet.model.siteConfig == null && Cabinet.model.currentSiteConfig.Value == null)
+        if(Cabinet.model.currentSiteConfig.Value == null)
         {
             logger.ERROR(LogCategory.TICKET, "No Site config information");
             return false;
@@ -231,7 +231,7 @@ public class PrinterHelper
         // IN-GAME HISTORY
         if(ticket.reprint) logger.DEBUG(LogCategory.TICKET, "Ticket already printed before, will not add to statistics");
 
-        if (ticket.reprint)
+        if (!ticket.reprint)
         {
             LogHelper.saveHistoricalLog(string.Format("{0} TICKET {1}: ({2}", ticket.reprint ? "REPRINTED" : "PRINTED", ticket.barcode, MoneyUtils.centsToDollarString(ticket.amountInCents).ToUpper()));
         }
