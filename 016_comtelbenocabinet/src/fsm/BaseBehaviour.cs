@@ -257,6 +257,11 @@ namespace com.telbeno.cabinet.fsm
         private void stackedBillState()
         {
             var billState = Cabinet.model.currentBillState.Value;
+            if (billState == null)
+            {
+                return;
+            }
+
             billState.status = BillState.BillStateStatus.STACKED;
             Cabinet.model.currentBillState.Value = billState;
         }
