@@ -118,9 +118,16 @@ namespace com.telbeno.cabinet.log
 
         public string getCodeString()
         {
-            // A code of INVALID (65535) is past the end of the array and throws
-            // IndexOutOfRangeException.
-            return logCodeString[(int) code];
+            // A code of INVALID (65535) is past the end of the array, so the enum name is
+            // returned instead.
+            int index = (int) code;
+
+            if (index < 0 || index >= logCodeString.Length)
+            {
+                return code.ToString();
+            }
+
+            return logCodeString[index];
         }
 
         public string getSimpleLineLog()
