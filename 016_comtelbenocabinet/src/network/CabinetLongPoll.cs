@@ -218,12 +218,21 @@ namespace com.telbeno.cabinet.network
             // are processed before earlier ones.
             for (int i = newNotifications.Length - 1; i >= 0; i--)
             {
-                // Matching is by notification name only, so two "data-update" entries with
-                // different types, or two "game-recall" entries with different bodies, collapse
-                // into one.
-                if (notificationNames.Contains(newNotifications[i].notification) == false)
+                // Matching is by notification name, plus the type for "data-update" and the body
+                // for "new-session", so two "game-recall" entries with different bodies still
+                // collapse into one.
+                string key = newNotifications[i].notification;
+                if (key == "data-update")
                 {
-                    notificationNames.Add(newNotifications[i].notification);
+                    key += "|" + newNotifications[i].type;
+                }
+                else if (key == "new-session")
+                {
+                    key += "|" + newNotifications[i].body;
+                }
+                if (notificationNames.Contains(key) == false)
+                {
+                    notificationNames.Add(key);
                     filteredNotifications.Add(newNotifications[i]);
                 }
             }
