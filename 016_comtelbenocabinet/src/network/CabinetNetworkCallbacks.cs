@@ -445,9 +445,19 @@ namespace com.telbeno.cabinet.network
           return;
         }
 
-        // A 200 reply replaces the stored security key without an isOK check. The old key is not
+        // A 200 reply with a new key replaces the stored security key. The old key is not
         // kept.
         RotateKeyAnswer rotateKeyAnswer = requestResponse.data as RotateKeyAnswer;
+        if (rotateKeyAnswer?.security_key == null)
+        {
+          DispatchEventInStates(
+            CabinetStateEventType.ROTATE_KEY_FAILED,
+            new Response { Status = "error", Message = ErrorConst.INVALID_DATA },
+            requestResponse.request.id
+          );
+          return;
+        }
+
         Cabinet.model.security_key.Value = rotateKeyAnswer.security_key;
 
         DispatchEventInStates(
@@ -1109,7 +1119,7 @@ namespace com.telbeno.cabinet.network
         }
         else
         {
-          if (response.Message != null && response.Message.ToLower().Contains("deadlock") && !retriedConsumeTicket)
+          if (response?.Message != null && response.Message.ToLower().Contains("deadlock") && !retriedConsumeTicket)
           {
             logger.ERROR(LogCategory.NETWORK, "Deadlock detected, will retry ONCE.");
             networkManager.CALL(requestResponse.request);
