@@ -136,9 +136,9 @@ namespace  com.telbeno.cabinet.network
                 }
                 // The form serial is stored under the "version" key.
                 gameDefinition.input_def["version"] = form.serial;
-                // float.Parse follows the current culture, so the decimal separator in rtp must
-                // match it. Null or non-numeric rtp throws.
-                gameDefinition.input_def["payout"] = float.Parse(form.rtp);
+                // rtp is parsed with the invariant culture, so its decimal separator must be a
+                // dot. Null or non-numeric rtp throws.
+                gameDefinition.input_def["payout"] = float.Parse(form.rtp, System.Globalization.CultureInfo.InvariantCulture);
                 var list2 = new JArray();
                 foreach (var flare in form.flare) {
                     // "qt" and "samples" both take the flare count, and "value" takes pays.
