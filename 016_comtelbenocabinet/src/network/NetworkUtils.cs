@@ -33,10 +33,20 @@ namespace com.telbeno.cabinet.network
             logger.INFO(LogCategory.LOG, " uploading stream to the server");
             var client = new HttpClient();
             var content = new MultipartFormDataContent();
-            content.Add(new StreamContent(stream), "file");
+            var part = new StreamContent(stream);
             MediaTypeHeaderValue headerValue = new MediaTypeHeaderValue("application/zip");
-            content.Headers.ContentType = headerValue;
-            HttpResponseMessage response  =  await client.PostAsync(url, content);
+            part.Headers.ContentType = headerValue;
+            content.Add(part, "file");
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.PostAsync(url, content);
+            }
+            catch (Exception e)
+            {
+                logger.ERROR(LogCategory.LOG, e, "Error on upload stream");
+                return;
+            }
 
             logger.INFO(LogCategory.LOG , "It was used: " + response.RequestMessage.Method.Method + " on " + response.RequestMessage.RequestUri);
             if (responseMessage != null)
