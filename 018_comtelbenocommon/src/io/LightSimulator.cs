@@ -148,16 +148,16 @@ namespace com.telbeno.common.io
             // Acts only on an actual change. Disabling also stops the background loop.
             if (lightEnabled != enabled)
             {
-                lightEnabled = enabled;
                 HardwareSimulatorBridge.instance.sendCommand(deviceName, "light_enabled", enabled.ToString());
 
-                if (!lightEnabled)
+                if (!enabled)
                 {
                     stopBackgroundLoop();
                     internalButtonLight(0, false);
                     internalButtonLight(1, false);
                     internalButtonLight(2, false);
                 }
+                lightEnabled = enabled;
             }
         }
 
