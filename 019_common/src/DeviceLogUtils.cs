@@ -88,6 +88,20 @@ public class DeviceLogUtils
     {
         System.DateTime time = default(System.DateTime);
         string deviceType = deviceLog.type;
+        if (deviceLog.consumer != null && deviceLog.consumer.IsAlive)
+        {
+            if (deviceLog.running) { return; }
+            // A stop is still draining; let it finish and close its stream first.
+            deviceLog.consumer.Join();
+        }
+        if (deviceLog.consumer != null && (deviceLog.consumer.ThreadState & ThreadState.Unstarted) == 0)
+        {
+            // The previous consumer has finished and closed its stream, so open a new one.
+            deviceLog.time = deviceLog.clock.getCurrentDatetime();
+            deviceLog.stream = createDeviceLogStream(deviceType, deviceLog.time);
+            deviceLog.running = true;
+            deviceLog.consumer = null;
+        }
         if (deviceLog.consumer == null)
         {
             deviceLog.consumer = new Thread(() =>
