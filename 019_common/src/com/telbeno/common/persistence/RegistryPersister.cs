@@ -122,6 +122,11 @@ namespace com.telbeno.common.persistence
                 Registry.LocalMachine.DeleteSubKeyTree(gameRegistryKey);
                 key.Close();
             }
+            if (cachedKey != null)
+            {
+                cachedKey.Close();
+                cachedKey = null;
+            }
         }
     }
 }
