@@ -4,14 +4,18 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using com.telbeno.cabinet;
 using com.telbeno.cabinet.context;
 using com.telbeno.cabinet.events;
 using com.telbeno.cabinet.fsm;
+using com.telbeno.cabinet.network;
 using com.telbeno.common.io;
+using com.telbeno.common.meters;
 using com.telbeno.common.model;
+using com.telbeno.common.network;
 using HardwareSimulator;
 using StandInServer;
 using Xunit;
@@ -207,6 +211,8 @@ namespace Terminal.Tests
             Assert.Equal(0, t.cabinet.Credit);
             Assert.Contains(credit, t.cabinet.Vouchers.Values);
             t.OnSimulator(c => Assert.Contains(c.OfType<ListBox>().SelectMany(l => l.Items.Cast<object>()), i => i.ToString().StartsWith("print_ticket")));
+            // A first print reaches the historical log.
+            Assert.Contains(LogHelper.readHistoricalLog(), line => line.Contains(" - PRINTED TICKET " + Cabinet.model.lastTicketPrinted.Value.barcode + ":"));
         }
 
         [Fact]
@@ -247,6 +253,20 @@ namespace Terminal.Tests
             lock (t.cabinet.Meters) meters = t.cabinet.Meters.Count;
             t.cabinet.QueueNotification("meter-snapshot");
             t.RunUntil(() => { lock (t.cabinet.Meters) return t.cabinet.Meters.Count > meters; });
+        }
+
+        [Fact]
+        public void TwoNewSessionsInOneLongPollAnswerAreBothMetered()
+        {
+            t.Enabled();
+            long before = Cabinet.ramManager.getMeterValue(SecureStorageKey.EFT_OUT_VALUE_TOTAL);
+            NotificationData[] answer =
+            {
+                new NotificationData { notification = "new-session", body = "{\"session\":{\"token\":\"a\",\"cash\":100}}" },
+                new NotificationData { notification = "new-session", body = "{\"session\":{\"token\":\"b\",\"cash\":200}}" },
+            };
+            typeof(CabinetLongPoll).GetMethod("processNotifications", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Cabinet.networkPoll, new object[] { answer });
+            Assert.Equal(before + 300, Cabinet.ramManager.getMeterValue(SecureStorageKey.EFT_OUT_VALUE_TOTAL));
         }
     }
 }
