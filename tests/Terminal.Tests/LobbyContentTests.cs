@@ -95,5 +95,28 @@ namespace Terminal.Tests
             LogLine[] lines = Object.FindObjectsOfType<LogLine>().Where(l => l.eventLog != null).ToArray();
             Assert.Equal(written.Select(l => l.id_log), lines.Select(l => l.eventLog.id_log));
         }
+
+        [Fact]
+        public void TheEventsPanelsVoucherAuditKeepsItsListWhenPaged()
+        {
+            t.InLobby();
+            LogHelper.addVoucherStackedLog(500);
+            EventLog[] audit = Cabinet.eventLogs.listVoucherAuditLogs();
+            EventsPanel panel = UnityEngine.Scene.Load<EventsPanel>();
+            System.Reflection.BindingFlags field = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            ((GameObject)typeof(EventsPanel).GetField("logLine", field).GetValue(panel)).AddComponent<LogLine>();
+            Func<IEnumerable<long>> shown = () => ((EventLog[])typeof(EventsPanel).GetField("displayingEvents", field).GetValue(panel)).Select(l => l.id_log);
+            try
+            {
+                panel.OnLogVoucherFilter();
+                Assert.Equal(audit.Select(l => l.id_log), shown());
+                panel.OnPageRight();
+                Assert.Equal(audit.Select(l => l.id_log), shown());
+            }
+            finally
+            {
+                Object.Destroy(panel.gameObject);
+            }
+        }
     }
 }

@@ -234,6 +234,31 @@ namespace Terminal.Tests
         }
 
         [Fact]
+        public void GameInformationInAGameGivesTheGameTheWagerOfTheSelectedForm()
+        {
+            t.InLobby();
+            AbstractGameController game = t.Pick("XR");
+            string before = t.terminal.selectedForm;
+            int wager = 0;
+            Action<int> changed = w => wager = w;
+            game.OnWagerChangeEvent += changed;
+            try
+            {
+                // The form chosen costs 100 a play; the game information that comes in moves the game to it.
+                t.terminal.selectedForm = "XR-100";
+                t.terminal.RequestGameInformation("XR");
+                t.RunUntil(() => wager != 0);
+                Assert.Equal(100, game.CurrentWager);
+            }
+            finally
+            {
+                game.OnWagerChangeEvent -= changed;
+                t.terminal.selectedForm = before;
+            }
+            t.BackToLobby();
+        }
+
+        [Fact]
         public void AnOpenDoorShowsTheDisabledScreenWithItsTiltAndTheLobbyComesBackWhenItCloses()
         {
             t.InLobby();
