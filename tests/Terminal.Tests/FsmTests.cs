@@ -123,5 +123,22 @@ namespace Terminal.Tests
             Assert.Throws<System.NullReferenceException>(() => fsm.transition(Phase.PAUSED));
             Object.Destroy(fsm.gameObject);
         }
+
+        [Fact]
+        public void AScheduledActionMayScheduleAFollowUpThatRunsOnTheNextUpdate()
+        {
+            List<string> log = new List<string>();
+            FSMScheduler scheduler = new FSMScheduler();
+            scheduler.schedule(System.TimeSpan.Zero, () =>
+            {
+                log.Add("first");
+                scheduler.schedule(System.TimeSpan.Zero, () => log.Add("follow-up"));
+            });
+
+            scheduler.Update();
+            scheduler.Update();
+
+            Assert.Equal(new[] { "first", "follow-up" }, log);
+        }
     }
 }
