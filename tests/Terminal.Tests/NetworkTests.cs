@@ -67,6 +67,29 @@ namespace Terminal.Tests
         }
 
         [Fact]
+        public void ARequestThatCannotStartIsDroppedAndTheOthersAreSentOnce()
+        {
+            using (LocalHttpServer server = new LocalHttpServer((request, body) => Tuple.Create(200, "{\"status\":\"OK\"}")))
+            {
+                NetworkManager network = NetworkManager.AddToScene();
+                network.configureEndpoint("server", server.Url.TrimEnd('/'));
+                network.configureRoute("keepalive", RequestMethod.GET, "/keepalive");
+                NetworkManager.RequestResponse answer = null;
+                network.configureRouteCallback("keepalive", response => answer = response);
+                HostUpdate host = network.gameObject.AddComponent<HostUpdate>();
+                host.frame = network.processRequests;
+
+                network.CALL<Response>("server", "keepalive", new Dictionary<string, string>());
+                network.CALL<Response>("manufacturer", "keepalive", new Dictionary<string, string>());
+                Assert.True(Engine.Run(() => answer != null, TimeSpan.FromSeconds(10)));
+                Engine.Run(() => false, TimeSpan.FromMilliseconds(500));
+
+                Assert.Equal(1, server.RequestCount);
+                UnityEngine.Object.Destroy(network.gameObject);
+            }
+        }
+
+        [Fact]
         public void LongPollHandsOnNotificationsAndDeletesThemWithTheNextPoll()
         {
             string first = "{\"answer\":[{\"id\":41,\"data\":{\"type\":\"data-update\",\"body\":\"7\"}}]}";
