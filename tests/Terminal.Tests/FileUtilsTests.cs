@@ -1,4 +1,5 @@
 using System.IO;
+using com.telbeno.common.log;
 using com.telbeno.common.utils;
 using Xunit;
 
@@ -34,6 +35,22 @@ namespace Terminal.Tests
 
             Assert.Equal("A", File.ReadAllText(Path.Combine(folder, "out", "a.txt")));
             Assert.Equal("B", File.ReadAllText(Path.Combine(folder, "out", "sub", "b.txt")));
+        }
+    }
+
+    public class LogUtilsTests
+    {
+        [Fact]
+        public void AccentedTextAndByteValuesAreWrittenAsReadableText()
+        {
+            string file = Path.Combine(TestRun.NewFolder(), "entry.log");
+            using (FileStream stream = new FileStream(file, FileMode.Create))
+            {
+                LogUtils.stringToStream(stream, "Código ");
+                LogUtils.writePrimitiveToStream(System.TypeCode.Byte, new byte[64], stream, (byte)7);
+            }
+
+            Assert.Equal("Código 7", File.ReadAllText(file));
         }
     }
 
