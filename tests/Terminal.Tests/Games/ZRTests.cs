@@ -117,5 +117,16 @@ namespace Terminal.Tests.Games
             BonusBase played = PlayBonus(Game<ZRGameController>("ZR"), "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":" + bonus + ",\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + freePlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
             Assert.IsType(kind, played);
         }
+
+        [Fact]
+        public void TheLockedRowBonusRevealsTheGoldCoinsOfItsPlay()
+        {
+            string freePlay = "{\"play\":{\"symbols\":" + Columns + ",\"prizes\":[" + Prize(30, 0, 1, 2) + "],\"gameplay\":{\"freeplays_award\":1}}}";
+            // A gold coin (G_20) in the middle of the played grid, slot 7.
+            string goldPlay = freePlay.Replace("[\"CHR_GREEN\",\"BUF_VIN_YELLOW\",\"CHR_WHITE\"]", "[\"CHR_GREEN\",\"G_20\",\"CHR_WHITE\"]");
+            var locked = (ZRLockedRowHnRBonus)PlayBonus(Game<ZRGameController>("ZR"), "{\"ticket\":{\"total_prize\":80},\"play\":{\"symbols\":" + Columns + ",\"bonus\":3,\"prizes\":[" + Prize(20, 5, 6, 7) + "],\"freeplays\":[" + freePlay + "," + goldPlay + "],\"gameplay\":{\"freeplays_initial_count\":2}}}");
+            var grid = (ZRLockedHnRGrid)typeof(ZRLockedRowHnRBonus).GetField("m_Grid", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(locked);
+            Assert.Equal(SymbolType.Gold_Coin, grid.slotsList[7].Symbol);
+        }
     }
 }
