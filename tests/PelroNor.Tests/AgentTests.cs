@@ -90,6 +90,38 @@ namespace PelroNor.Tests
         }
 
         [Fact]
+        public void ASoftwareUpgradeDataUpdateMakesTheAgentActivateAgain()
+        {
+            run.WaitForActive();
+            int activations = run.Routes.Activations.Count;
+            int id = run.Routes.QueueNotification("data-update", "SOFTWARE_UPGRADE");
+            AgentFixture.WaitFor(() => run.Routes.Activations.Count > activations && run.Routes.AcknowledgedIds.Contains(id), 90, "reactivation");
+            run.WaitForActive();
+        }
+
+        [Fact]
+        public void TheConfigsSerialNumberResetIsDoneOnceAndTheAgentActivatesAgain()
+        {
+            run.WaitForActive();
+            run.Routes.SetProperty("app.serialnumber.reset", "true");
+            try
+            {
+                run.Routes.QueueNotification("reactivate-device");
+                AgentFixture.WaitFor(() => run.Setting("SerialReset") == "true", 120, "the serial number reset");
+                int activations = run.Routes.Activations.Count;
+                // While the config still asks for the reset, it is not armed again.
+                AgentFixture.WaitFor(() => run.Routes.Activations.Count > activations, 90, "activation after the reset");
+                Assert.Equal("true", run.Setting("SerialReset"));
+                Assert.False(string.IsNullOrEmpty(run.Setting("Serial Number")));
+            }
+            finally
+            {
+                run.Routes.SetProperty("app.serialnumber.reset", "false");
+            }
+            run.WaitForActive();
+        }
+
+        [Fact]
         public void WindowsUpdateOffStopsTheUpdateService()
         {
             run.WaitForActive();

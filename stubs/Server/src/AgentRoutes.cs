@@ -17,7 +17,7 @@ namespace StandInServer
     {
         private readonly Server server;
         private readonly object sync = new object();
-        private readonly List<KeyValuePair<int, string>> pending = new List<KeyValuePair<int, string>>();
+        private readonly List<KeyValuePair<int, JObject>> pending = new List<KeyValuePair<int, JObject>>();
         private readonly HashSet<string> tokens = new HashSet<string>();
         private int nextId = 1;
 
@@ -94,13 +94,16 @@ namespace StandInServer
             }
         }
 
-        /// <summary>Queues a notification (such as "kill-app") for the next poll; returns its id.</summary>
-        public int QueueNotification(string notification)
+        /// <summary>Queues a notification (such as "kill-app", or "data-update" with its type) for the next poll; returns its id.</summary>
+        public int QueueNotification(string notification, string type = null)
         {
             lock (sync)
             {
                 int id = nextId++;
-                pending.Add(new KeyValuePair<int, string>(id, notification));
+                JObject data = new JObject { ["notification"] = notification };
+                if (type != null)
+                    data["type"] = type;
+                pending.Add(new KeyValuePair<int, JObject>(id, data));
                 Monitor.PulseAll(sync);
                 return id;
             }
@@ -174,7 +177,7 @@ namespace StandInServer
                 return Reply.Json(new
                 {
                     status = "ok",
-                    answer = pending.Select(n => new { id = n.Key, data = new { notification = n.Value } }).ToArray()
+                    answer = pending.Select(n => new { id = n.Key, data = n.Value }).ToArray()
                 });
             }
         }
