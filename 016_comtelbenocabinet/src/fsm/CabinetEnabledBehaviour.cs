@@ -240,9 +240,9 @@ namespace com.telbeno.cabinet.fsm
                     {
                         var answer = (GamePlayResultsAnswer)stateEvent.Data;
                         // balance must hold at least three entries, in the order pre-balance,
-                        // wager, post-balance.
+                        // balance after the wager, post-balance.
                         int preBalance = answer.balance[0];
-                        int wager = answer.balance[1];
+                        int balanceAfterWager = answer.balance[1];
                         int postBalance = answer.balance[2];
 
                         Cabinet.model.lastPlay = answer;
@@ -251,7 +251,7 @@ namespace com.telbeno.cabinet.fsm
                         // from it.
                         Cabinet.model.currentPlay.ticketId = Cabinet.model.lastPlaySummary.Value.ticket_id;
 
-                        addGameRecallLog(preBalance, preBalance - wager, postBalance);
+                        addGameRecallLog(preBalance, preBalance - balanceAfterWager, postBalance);
                         Cabinet.gameFSM.DispatchEventInStates(GameEventType.GAME_CONSUME_TICKET_SUCCEEDED, answer);
 
                         break;
