@@ -40,9 +40,6 @@ namespace XR {
 
         private int currentWinCash;
         public List<XR_PickPot> FishSpots => fishSpots;
-        /// <summary>
-        /// Matches SetTotalPlays(3) in Setup and the 3 used by the skip paths.
-        /// </summary>
         private const int TOTAL_PICKS = 3;
         private int currentPick = 0;
         private int currentSpotIndex = -1;
@@ -184,8 +181,7 @@ namespace XR {
             // Reset UI elements
             m_SkipButton.Disabled = true;
 
-            // 3 here matches TOTAL_PICKS.
-            infoPanel.SetTotalPlays(3);
+            infoPanel.SetTotalPlays(TOTAL_PICKS);
             infoPanel.SetPlay(currentPick);
             infoPanel.SetTotalWin(0);
 
@@ -532,11 +528,11 @@ namespace XR {
         private IEnumerator SkipRoutine() {
             m_SkipButton.Disabled = true;
             PlayFionaIdle();
-            infoPanel.SetPlay(3);
-            infoPanel.SetTotalPlays(3);
+            infoPanel.SetPlay(TOTAL_PICKS);
+            infoPanel.SetTotalPlays(TOTAL_PICKS);
             if (m_GridData.freeplaysData!=null) {
-                // The number of pots revealed is the number of picks left out of 3.
-                for (var i = 0; i < 3-currentPick; i++) {
+                // The number of pots revealed is the number of picks left.
+                for (var i = 0; i < TOTAL_PICKS-currentPick; i++) {
                     var aSpot = availablePots[0];
                     aSpot.ShowImage = true;
                     aSpot.Splash();
@@ -602,7 +598,7 @@ namespace XR {
             valuePopupDisplayRoutine?.Stop();
             valuePopupDisplayRoutine = null;
             
-            infoPanel.SetPlay(3);
+            infoPanel.SetPlay(TOTAL_PICKS);
             
             if (bonusMainCoroutine != null) {
                 StopCoroutine(bonusMainCoroutine);

@@ -46,8 +46,8 @@ namespace FG2
 					if (!HnRController.StickyCoin.Contains(slot))
 					{
 						slot.AppearForHnR(!HnRController.SymbolsToStick.Contains(slot.Symbol));
-						// 5 is DEAFULT_LAYER_ORDER; sticky slots raised to 50 keep their order.
-						slot.SetSortingOrder(5);
+						// Sticky slots raised to 50 keep their order.
+						slot.SetSortingOrder(DEAFULT_LAYER_ORDER);
 					}
 				}
 				m_reelStopCustomAudioClipSFX[revealStep].Play();
