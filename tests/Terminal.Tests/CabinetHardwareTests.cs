@@ -243,13 +243,8 @@ namespace Terminal.Tests
         {
             using (LocalHttpServer server = new LocalHttpServer((request, body) => Tuple.Create(500, "down")))
             {
-                NetworkManager network = NetworkManager.AddToScene();
-                network.configureEndpoint("server", server.Url.TrimEnd('/'));
-                network.configureRoute("bill_inserted", RequestMethod.POST, "/bill/{comm_token}/{value}");
                 NetworkManager.RequestResponse answer = null;
-                network.configureRouteCallback("bill_inserted", response => answer = response);
-                HostUpdate host = network.gameObject.AddComponent<HostUpdate>();
-                host.frame = network.processRequests;
+                NetworkManager network = HostUpdate.NetworkManagerWithRoute(server, "bill_inserted", RequestMethod.POST, "/bill/{comm_token}/{value}", response => answer = response);
 
                 network.CALL<Response>("server", "bill_inserted", pathParameters: new Dictionary<string, string> { { "comm_token", "t1" }, { "value", "500" } },
                     body: new Dictionary<string, string> { { "guid", "g-1" } }, maxTransportAttempts: 0, timeoutTime: 9800, expireTime: 9800);

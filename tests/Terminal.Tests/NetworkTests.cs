@@ -47,13 +47,8 @@ namespace Terminal.Tests
         {
             using (LocalHttpServer server = new LocalHttpServer((request, body) => Tuple.Create(200, "{\"status\":\"OK\",\"message\":\"" + request.Url.AbsolutePath + "\"}")))
             {
-                NetworkManager network = NetworkManager.AddToScene();
-                network.configureEndpoint("server", server.Url.TrimEnd('/'));
-                network.configureRoute("keepalive", RequestMethod.GET, "/keepalive/{session_token}");
                 NetworkManager.RequestResponse answer = null;
-                network.configureRouteCallback("keepalive", response => answer = response);
-                HostUpdate host = network.gameObject.AddComponent<HostUpdate>();
-                host.frame = network.processRequests;
+                NetworkManager network = HostUpdate.NetworkManagerWithRoute(server, "keepalive", RequestMethod.GET, "/keepalive/{session_token}", response => answer = response);
 
                 network.CALL<Response>("server", "keepalive", new Dictionary<string, string> { { "session_token", "abc" } });
                 Assert.True(Engine.Run(() => answer != null, TimeSpan.FromSeconds(10)));
@@ -71,13 +66,8 @@ namespace Terminal.Tests
         {
             using (LocalHttpServer server = new LocalHttpServer((request, body) => Tuple.Create(200, "{\"status\":\"OK\"}")))
             {
-                NetworkManager network = NetworkManager.AddToScene();
-                network.configureEndpoint("server", server.Url.TrimEnd('/'));
-                network.configureRoute("keepalive", RequestMethod.GET, "/keepalive");
                 NetworkManager.RequestResponse answer = null;
-                network.configureRouteCallback("keepalive", response => answer = response);
-                HostUpdate host = network.gameObject.AddComponent<HostUpdate>();
-                host.frame = network.processRequests;
+                NetworkManager network = HostUpdate.NetworkManagerWithRoute(server, "keepalive", RequestMethod.GET, "/keepalive", response => answer = response);
 
                 network.CALL<Response>("server", "keepalive", new Dictionary<string, string>());
                 network.CALL<Response>("manufacturer", "keepalive", new Dictionary<string, string>());
@@ -128,6 +118,20 @@ namespace Terminal.Tests
         void Update()
         {
             frame?.Invoke();
+        }
+
+        /// <summary>
+        /// A network manager in the scene whose "server" endpoint is the local server, with one
+        /// route whose answers go to onAnswer, and whose requests are processed every frame.
+        /// </summary>
+        public static NetworkManager NetworkManagerWithRoute(LocalHttpServer server, string route, RequestMethod method, string path, Action<NetworkManager.RequestResponse> onAnswer)
+        {
+            NetworkManager network = NetworkManager.AddToScene();
+            network.configureEndpoint("server", server.Url.TrimEnd('/'));
+            network.configureRoute(route, method, path);
+            network.configureRouteCallback(route, onAnswer);
+            network.gameObject.AddComponent<HostUpdate>().frame = network.processRequests;
+            return network;
         }
     }
 }
