@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -112,10 +113,11 @@ namespace UnityEngine
         /// </summary>
         public void Invoke(string methodName, float time)
         {
-            invokedMethods[StartCoroutine(InvokeLater(methodName, time))] = methodName;
+            invokedMethods.Add(StartCoroutine(InvokeLater(methodName, time)), methodName);
         }
 
-        private readonly Dictionary<Coroutine, string> invokedMethods = new Dictionary<Coroutine, string>();
+        /// <summary>The method each pending Invoke calls; a finished one drops out with its coroutine.</summary>
+        private readonly ConditionalWeakTable<Coroutine, string> invokedMethods = new ConditionalWeakTable<Coroutine, string>();
 
         private IEnumerator InvokeLater(string methodName, float time)
         {
@@ -123,19 +125,15 @@ namespace UnityEngine
             SendMessageToSelf(methodName);
         }
 
-        public void CancelInvoke()
+        public void CancelInvoke() => CancelInvoke(null);
+
+        /// <summary>Stops the pending Invokes of that method, or all of them when it is null.</summary>
+        public void CancelInvoke(string methodName)
         {
             lock (coroutines)
                 foreach (Coroutine coroutine in coroutines.ToArray())
-                    if (coroutine.routine is IEnumerator routine && routine.GetType().Name.Contains(nameof(InvokeLater)))
+                    if (invokedMethods.TryGetValue(coroutine, out string invoked) && (methodName == null || invoked == methodName))
                         StopCoroutine(coroutine);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            foreach (KeyValuePair<Coroutine, string> invoked in invokedMethods.ToArray())
-                if (invoked.Value == methodName)
-                    StopCoroutine(invoked.Key);
         }
     }
 
