@@ -240,7 +240,6 @@ public class XR_QuickHitHnRGrid : XR_Grid
                 if (firstSpin.symbolValues[index] > 0)
                 {
                     slot.HighlightSlot(firstSpin.symbolValues[index]);
-                    slot.HighlightSlot(0);
                     // Coins with a value are drawn at order 50, above the order 5 used for
                     // non-sticky slots.
                     slot.SetSortingOrder(FRONT_LAYER_ORDER);
