@@ -261,15 +261,13 @@ namespace DirectPCI {
         public ulong number;
         
         [FieldOffsetAttribute(0)]
-        [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst=8)]
-        public byte[] chars;
+        public unsafe fixed byte chars[8];
         
         public struct de_data {
             
             public byte family;
             
-            [MarshalAsAttribute(UnmanagedType.ByValArray, SizeConst=6)]
-            public byte[] serial;
+            public unsafe fixed byte serial[6];
             
             /// <summary>
             /// The sizes add up to 1 + 6 + 1 = 8 bytes, the width of number. Resizing serial breaks

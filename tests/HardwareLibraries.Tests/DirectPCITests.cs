@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using DirectPCI;
 using Xunit;
 
@@ -50,5 +51,13 @@ public class DirectPCITests
             Assert.Equal("high", TempSensor.dpci_ts_state_name(TempSensor.STATE_HIGH));
         }
         finally { TempSensor.dpci_ts_configure(TempSensor.SENSOR_REMOTE, 70, 0, 90, 0, TempSensor.ALARM_NONE); }
+    }
+
+    [Fact]
+    public void ASerialNumbersFamilyAndCheckAreItsFirstAndLastByte()
+    {
+        serial_struct serial = new serial_struct { number = 0x0102030405060708 };
+        Assert.Equal(8, Marshal.SizeOf(typeof(serial_struct)));
+        Assert.Equal((0x08, 0x01), (serial.data.family, serial.data.check));
     }
 }
