@@ -84,6 +84,7 @@ namespace com.telbeno.cabinet
                         NameValueCollection outgoingQueryString = new NameValueCollection();
 
                         outgoingQueryString.Add("jsonInput", jsonInput);
+                        StableNetworkManager.instance.httpPostMultipart(serverUrl, outgoingQueryString, null, 5000, 2, 5000).callAndWaitForEnd();
                     }
                     catch (Exception ex)
                     {

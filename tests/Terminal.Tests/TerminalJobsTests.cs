@@ -224,6 +224,8 @@ namespace Terminal.Tests
             t.RunUntil(() => Cabinet.FSM.isInState(CabinetState.CABINET_DISABLED));
             Assert.True(Cabinet.status.tilts.openDoorMain);
             Assert.Equal(CabinetDisableReasonType.TILT_ERROR, Cabinet.status.currentDisabledReason.type);
+            // The tilt status with the open door reaches the server.
+            t.RunUntil(() => { lock (t.cabinet.Statuses) return t.cabinet.Statuses.Any(s => (int)s["mainDoorStatus"] == 1); });
             t.OnSimulator(c => main(c).Checked = false);
             t.Enabled();
         }
