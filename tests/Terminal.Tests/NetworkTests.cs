@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using com.telbeno.common.network;
 using UnityEngine;
@@ -82,7 +83,8 @@ namespace Terminal.Tests
         [Fact]
         public void LongPollHandsOnNotificationsAndDeletesThemWithTheNextPoll()
         {
-            string first = "{\"answer\":[{\"id\":41,\"data\":{\"type\":\"data-update\",\"body\":\"7\"}}]}";
+            // A body may come as text or as an object.
+            string first = "{\"answer\":[{\"id\":41,\"data\":{\"type\":\"data-update\",\"body\":\"7\"}},{\"id\":42,\"data\":{\"type\":\"data-update\",\"body\":{\"a\":1}}}]}";
             int polls = 0;
             using (LocalHttpServer server = new LocalHttpServer((request, body) => Tuple.Create(200, ++polls == 1 ? first : "no-new-messages")))
             {
@@ -99,10 +101,9 @@ namespace Terminal.Tests
                 Assert.True(Engine.Run(() => server.RequestCount >= 2, TimeSpan.FromSeconds(10)));
                 poll.StopPolling();
 
-                Notification notification = Assert.Single(received[0].answer);
-                Assert.Equal("7", notification.data.body);
+                Assert.Equal(new[] { "7", "{\"a\":1}" }, received[0].answer.Select(n => n.data.body));
                 Assert.Equal("POST /async_poll {\"tokenKey\":\"token-1\",\"notificationsIdsToDelete\":[]}", server.Requests[0]);
-                Assert.Equal("POST /async_poll {\"tokenKey\":\"token-1\",\"notificationsIdsToDelete\":[41]}", server.Requests[1]);
+                Assert.Equal("POST /async_poll {\"tokenKey\":\"token-1\",\"notificationsIdsToDelete\":[41,42]}", server.Requests[1]);
                 UnityEngine.Object.Destroy(network.gameObject);
             }
         }

@@ -113,8 +113,9 @@ namespace com.telbeno.common.network
                 if (!body.Contains("no-new-messages"))
                 {
                     logger.DEBUG(LogCategory.LONG_POLL, "Received", body.Trim());
-                    // IncludeFields is needed because the notification types use public fields.
-                    LongPollResponse response = JsonSerializer.Deserialize<LongPollResponse>(body, options);
+                    // Newtonsoft reads the notification types' public fields, and its converter
+                    // takes a body sent as a number or an object as text.
+                    LongPollResponse response = Newtonsoft.Json.JsonConvert.DeserializeObject<LongPollResponse>(body);
                     onReceive(response);
 
                     if (response.answer != null)
