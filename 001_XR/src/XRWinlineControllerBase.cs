@@ -138,7 +138,7 @@ namespace XR
             {
                 List<XR_FrameGridSlotBehaviour> slotFrames = Winlines[i].slotFrames;
 
-                for (int j = 0; j < slotFrames.Count; j++)
+                for (int j = 0; j < Winlines[i].WinlineSlots.Count; j++)
                 {
                     XR_FrameGridSlotBehaviour slotFrame = slotFrames[j];
 

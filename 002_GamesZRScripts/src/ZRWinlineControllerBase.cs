@@ -138,7 +138,7 @@ namespace Games.ZR._Scripts
             for (int i = 0; i < Winlines.Count; i++)
             {
                 var frames = Winlines[i].slotFrames;
-                for (int j = 0; j < frames.Count; j++)
+                for (int j = 0; j < Winlines[i].WinlineSlots.Count; j++)
                 {
                     var eachFrame = frames[j];
                     if (framesSlotList.Contains(eachFrame.slotRef))

@@ -65,6 +65,21 @@ namespace Terminal.Tests.Games
             Assert.Equal((1, true, true, true), (server.bonusIndex, server.IsBonus, server.hasAnticipation, server.HasCollectorFeature));
             Assert.Equal(SymbolType.s11, server.symbols[13]);
         }
+
+        [Fact]
+        public void EveryWinlineSlotHasAFrameInTheIntroAfterALongerLineOfAnEarlierPlay()
+        {
+            CTGameController game = Game();
+            Play(Ticket(40, "\"prizes\":[" + Prize(40, 10, 11, 12, 13, 14) + "]"));
+            int framed = 0;
+            Action<AbstractWinlinesController<CTWinlineModuleBase<CT_GridSlotBase, CT_GridSlotSymbol>, CT_GridSlotBase, CT_WinlineControllerData>> intro = winlines =>
+                framed = winlines.Winlines.Sum(w => w.slotFrames.Take(w.WinlineSlots.Count).Count(f => f.gameObject.activeSelf));
+            game.WinlineController.OnWinlinesIntroStartedEvent += intro;
+            // The first line takes the first module, whose last two frames were on 13 and 14.
+            Play(Ticket(65, "\"prizes\":[" + Prize(25, 0, 1, 2) + "," + Prize(40, 5, 6, 7, 13, 14) + "]"));
+            game.WinlineController.OnWinlinesIntroStartedEvent -= intro;
+            Assert.Equal(8, framed);
+        }
     }
 
     /// <summary>

@@ -1,5 +1,8 @@
 // Stands in for the Unity engine: clamping, absolute values, sorting layers and sprite masks, text assets and copying an object (Instantiate), for the shared game framework.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -64,8 +67,25 @@ namespace UnityEngine
 
         private static GameObject Copy(GameObject original, Transform parent, out Component copyOfWanted, Component wanted)
         {
-            copyOfWanted = null;
+            var copies = new Dictionary<Object, Object>();
+            var behaviours = new List<MonoBehaviour>();
+            GameObject copy = Copy(original, parent, copies, behaviours);
+            // As in the engine, a copied reference to an object of the original's hierarchy points at
+            // its copy, and a copied list or array is the copy's own.
+            foreach (Component clone in copies.Values.OfType<Component>())
+                foreach (FieldInfo field in SerializedFields(clone.GetType()))
+                    field.SetValue(clone, CopyOf(field.GetValue(clone), copies));
+            copyOfWanted = wanted == null ? null : (Component)copies[wanted];
+            foreach (MonoBehaviour behaviour in behaviours)
+                Engine.Register(behaviour);
+            return copy;
+        }
+
+        private static GameObject Copy(GameObject original, Transform parent, Dictionary<Object, Object> copies, List<MonoBehaviour> behaviours)
+        {
             var copy = new GameObject(original.name + "(Clone)");
+            copies[original] = copy;
+            copies[original.transform] = copy.transform;
             copy.transform.localPosition = original.transform.localPosition;
             copy.transform.localScale = original.transform.localScale;
             copy.transform.SetParent(parent);
@@ -73,22 +93,38 @@ namespace UnityEngine
             {
                 if (component is Transform) continue;
                 var clone = (Component)Activator.CreateInstance(component.GetType(), true);
-                for (Type type = component.GetType(); type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
-                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
-                            field.SetValue(clone, field.GetValue(component));
+                foreach (FieldInfo field in SerializedFields(component.GetType()))
+                    field.SetValue(clone, field.GetValue(component));
                 clone.gameObject = copy;
                 clone.name = copy.name;
                 copy.components.Add(clone);
-                if (component == wanted)
-                    copyOfWanted = clone;
+                copies[component] = clone;
             }
             foreach (Transform child in original.transform.children.ToArray())
-                Copy(child.gameObject, copy.transform, out _, null);
-            foreach (Component component in copy.components.ToArray())
-                if (component is MonoBehaviour behaviour)
-                    Engine.Register(behaviour);
+                Copy(child.gameObject, copy.transform, copies, behaviours);
+            behaviours.AddRange(copy.components.OfType<MonoBehaviour>());
             return copy;
+        }
+
+        private static IEnumerable<FieldInfo> SerializedFields(Type type)
+        {
+            for (; type != null && type.Assembly != typeof(Object).Assembly; type = type.BaseType)
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsInitOnly && !field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
+                        yield return field;
+        }
+
+        private static object CopyOf(object value, Dictionary<Object, Object> copies)
+        {
+            if (value is Object original)
+                return copies.TryGetValue(original, out Object copy) ? copy : original;
+            if (!(value is IList list))
+                return value;
+            IList own = value is Array array ? (IList)array.Clone() : (IList)Activator.CreateInstance(value.GetType());
+            for (int i = 0; i < list.Count; i++)
+                if (own is Array) own[i] = CopyOf(list[i], copies);
+                else own.Add(CopyOf(list[i], copies));
+            return own;
         }
     }
 }
