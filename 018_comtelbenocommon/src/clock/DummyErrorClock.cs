@@ -4,7 +4,7 @@ using System;
 namespace com.telbeno.common.clock
 {
     /// <summary>
-    /// Clock that cannot be set. It returns the UTC system time and ignores setCurrentDateTime.
+    /// Clock that cannot be set. It returns the local system time and ignores setCurrentDateTime.
     /// </summary>
     public class DummyErrorClock : IClock, HALInterface
     {
@@ -19,7 +19,7 @@ namespace com.telbeno.common.clock
 
         public DateTime getCurrentDatetime()
         {
-            return DateTime.UtcNow;
+            return DateTime.Now;
         }
 
         public void setCurrentDateTime(DateTime dt)
