@@ -261,11 +261,8 @@ namespace CT
 
 		protected override IEnumerator EndRoutine()
 		{
-			// The base end routine runs as its own coroutine, and this one returns at once.
-			// Anything yielding on this routine resumes immediately, and stopping its handle does
-			// not stop the base routine.
-			StartCoroutine(base.EndRoutine());
-			yield break;
+			// The base end routine runs inside this one, so stopping its handle stops it.
+			yield return base.EndRoutine();
 		}
 
 		protected override void Skip()

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using CT;
 using UnityEngine;
 using Xunit;
@@ -110,6 +111,33 @@ namespace Terminal.Tests.Games
         public void AWheelTicketWithAWinlineGoesThroughTheWheelBonusAndComesBack()
         {
             Assert.IsType<CT_WheelBonusController>(PlayBonus(Game(), Ticket(60, "\"bonus\":1,\"prizes\":[" + Prize(20, 5, 6, 7) + "]," + FreePlays)));
+        }
+
+        [Fact]
+        public void ASkipInAWheelBonusAfterAnotherStartsItsOutTransitionOnce()
+        {
+            CTGameController game = Game();
+            string wheel = Ticket(60, "\"bonus\":1,\"prizes\":[]," + FreePlays);
+            var bonus = (CT_WheelBonusController)PlayBonus(game, wheel);
+            // The play is handed back at the prize popup; the bonus leaves the screen after it.
+            t.RunUntil(() => !CT_BonusBase.IsPlaying);
+            // The skip button on the screen, pressed once the next bonus's spins start.
+            GenericButton skip = ((CT_InfoPanel)typeof(CT_BonusBase).GetField("infoPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bonus)).SkipButton;
+            bool started = false, pressed = false;
+            Action<int> start = index => started = true;
+            game.OnBonusStartEvent += start;
+            HostUpdate press = new GameObject("press skip").AddComponent<HostUpdate>();
+            press.frame = () => { if (started && bonus.CurrentPrizeValue > 0 && !pressed && !skip.Disabled) { pressed = true; skip.DoSimulateClick(); } };
+            int outs = 0;
+            Action leaving = () => outs++;
+            bonus.OnTransitionOutStartEvent += leaving;
+            PlayBonus(game, wheel);
+            t.RunUntil(() => !CT_BonusBase.IsPlaying);
+            UnityEngine.Engine.Run(() => false, TimeSpan.FromSeconds(1));
+            bonus.OnTransitionOutStartEvent -= leaving;
+            game.OnBonusStartEvent -= start;
+            UnityEngine.Object.Destroy(press.gameObject);
+            Assert.Equal((true, 1), (pressed, outs));
         }
     }
 }
